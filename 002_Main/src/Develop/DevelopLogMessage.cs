@@ -1,0 +1,77 @@
+using System;
+using UnityEngine;
+
+
+namespace Develop
+{
+	public class DevelopLogMessage : MonoBehaviour
+	{
+		public event fentedor.Event.EventHandler<string> InvokeLogMessageAdded = (a) => {};
+
+		protected string _text = string.Empty;
+
+		public string text { get { return this._text; } }
+
+		public void OnEnable()
+		{
+			Application.logMessageReceived += this._OnLogMessageReceived;
+		}
+
+		public void OnDisable()
+		{
+			Application.logMessageReceived -= this._OnLogMessageReceived;		
+		}
+
+		protected void _OnLogMessageReceived( string condition, string stackTrace, LogType type )
+		{
+			// Builds one entry: the message, plus the stack trace only for warnings, errors,
+			// asserts and exceptions.
+			string t = string.Empty;
+			if ( !string.IsNullOrEmpty( condition ) )
+			{
+				t += condition;
+			}
+
+			if ( !string.IsNullOrEmpty( stackTrace ) ) 
+			{
+				switch ( type )
+				{
+				case LogType.Assert:
+				case LogType.Error:
+				case LogType.Exception:
+				case LogType.Warning:
+					if ( !string.IsNullOrEmpty( t ) ) 
+					{
+						t += Environment.NewLine;
+					}
+					t += stackTrace;
+					break;
+				}
+			}
+
+			// A log with neither message nor a stack trace worth keeping adds nothing and raises
+			// no event.
+			if ( string.IsNullOrEmpty( t ) )
+			{
+				return;
+			}
+
+			switch ( type )
+			{
+			case LogType.Error:
+			case LogType.Exception:
+				t = string.Format( "<color='red'>{0}</color>", t );
+				break;
+			case LogType.Warning:
+				t = string.Format( "<color='yellow'>{0}</color>", t );
+				break;
+			}
+
+			// The whole log grows without limit; each event hands listeners the full text, not
+			// just the new entry.
+			this._text += t + Environment.NewLine;
+
+			this.InvokeLogMessageAdded( this._text );
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;   
+using HutongGames.PlayMaker;
+        
+public class LoopAlertStateAction : FsmStateAction
+{   
+    public override void OnEnter()
+    {
+        Finish();
+    }
+}
