@@ -6,7 +6,7 @@ namespace Develop
 {
 	public class DevelopLogMessage : MonoBehaviour
 	{
-		public event fentedor.Event.EventHandler<string> InvokeLogMessageAdded = (a) => {};
+		public event mg.Event.EventHandler<string> InvokeLogMessageAdded = (a) => {};
 
 		protected string _text = string.Empty;
 

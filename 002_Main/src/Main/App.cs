@@ -13,7 +13,7 @@ namespace Main
         protected OptionsModel _option;
         protected static App _instance;
 
-        public event fentedor.Event.EventHandler<FatalError> InvokeFatalError = delegate {
+        public event mg.Event.EventHandler<FatalError> InvokeFatalError = delegate {
             // Noop
         };
 
@@ -42,6 +42,11 @@ namespace Main
                 }
             }
         }
+
+        /// <summary>
+        /// The asset bundle version downloaded in this run.
+        /// </summary>
+        public int download { get; set; }
 
         public string version
         {

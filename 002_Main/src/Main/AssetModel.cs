@@ -12,5 +12,13 @@ namespace Main
         public string assetUrl;
         public int version;
         public int size;
+
+        /// <summary>
+        /// The version as the bundle cache's hash, as Caching.MarkAsUsed is given it.
+        /// </summary>
+        public UnityEngine.Hash128 code()
+        {
+            return UnityEngine.Hash128.Parse(version.ToString());
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace Main
 
             var option = App.instance.option.audioOptions;
             AudioPlayer.Instance
-                .With(this.gameObject, (float)option.bgmVolume, 0.0f);
+                .With(this.gameObject, option.bgmVolumeFloat, 0.0f);
 
             _PlayBGM();
         }

@@ -24,9 +24,9 @@ namespace Main
         [SerializeField] protected Button _couponUsableButtonPrefab;
         [SerializeField] protected Button _couponUsedButtonPrefab;
 
-        public event EventHandler<CouponModel> InvokeQRReader = a => { };
-        public event EventHandler<CouponModel> InvokeUseCoupon = a => { };
-        public event EventHandler InvokeClose = () => { };
+        public event mg.Event.EventHandler<CouponModel> InvokeQRReader = a => { };
+        public event mg.Event.EventHandler<CouponModel> InvokeUseCoupon = a => { };
+        public event mg.Event.EventHandler InvokeClose = () => { };
 
         public void UpdateData(CouponModel o)
         {

@@ -49,7 +49,7 @@ namespace Main
 
         protected WebViewObject _webViewObject;
         protected UIHeader _header;
-        public event EventHandler InvokeClose = () => { };
+        public event mg.Event.EventHandler InvokeClose = () => { };
 
         public string url
         {

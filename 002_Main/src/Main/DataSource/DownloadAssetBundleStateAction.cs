@@ -50,9 +50,10 @@ namespace Main.DataSource
                 // 正常系 200
                 if (_resCode >= 200 && _resCode < 300)
                 {
-                    // Only a 2xx response stores the bundle and updates the download value.
-                    AssetProducer.instance.cache = DownloadHandlerAssetBundle.GetContent(content);
-                    App.instance.download = new DownloadStore().Load();
+                    // Only a 2xx response stores the bundle and saves the downloaded version.
+                    AssetBundleModel.instance.assetBundle = DownloadHandlerAssetBundle.GetContent(content);
+                    new DownloadStore().Save(_asset.version);
+                    App.instance.download = _asset.version;
                     Finish();
                     yield break;
                 }

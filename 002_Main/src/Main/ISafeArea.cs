@@ -1,0 +1,10 @@
+namespace Main
+{
+    /// <summary>
+    /// The screen area free of notches and bars.
+    /// </summary>
+    public interface ISafeArea
+    {
+        UnityEngine.Rect GetSafeArea();
+    }
+}

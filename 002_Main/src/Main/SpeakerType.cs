@@ -1,0 +1,8 @@
+namespace Main
+{
+    public enum SpeakerType
+    {
+        AGENT,
+        USER,
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    /// <summary>
+    /// The console's input: one command a line, run between frames.
+    /// </summary>
+    public static class ConsoleCommands
+    {
+        /// <summary>Runs one command line; false on quit.</summary>
+        public static bool Execute(string line)
+        {
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            string Arg(int i) => parts.Length > i ? parts[i] : "";
+            float Num(int i) => float.Parse(Arg(i), CultureInfo.InvariantCulture);
+            bool done = true;
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "click":
+                    done = ConsoleInput.Click(Arg(1));
+                    break;
+                case "type":
+                    done = ConsoleInput.Type(Arg(1), Arg(2));
+                    break;
+                case "slide":
+                    done = ConsoleInput.Slide(Arg(1), Num(2));
+                    break;
+                case "toggle":
+                    done = ConsoleInput.Toggle(Arg(1), Arg(2) == "on");
+                    break;
+                case "choose":
+                    done = ConsoleInput.Choose(Arg(1), (int)Num(2));
+                    break;
+                case "ok":
+                case "cancel":
+                    PlatformDialog.Press(parts[0] == "ok");
+                    break;
+                case "wait":
+                    Engine.RunFor(Num(1));
+                    break;
+                case "send":
+                    var target = GameObject.Find(Arg(1));
+                    var rest = Arg(2).Split(' ', 2);
+                    done = target != null;
+                    if (done)
+                    {
+                        target.SendMessage(rest[0], rest.Length > 1 ? rest[1] : "");
+                    }
+                    break;
+                case "screen":
+                    ConsoleInput.ShowScreen();
+                    break;
+                default:
+                    Engine.Show("console", "unknown command: " + parts[0]);
+                    return true;
+            }
+            if (!done)
+            {
+                Engine.Show("console", "nothing to " + parts[0] + ": " + Arg(1));
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+// Stand-in for TouchScript (the touch gesture library): the Gesture components the app reads (TapGesture,
+// FlickGesture, TransformGesture) with their events, and ConsoleGestures, through which the start's console
+// performs a tap, a flick or a one-finger drag on the active gestures.
+using System;
+using UnityEngine;
+
+namespace TouchScript.Gestures
+{
+    public class GestureStateChangeEventArgs : EventArgs
+    {
+        public Gesture.GestureState State { get; private set; }
+        public Gesture.GestureState PreviousState { get; private set; }
+
+        public GestureStateChangeEventArgs(Gesture.GestureState state, Gesture.GestureState previousState)
+        {
+            State = state;
+            PreviousState = previousState;
+        }
+    }
+
+    public abstract class Gesture : MonoBehaviour
+    {
+        public enum GestureState { Idle, Possible, Began, Changed, Ended, Cancelled, Failed, Recognized = Ended }
+
+        public event EventHandler<GestureStateChangeEventArgs> StateChanged;
+
+        public GestureState State { get; private set; }
+        public Vector2 ScreenPosition { get; internal set; }
+
+        internal void SetState(GestureState state)
+        {
+            var previous = State;
+            State = state;
+            StateChanged?.Invoke(this, new GestureStateChangeEventArgs(state, previous));
+        }
+    }
+
+    public class TapGesture : Gesture
+    {
+        public event EventHandler<EventArgs> Tapped;
+
+        internal void Tap(Vector2 position)
+        {
+            ScreenPosition = position;
+            SetState(GestureState.Possible);
+            SetState(GestureState.Recognized);
+            Tapped?.Invoke(this, EventArgs.Empty);
+            SetState(GestureState.Idle);
+        }
+    }
+
+    public class FlickGesture : Gesture
+    {
+        public event EventHandler<EventArgs> Flicked;
+
+        internal void Flick(Vector2 position)
+        {
+            ScreenPosition = position;
+            SetState(GestureState.Possible);
+            SetState(GestureState.Recognized);
+            Flicked?.Invoke(this, EventArgs.Empty);
+            SetState(GestureState.Idle);
+        }
+    }
+}
+
+namespace TouchScript.Gestures.TransformGestures
+{
+    public class TransformGesture : Gesture
+    {
+        // The movement of this step, in world units.
+        public Vector3 DeltaPosition { get; private set; }
+
+        // One drag: it begins with the whole movement as its first step, then ends with no movement.
+        internal void Drag(Vector2 position, Vector3 delta)
+        {
+            ScreenPosition = position;
+            DeltaPosition = delta;
+            SetState(GestureState.Began);
+            DeltaPosition = Vector3.zero;
+            SetState(GestureState.Ended);
+            SetState(GestureState.Idle);
+        }
+    }
+}
+
+namespace TouchScript
+{
+    using TouchScript.Gestures;
+    using TouchScript.Gestures.TransformGestures;
+
+    // Stand-in only: what a finger does on the screen. Each goes to the first active and enabled gesture of
+    // its kind, and returns false when there is none.
+    public static class ConsoleGestures
+    {
+        public static bool Tap(float x, float y)
+        {
+            var g = First<TapGesture>();
+            if (g != null) g.Tap(new Vector2(x, y));
+            return g != null;
+        }
+
+        public static bool Flick(float x, float y)
+        {
+            var g = First<FlickGesture>();
+            if (g != null) g.Flick(new Vector2(x, y));
+            return g != null;
+        }
+
+        public static bool Drag(float dx, float dy)
+        {
+            var g = First<TransformGesture>();
+            if (g != null) g.Drag(new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector3(dx, dy, 0f));
+            return g != null;
+        }
+
+        static T First<T>() where T : Gesture
+        {
+            foreach (var g in UnityEngine.Object.FindObjectsOfType<T>())
+                if (g.enabled) return g;
+            return null;
+        }
+    }
+}
