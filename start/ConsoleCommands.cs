@@ -57,7 +57,14 @@ namespace Start
                     }
                     break;
                 case "screen":
-                    ConsoleInput.ShowScreen();
+                    foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
+                    {
+                        Engine.Show("screen " + text.gameObject.name, text.text);
+                    }
+                    foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
+                    {
+                        Engine.Show("screen " + text.gameObject.name, text.text);
+                    }
                     break;
                 default:
                     Engine.Show("console", "unknown command: " + parts[0]);

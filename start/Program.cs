@@ -41,7 +41,7 @@ namespace Start
                         return 0;
                     }
                 }
-                if (lines.IsCompleted)
+                if (lines.IsCompleted || Engine.QuitRequested)
                 {
                     return 0;
                 }

@@ -1,5 +1,5 @@
 // Stand-in for the Repro SDK (app analytics): it records what the app tracks and logs it through Debug.Log.
-// The user id is made once for the install and kept in a file next to the PlayerPrefs file
+// The user id (GetUserID) is made once for the install and kept in a file next to the PlayerPrefs file
 // (<prefs name>.repro.json), so it outlives PlayerPrefs.DeleteAll as the SDK's own store does.
 using System;
 using System.Collections.Generic;
@@ -19,12 +19,6 @@ public static class Repro
         Debug.Log("[Repro] Setup " + token);
     }
 
-    public static void SetUserID(string userId)
-    {
-        File.WriteAllText(StorePath(), JsonSerializer.Serialize(new Dictionary<string, string> { { "userId", userId } }));
-        Debug.Log("[Repro] SetUserID " + userId);
-    }
-
     public static string GetUserID()
     {
         var path = StorePath();
@@ -35,7 +29,8 @@ public static class Repro
             if (stored != null && stored.TryGetValue("userId", out id) && !string.IsNullOrEmpty(id)) return id;
         }
         var made = Guid.NewGuid().ToString().ToUpperInvariant();
-        SetUserID(made);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, JsonSerializer.Serialize(new Dictionary<string, string> { { "userId", made } }));
         return made;
     }
 

@@ -26,12 +26,6 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-    }
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> _predicate;
@@ -48,32 +42,14 @@ namespace UnityEngine
     // An operation that finishes later (scene loads, web requests); Complete() is called on the main thread.
     public class AsyncOperation : YieldInstruction
     {
-        bool _done;
-        float _progress;
-        Action<AsyncOperation> _completed;
-        public bool isDone { get { return _done; } }
-        public float progress { get { return _done ? 1f : _progress; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (_done) value(this); else _completed += value; }
-            remove { _completed -= value; }
-        }
-        protected internal void SetProgress(float p) { _progress = p; }
-        protected internal void Complete()
-        {
-            if (_done) return;
-            _done = true;
-            _completed?.Invoke(this);
-        }
+        public bool isDone { get; private set; }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        protected internal void Complete() { isDone = true; }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Root;
-        internal string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal bool Done, EndOfFrame;
         internal float ResumeAt;
@@ -88,9 +64,9 @@ namespace UnityEngine
     {
         static readonly List<Coroutine> _running = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { Owner = owner, Root = routine, MethodName = methodName };
+            var c = new Coroutine { Owner = owner };
             c.Stack.Push(routine);
             _running.Add(c);
             Advance(c);
@@ -134,9 +110,10 @@ namespace UnityEngine
             c.Waiters.Clear();
         }
 
-        internal static void Stop(MonoBehaviour owner, Func<Coroutine, bool> which)
+        // One coroutine of the owner, or all of them (null).
+        internal static void Stop(MonoBehaviour owner, Coroutine which)
         {
-            foreach (var c in _running.Where(r => r.Owner == (object)owner && which(r)).ToArray())
+            foreach (var c in _running.Where(r => r.Owner == (object)owner && (which == null || r == which)).ToArray())
             {
                 c.Done = true;
                 _running.Remove(c);

@@ -100,6 +100,7 @@ namespace UnityEngine
                 Coroutines.Step(false);
                 RunInvokes();
                 Lifecycle.Send("LateUpdate");
+                Lifecycle.Send("OnRenderObject");
                 RunPosts();
                 Coroutines.Step(true);
                 RunDestroys();
@@ -219,6 +220,7 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             QuitRequested = false;
             PlayerPrefs.Reload();
+            Input.Reset();
         }
     }
 }

@@ -40,7 +40,7 @@ namespace UnityEngine
             {
                 var result = m.Invoke(c, n == 0 ? null : new[] { arg });
                 if (result is IEnumerator routine && c is MonoBehaviour mb && mb.gameObject.activeInHierarchy)
-                    Coroutines.Start(mb, routine, name);
+                    Coroutines.Start(mb, routine);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
@@ -67,7 +67,7 @@ namespace UnityEngine
         {
             foreach (var c in go._components.ToArray())
             {
-                if (c is MonoBehaviour mb) Coroutines.Stop(mb, r => true);
+                if (c is MonoBehaviour mb) Coroutines.Stop(mb, null);
                 if (Live(c) && c._enabledCalled) { c._enabledCalled = false; Call(c, "OnDisable"); }
             }
             foreach (var child in go.transform._children.ToArray()) Deactivate(child.gameObject);
@@ -155,7 +155,7 @@ namespace UnityEngine
         internal static void Destroy(Component c)
         {
             if (c._destroyed) return;
-            if (c is MonoBehaviour mb) { Coroutines.Stop(mb, r => true); Engine.CancelInvoke(mb, null); }
+            if (c is MonoBehaviour mb) { Coroutines.Stop(mb, null); }
             if (c._enabledCalled) { c._enabledCalled = false; Call(c, "OnDisable"); }
             if (c._awoken) Call(c, "OnDestroy");
             c._destroyed = true;
@@ -166,6 +166,7 @@ namespace UnityEngine
         {
             if (go._destroyed) return;
             if (go.activeInHierarchy) Deactivate(go);
+            Untrack(go); // a dying object is no longer found (FindObjectOfType in OnDestroy)
             DestroyTree(go);
             go.transform._parent?._children.Remove(go.transform);
             go.transform._parent = null;
@@ -175,13 +176,18 @@ namespace UnityEngine
         {
             foreach (var c in go._components.ToArray())
             {
-                if (c is MonoBehaviour mb) { Coroutines.Stop(mb, r => true); Engine.CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) { Coroutines.Stop(mb, null); }
                 if (Live(c) && c._awoken) Call(c, "OnDestroy");
             }
             foreach (var child in go.transform._children.ToArray()) DestroyTree(child.gameObject);
             foreach (var c in go._components) c._destroyed = true;
             go._destroyed = true;
+        }
+
+        static void Untrack(GameObject go)
+        {
             Engine.Untrack(go);
+            foreach (var child in go.transform._children) Untrack(child.gameObject);
         }
     }
 }

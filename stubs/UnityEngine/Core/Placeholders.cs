@@ -55,9 +55,9 @@ namespace UnityEngine
         internal static Object BlankAsset(Type type, string name)
         {
             Object o = null;
-            if (type.IsAssignableFrom(typeof(Sprite))) o = new Sprite();
-            else if (type.IsAssignableFrom(typeof(AudioClip))) o = new AudioClip();
-            else if (type.IsAssignableFrom(typeof(Texture2D))) o = new Texture2D(2, 2);
+            if (type == typeof(Sprite)) o = new Sprite();
+            else if (type == typeof(AudioClip)) o = new AudioClip();
+            else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(2, 2);
             if (o != null) o.name = name;
             return o;
         }

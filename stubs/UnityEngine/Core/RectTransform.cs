@@ -5,9 +5,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
-        public enum Axis { Horizontal, Vertical }
-
         Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f), _pivot = new Vector2(0.5f, 0.5f);
         Vector2 _sizeDelta = new Vector2(100f, 100f);
         Vector2 _anchoredPosition;
@@ -40,11 +37,6 @@ namespace UnityEngine
         }
         // The anchored position is kept; the local position follows from it and the parent's rect.
         public Vector2 anchoredPosition { get { return _anchoredPosition; } set { _anchoredPosition = value; } }
-        public Vector3 anchoredPosition3D
-        {
-            get { return new Vector3(_anchoredPosition.x, _anchoredPosition.y, _z); }
-            set { _anchoredPosition = value; _z = value.z; }
-        }
         public override Vector3 localPosition
         {
             get { var a = AnchorReference + _anchoredPosition; return new Vector3(a.x, a.y, _z); }
@@ -79,24 +71,11 @@ namespace UnityEngine
                 anchoredPosition += Vector2.Scale(d, _pivot);
             }
         }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var p = ParentRect;
-            var i = (int)axis;
-            var s = _sizeDelta;
-            s[i] = size - (i == 0 ? p.width : p.height) * (_anchorMax[i] - _anchorMin[i]);
-            _sizeDelta = s;
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-        }
         public void GetWorldCorners(Vector3[] corners)
         {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+            var r = rect;
+            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
+            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
 
         internal override void CopyFrom(Transform t)

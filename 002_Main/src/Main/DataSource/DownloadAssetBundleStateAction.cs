@@ -41,8 +41,7 @@ namespace Main.DataSource
 
         private IEnumerator GetAssetBundle()
         {
-            // The size is cast to uint, which is passed as the CRC argument of this overload.
-            using (var content = UnityWebRequestAssetBundle.GetAssetBundle(_asset.assetUrl, _asset.code(), (uint)_asset.size))
+            using (var content = UnityWebRequestAssetBundle.GetAssetBundle(_asset.assetUrl, _asset.code(), 0))
             {
                 yield return content.SendWebRequest();
 

@@ -1,0 +1,79 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Main;
+using Main.DataSource;
+using UnityEngine;
+using Xunit;
+using static Tests.NetworkTests;
+
+namespace Tests
+{
+    /// <summary>The error paths every network job rests on: the error envelope, the fatal codes and a server that is down.</summary>
+    public class NetworkErrorTests : IDisposable
+    {
+        readonly TestWorld _world = new TestWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
+        static void Mode(string mode)
+        {
+            using var client = new HttpClient();
+            var body = new StringContent("{\"mode\":\"" + mode + "\"}", Encoding.UTF8, "application/json");
+            client.PostAsync("http://127.0.0.1:8765/admin/mode", body).Result.EnsureSuccessStatusCode();
+        }
+
+        [Fact]
+        public void ErrorEnvelopeFailsTheCallWithItsCode()
+        {
+            // No login yet: the empty token is refused.
+            Assert.Equal(101, Fails(new GetReminderUseCase().Execute()).code);
+            Login();
+            var e = Fails(new GetTalkUseCase().Execute(new TalkRequestModel { agentId = "zz", saying = "hi" }));
+            Assert.Equal(102, e.code);
+            Assert.NotEmpty(e.title);
+            Assert.Contains("zz", e.text);
+        }
+
+        [Theory]
+        [InlineData("maintenance", FatalErrorType.MAINTENANCE)]
+        [InlineData("update", FatalErrorType.FORCE_APP_UPDATE)]
+        public void FatalCodeRaisesInvokeFatalError(string mode, FatalErrorType type)
+        {
+            FatalError fatal = null;
+            App.instance.InvokeFatalError += e => fatal = e;
+            Mode(mode);
+            try
+            {
+                App.instance.user.mainAgentId = "a01";
+                bool answered = false;
+                new LoginUseCase().Execute().Subscribe(_ => answered = true, _ => answered = true);
+                Assert.True(Engine.RunUntil(() => fatal != null, 30f));
+                Assert.Equal(type, fatal.type);
+                Assert.NotEmpty(fatal.text);
+                Engine.RunFor(1f);
+                Assert.False(answered);
+                Assert.Null(App.instance.user.login);
+            }
+            finally { Mode("normal"); }
+        }
+
+        [Fact]
+        public void ServerDownIsCodeMinusOneAfterThreeTries()
+        {
+            var settings = ApiSettings.data;
+            var baseUrl = settings.baseUrl;
+            settings.baseUrl = "http://127.0.0.1:9/api";
+            try
+            {
+                App.instance.user.mainAgentId = "a01";
+                var e = Fails(new LoginUseCase().Execute());
+                Assert.Equal(-1, e.code);
+                Assert.Equal("通信に失敗しました", e.title);
+                Assert.Equal(3, Regex.Matches(_world.Screen, @"---- POST : http://127\.0\.0\.1:9/api/login").Count);
+            }
+            finally { settings.baseUrl = baseUrl; }
+        }
+    }
+}
