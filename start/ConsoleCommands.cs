@@ -76,5 +76,35 @@ namespace Start
             }
             return true;
         }
+
+        /// <summary>Prints what is shown now: the texts and buttons on active objects and the dialog on top.</summary>
+        static void ShowScreen()
+        {
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
+            {
+                if (!string.IsNullOrEmpty(text.text))
+                {
+                    Engine.Show("screen", text.name + ": " + text.text);
+                }
+            }
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
+            {
+                if (!string.IsNullOrEmpty(text.text))
+                {
+                    Engine.Show("screen", text.name + ": " + text.text);
+                }
+            }
+            foreach (var button in UnityEngine.Object.FindObjectsOfType<Button>())
+            {
+                if (button.IsActive() && button.IsInteractable())
+                {
+                    Engine.Show("screen", "button " + button.name);
+                }
+            }
+            if (PlatformDialog.Showing != null)
+            {
+                Engine.Show("screen", "dialog " + PlatformDialog.Showing);
+            }
+        }
     }
 }

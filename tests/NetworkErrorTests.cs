@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using static Tests.NetworkTests;

@@ -20,6 +20,8 @@ public static class PlatformDialog
     // Native dialogs stack: the newest one is on top and is answered first.
     static readonly List<Dialog> _open = new List<Dialog>();
 
+    static PlatformDialog() { Engine.Resetting += () => _open.Clear(); }
+
     public static void SetButtonLabel(string positive, string negative)
     {
         _positive = string.IsNullOrEmpty(positive) ? "OK" : positive;

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         static readonly object Skip = new object();
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -27,16 +27,11 @@ namespace UnityEngine
                 else if (pair.Key is Component sc) CopyFields(sc, (Component)pair.Value, map);
             }
 
-            var t = root.transform;
             if (parent != null)
             {
-                Vector3 pos = t.position; Quaternion rot = t.rotation;
-                t._parent = parent;
-                parent._children.Add(t);
-                if (worldPositionStays) { t.position = pos; t.rotation = rot; }
+                root.transform._parent = parent;
+                parent._children.Add(root.transform);
             }
-            if (position.HasValue) t.position = position.Value;
-            if (rotation.HasValue) t.rotation = rotation.Value;
             Lifecycle.Activate(root);
             return map[original];
         }
@@ -45,7 +40,6 @@ namespace UnityEngine
         {
             var go = src.transform is RectTransform ? new GameObject(src.name, typeof(RectTransform)) : new GameObject(src.name);
             go._activeSelf = src._activeSelf;
-            go.layer = src.layer;
             go.tag = src.tag;
             map[src] = go;
             map[src.transform] = go.transform;

@@ -14,7 +14,6 @@ namespace UnityEngine
         static readonly object _outLock = new object();
         static readonly List<GameObject> _objects = new List<GameObject>();
         static readonly List<(Object obj, float due)> _destroys = new List<(Object, float)>();
-        static readonly List<Invocation> _invokes = new List<Invocation>();
         static readonly ConcurrentQueue<Action> _posts = new ConcurrentQueue<Action>();
         static readonly SemaphoreSlim _posted = new SemaphoreSlim(0);
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
@@ -22,8 +21,6 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static int _work, _assetDepth;
         static bool _inFrame;
-
-        class Invocation { public MonoBehaviour Owner; public string Method; public float Due, Repeat; }
 
         /// <summary>Where the console screen prints.</summary>
         public static TextWriter Out { get; set; } = Console.Out;
@@ -43,6 +40,7 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Objects { get { return _objects; } }
         internal static void Track(GameObject go) { if (!go._asset) _objects.Add(go); }
         internal static void Untrack(GameObject go) { _objects.Remove(go); }
+        internal static GameObject[] Roots() { return _objects.Where(g => g.transform.parent == null).ToArray(); }
 
         // ---- scenes and prefabs ----
         public static void RegisterScene(string name, Action build) { _scenes[name] = build; }
@@ -52,8 +50,7 @@ namespace UnityEngine
         internal static void BuildScene(string name)
         {
             RunBuilder(() => _scenes[name]());
-            foreach (var go in _objects.Where(g => g.transform.parent == null).ToArray())
-                if (!go._destroyed) Lifecycle.Activate(go);
+            foreach (var go in Roots()) if (!go._destroyed) Lifecycle.Activate(go);
         }
 
         // The template of a registered prefab (made once; never awake, not part of any scene).
@@ -86,7 +83,7 @@ namespace UnityEngine
         // ---- the frame loop ----
         public static float FrameTime { get { return Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 30f; } }
 
-        /// <summary>One frame: scene load, Start, Update, coroutines, Invoke, LateUpdate, posts, end of frame, destroys.</summary>
+        /// <summary>One frame: scene load, Start, Update, coroutines, LateUpdate, posts, end of frame, destroys.</summary>
         public static void Frame()
         {
             if (_inFrame) return;
@@ -98,7 +95,6 @@ namespace UnityEngine
                 Lifecycle.RunStarts();
                 Lifecycle.Send("Update");
                 Coroutines.Step(false);
-                RunInvokes();
                 Lifecycle.Send("LateUpdate");
                 Lifecycle.Send("OnRenderObject");
                 RunPosts();
@@ -157,7 +153,7 @@ namespace UnityEngine
             while (_posted.CurrentCount > 0 && _posted.Wait(0)) { }
         }
 
-        // ---- destroy and invoke ----
+        // ---- destroy ----
         internal static void ScheduleDestroy(Object obj, float t) { _destroys.Add((obj, Time.time + t)); }
 
         static void RunDestroys()
@@ -179,40 +175,21 @@ namespace UnityEngine
             else obj._destroyed = true;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            _invokes.Add(new Invocation { Owner = owner, Method = method, Due = Time.time + time, Repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            _invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        }
-        static void RunInvokes()
-        {
-            foreach (var i in _invokes.Where(i => i.Due <= Time.time).ToArray())
-            {
-                if (!i.Owner) { _invokes.Remove(i); continue; }
-                if (i.Repeat > 0f) i.Due += i.Repeat; else _invokes.Remove(i);
-                Lifecycle.Call(i.Owner, i.Method);
-            }
-        }
-
         // ---- application events and reset ----
         /// <summary>Sends OnApplicationPause(paused) to every active component (the app going to the background).</summary>
         public static void ApplicationPause(bool paused) { Lifecycle.Broadcast("OnApplicationPause", paused, true); }
         internal static void ApplicationQuit() { Lifecycle.Broadcast("OnApplicationQuit", null, false); }
 
         /// <summary>A clean world for tests: every object destroyed, time at zero, PlayerPrefs reloaded from their file.</summary>
+        /// <summary>Raised by Reset, so that other stand-ins (native dialogs) clear their state too.</summary>
+        public static event Action Resetting;
+
         public static void Reset()
         {
-            foreach (var go in _objects.Where(g => g.transform.parent == null).ToArray()) Lifecycle.Destroy(go);
+            Resetting?.Invoke();
+            foreach (var go in Roots()) Lifecycle.Destroy(go);
             _objects.Clear();
             _destroys.Clear();
-            _invokes.Clear();
             Coroutines.Clear();
             while (_posts.TryDequeue(out _)) { }
             SceneManagement.SceneManager.Reset();

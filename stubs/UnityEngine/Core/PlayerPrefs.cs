@@ -78,8 +78,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static bool HasKey(string key) { lock (_lock) return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (_lock) Values.Remove(key); }
         public static void DeleteAll() { lock (_lock) Values.Clear(); }
     }
 }

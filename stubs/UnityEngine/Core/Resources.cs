@@ -10,8 +10,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] _bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; _bytes = bytes; }
         public byte[] bytes { get { return _bytes; } }
         public string text
@@ -22,7 +20,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(_bytes, n, _bytes.Length - n);
             }
         }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
@@ -55,15 +52,7 @@ namespace UnityEngine
                 if (file != null) return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
             }
             // The app's art is not shipped: images and sounds load as blank assets.
-            var blank = Placeholders.BlankAsset(type, Path.GetFileName(path));
-            return blank;
-        }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Select(f => Path.GetFileNameWithoutExtension(f)).Distinct()
-                .Select(n => Load<T>(path.TrimEnd('/') + "/" + n)).Where(o => o != null).ToArray();
+            return Placeholders.BlankAsset(type, Path.GetFileName(path));
         }
         public static AsyncOperation UnloadUnusedAssets()
         {
@@ -71,6 +60,5 @@ namespace UnityEngine
             op.Complete();
             return op;
         }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }
