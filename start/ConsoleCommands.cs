@@ -26,7 +26,7 @@ namespace Start
                 case "quit":
                     return false;
                 case "click":
-                    done = ConsoleInput.Click(Arg(1));
+                    done = ConsoleInput.Click(Arg(1), parts.Length > 2 ? (int)Num(2) : 1);
                     break;
                 case "type":
                     done = ConsoleInput.Type(Arg(1), Arg(2));
@@ -39,6 +39,23 @@ namespace Start
                     break;
                 case "choose":
                     done = ConsoleInput.Choose(Arg(1), (int)Num(2));
+                    break;
+                case "tap":
+                    // A finger's tap: the press that Input reports, and the tap gesture.
+                    Input.Press(new Vector2(Num(1), Num(2)));
+                    TouchScript.ConsoleGestures.Tap(Num(1), Num(2));
+                    break;
+                case "flick":
+                    done = TouchScript.ConsoleGestures.Flick(Num(1), Num(2));
+                    break;
+                case "pinch":
+                    // Two fingers on the screen's middle line whose distance grows by D pixels (D < 0 pinches in).
+                    var grow = Num(1);
+                    var apart = new Vector2((200f + Math.Abs(grow) + grow) / 2f, 0f);
+                    var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                    Input.SetTouches(
+                        new Touch { fingerId = 0, position = centre - apart, deltaPosition = new Vector2(-grow / 2f, 0f), phase = TouchPhase.Moved },
+                        new Touch { fingerId = 1, position = centre + apart, deltaPosition = new Vector2(grow / 2f, 0f), phase = TouchPhase.Moved });
                     break;
                 case "ok":
                 case "cancel":
@@ -57,14 +74,7 @@ namespace Start
                     }
                     break;
                 case "screen":
-                    foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
-                    {
-                        Engine.Show("screen " + text.gameObject.name, text.text);
-                    }
-                    foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
-                    {
-                        Engine.Show("screen " + text.gameObject.name, text.text);
-                    }
+                    ShowScreen();
                     break;
                 default:
                     Engine.Show("console", "unknown command: " + parts[0]);
@@ -82,28 +92,22 @@ namespace Start
         {
             foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
             {
-                if (!string.IsNullOrEmpty(text.text))
-                {
-                    Engine.Show("screen", text.name + ": " + text.text);
-                }
+                Engine.Show("screen " + text.gameObject.name, text.text);
             }
             foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
             {
-                if (!string.IsNullOrEmpty(text.text))
-                {
-                    Engine.Show("screen", text.name + ": " + text.text);
-                }
+                Engine.Show("screen " + text.gameObject.name, text.text);
             }
             foreach (var button in UnityEngine.Object.FindObjectsOfType<Button>())
             {
                 if (button.IsActive() && button.IsInteractable())
                 {
-                    Engine.Show("screen", "button " + button.name);
+                    Engine.Show("screen button", button.gameObject.name);
                 }
             }
             if (PlatformDialog.Showing != null)
             {
-                Engine.Show("screen", "dialog " + PlatformDialog.Showing);
+                Engine.Show("screen dialog", PlatformDialog.Showing);
             }
         }
     }

@@ -187,6 +187,17 @@ namespace Tests
             Assert.Equal(Enumerable.Range(1, 8).Select(n => "stamp_" + n), names);
             Assert.Equal(user.asset.version, new DownloadStore().Load());
             Assert.Equal(user.asset.version, App.instance.download);
+
+            // The same version again: no download prompt, and the cached bundle is kept in use.
+            AssetBundleModel.instance.assetBundle = null;
+            var again = new DownloadAssetBundleStateAction();
+            var fsm2 = new GameObject("FSM2").AddComponent<PlayMakerFSM>();
+            fsm2.AddState("Alert", new Main.PlayMaker.DownloadAlertStateAction()).On("DOWNLOAD", "Download");
+            fsm2.AddState("Download", again);
+            Assert.True(Engine.RunUntil(() => again.Finished, 30f));
+            Assert.DoesNotContain("[dialog]", _world.Screen);
+            Assert.Contains("DEADLINE EXTENDED", _world.Screen);
+            Assert.NotNull(AssetBundleModel.instance.assetBundle);
         }
     }
 }

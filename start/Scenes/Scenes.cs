@@ -11,6 +11,11 @@ namespace Start
         public static void RegisterAll()
         {
             Engine.RegisterScene("TitleScene", BuildTitle);
+            Engine.RegisterScene("StageScene", BuildStage);
+            Engine.RegisterScene("Live2DTest", BuildLive2DTest);
+            Engine.RegisterScene("Live2DStateMachineTest", BuildLive2DStateMachineTest);
+            RegisterActors();
+            RegisterOverlays();
         }
 
         /// <summary>A root object carrying the given components.</summary>

@@ -118,7 +118,6 @@ namespace ApiServer
         private readonly Dictionary<string, User> _users = new Dictionary<string, User>();
         private readonly string _root;
         private int _nextLogId = 1;
-        private int _nextCouponId = 1;
         private int _nextReminderId = 1;
 
         public Api(string root)
@@ -345,7 +344,8 @@ namespace ApiServer
         private void _AddCoupon(User user, string title, int state)
         {
             long now = Now();
-            int id = _nextCouponId++;
+            // Ids count per user: each new user's coupons are 1 and 2 (QR texts COUPON-1, COUPON-2).
+            int id = user.coupons.Count + 1;
             user.coupons.Add(new Coupon {
                 couponId = id, state = state, createdAt = now, updatedAt = now, qr = "COUPON-" + id,
                 coupon = new CouponMaster {

@@ -124,6 +124,11 @@ namespace Main
 			// Only the vertical part of the drag delta drives the tilt. Horizontal movement is
 			// ignored.
 			_characterCameraController.UpdateTilt(_transformGesture.DeltaPosition.y);
+			// The eyes follow the moving finger and look ahead again when it lets go.
+			bool moving = e.State == Gesture.GestureState.Began || e.State == Gesture.GestureState.Changed;
+			foreach (var eyes in _characterEyes) {
+				if (moving) eyes.UpdateLookAt(_transformGesture.ScreenPosition); else eyes.EndLookAt();
+			}
 		}
 		/// <summary>
 		/// リアクション

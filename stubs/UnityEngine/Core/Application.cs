@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Application and Screen (a Linux player with a portrait 1080x1920 screen).
+// Stand-in for the Unity engine: Application and Screen (a Linux player with a portrait 1080x1920 screen and a
+// notched safe area).
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -43,5 +44,7 @@ namespace UnityEngine
     {
         public static int width { get { return 1080; } }
         public static int height { get { return 1920; } }
+        // A phone with a notch: 96 px of status bar above the safe area, 48 px of home indicator below it.
+        public static Rect safeArea { get { return new Rect(0f, 48f, 1080f, 1776f); } }
     }
 }

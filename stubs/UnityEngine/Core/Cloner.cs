@@ -66,12 +66,14 @@ namespace UnityEngine
             dst.hideFlags = src.hideFlags;
             foreach (var f in Serializer.Fields(src.GetType()))
             {
-                var v = Copy(f.GetValue(src), f.FieldType, map, 0);
+                var v = Copy(f.GetValue(src), f.FieldType, map, 0, f.GetValue(dst));
                 if (v != Skip) f.SetValue(dst, v);
             }
         }
 
-        static object Copy(object v, Type type, Dictionary<Object, Object> map, int depth)
+        // A custom object that the copy's constructor already made is filled in, not replaced (as Unity does), so its
+        // fields that are not serialized keep their initial values.
+        static object Copy(object v, Type type, Dictionary<Object, Object> map, int depth, object into = null)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
@@ -95,7 +97,7 @@ namespace UnityEngine
                 return list;
             }
             if (!Serializer.IsCustom(t)) return Skip;
-            var copy = Serializer.New(t);
+            var copy = into != null && into.GetType() == t ? into : Serializer.New(t);
             foreach (var f in Serializer.Fields(t))
             {
                 var fv = Copy(f.GetValue(v), f.FieldType, map, depth + 1);

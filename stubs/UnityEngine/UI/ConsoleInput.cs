@@ -9,9 +9,11 @@ namespace UnityEngine.UI
     public static class ConsoleInput
     {
         // A click goes to the nearest object, from the named one up through its parents, with an enabled click handler.
-        public static bool Click(string name)
+        // The name also matches a copy's "NAME(Clone)"; nth picks among the active objects of that name (1 = first,
+        // in the order they were made, e.g. list rows).
+        public static bool Click(string name, int nth = 1)
         {
-            var go = GameObject.Find(name);
+            var go = Engine.Objects.Where(g => g.activeInHierarchy && (g.name == name || g.name == name + "(Clone)")).Skip(nth - 1).FirstOrDefault();
             if (go == null) return false;
             var eventData = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1 };
             for (var t = go.transform; t != null; t = t.parent)

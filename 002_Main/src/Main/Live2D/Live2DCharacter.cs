@@ -11,7 +11,7 @@ namespace Main.Live2D
 		protected v2.SimpleModel _cubismModel;
 		protected Live2DLipSync _lipSync;
 
-		public event mg.Event.EventHandler<string[]> InvokeTouch;
+		public event mg.Event.EventHandler<string[]> InvokeTouch = (_) => {};
 
 		public Live2DCharacter ()
 		{

@@ -60,11 +60,12 @@ namespace Main.Live2D.v2
 		/// </summary>
 		public void Next ()
 		{
-			// Files that are null are skipped. If every file is null, this loop never ends.
+			// Files that are null are skipped; each slot is tried at most once.
 			bool playResult = false;
+			int tries = this.files.Length;
 			do {
 				playResult = this.Play (index + 1);
-			} while (false == playResult);
+			} while (false == playResult && 0 < --tries);
 		}
 
 		/// <summary>
@@ -75,7 +76,7 @@ namespace Main.Live2D.v2
 			bool playResult = false;
 			do {
 				// 再生できるものがない場合は処理を抜ける
-				if (this.IsFinished ()) {
+				if (this._playListIndex >= this._playList.Length) {
 					return;
 				}
 				// The index moves forward before playing, so a slot with a null file is skipped
@@ -90,6 +91,9 @@ namespace Main.Live2D.v2
 		/// <param name="i">The index.</param>
 		public bool Play (int i)
 		{
+			if (null == this.files || 0 == this.files.Length) {
+				return false;
+			}
 			//インデックスで再生モーションを指定
 			this.index = i % this.files.Length;
 

@@ -1,0 +1,41 @@
+using Develop;
+using UnityEngine;
+
+namespace Start
+{
+    public static partial class Scenes
+    {
+        /// <summary>Live2DTest: both agents' models side by side; a tap ("tap X Y") steps the motions of every model.</summary>
+        static void BuildLive2DTest()
+        {
+            Live2DCamera();
+            Root("Live2DTest", typeof(Live2DTest));
+            Live2DModel("Actor/a01", -1f);
+            Live2DModel("Actor/a02", 1f);
+        }
+
+        /// <summary>
+        /// Live2DStateMachineTest: a01's model with its state machine, the motion and state texts, auto play on; a tap on
+        /// the right half plays the next motion, on the left half the one before.
+        /// </summary>
+        static void BuildLive2DStateMachineTest()
+        {
+            Live2DCamera();
+            Set(Root("Live2DStateMachineTest", typeof(Live2DStateMachineTest)).GetComponent<Live2DStateMachineTest>(), "_autoPlay", true);
+            Live2DModel("Actor/a01", 0f);
+        }
+
+        static void Live2DCamera()
+        {
+            var camera = Root("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -3f);
+        }
+
+        static void Live2DModel(string prefab, float x)
+        {
+            var model = Object.Instantiate(Resources.Load<GameObject>(prefab));
+            model.transform.position = new Vector3(x, 0f, 0f);
+        }
+    }
+}
