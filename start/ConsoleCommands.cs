@@ -24,6 +24,7 @@ namespace Start
             switch (parts[0])
             {
                 case "quit":
+                    Application.Quit();
                     return false;
                 case "click":
                     done = ConsoleInput.Click(Arg(1), parts.Length > 2 ? (int)Num(2) : 1);
@@ -57,9 +58,14 @@ namespace Start
                         new Touch { fingerId = 0, position = centre - apart, deltaPosition = new Vector2(-grow / 2f, 0f), phase = TouchPhase.Moved },
                         new Touch { fingerId = 1, position = centre + apart, deltaPosition = new Vector2(grow / 2f, 0f), phase = TouchPhase.Moved });
                     break;
+                case "drag":
+                    // One finger dragged by DX DY (world units) over the stage.
+                    done = TouchScript.ConsoleGestures.Drag(Num(1), Num(2));
+                    break;
                 case "ok":
                 case "cancel":
-                    PlatformDialog.Press(parts[0] == "ok");
+                    // The dialog on top answers; with none, the open keyboard's done or cancel key.
+                    done = PlatformDialog.Showing != null ? PlatformDialog.Press(parts[0] == "ok") : TouchScreenKeyboard.Finish(parts[0] == "ok");
                     break;
                 case "wait":
                     Engine.RunFor(Num(1));

@@ -43,6 +43,7 @@ namespace Start
                 }
                 if (lines.IsCompleted || Engine.QuitRequested)
                 {
+                    Application.Quit();
                     return 0;
                 }
                 Engine.Frame();

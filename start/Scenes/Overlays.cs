@@ -25,13 +25,21 @@ namespace Start
             Engine.RegisterPrefab("Title/AgentSelectView", MakeAgentSelectView);
         }
 
+        /// <summary>What the title's agent select needs in its scene: the main camera in front of the actors (as on the
+        /// stage: the camera controller keeps between z -4 and -1), and an EventSystem for the touch's UI hit test.</summary>
+        static void AgentSelectParts()
+        {
+            GameObject.Find("Main Camera").transform.position = new Vector3(0f, 0f, -3f);
+            Root("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+        }
+
         public static PreferenceView PreferenceViewPrefab() { return Resources.Load<GameObject>("UI/PreferenceView").GetComponent<PreferenceView>(); }
 
         public static AgentSelectView AgentSelectViewPrefab() { return Resources.Load<GameObject>("Title/AgentSelectView").GetComponent<AgentSelectView>(); }
 
         static GameObject MakeCouponView()
         {
-            var list = new GameObject("couponList", typeof(UICouponListBox)).GetComponent<UICouponListBox>();
+            var list = new GameObject("couponListBox", typeof(UICouponListBox)).GetComponent<UICouponListBox>();
             Set(list, "_headerPrefab", Header("couponTop", "howTo"));
             Set(list, "_itemPrefab", new GameObject("couponItem", typeof(UICouponListItem)));
             var empty = Get<Text>(list, "_alertText");
@@ -103,28 +111,16 @@ namespace Start
 
             var detail = new GameObject("AgentDetailView", typeof(TapGesture), typeof(FlickGesture), typeof(TransformGesture),
                 typeof(AgentDetailView)).GetComponent<AgentDetailView>();
-            var box = Get<UIAgentDetailBox>(detail, "_agentDetailBoxPrefab");
+            // The box keeps to the lower part of the screen, so taps above it reach the character.
+            var box = new GameObject("agentDetailBox", typeof(RectTransform), typeof(UIAgentDetailBox)).GetComponent<UIAgentDetailBox>();
+            Dock(box.gameObject, 0f, 0f, 1f, 0.3f);
             Label(Get<Button>(box, "_okButton").transform, "okText", "");
             Get<GameObject>(box, "_toggleContent").SetActive(false);
+            Set(detail, "_agentDetailBoxPrefab", box);
             Set(detail, "_canvasPrefab", CanvasPrefab());
-            Set(detail, "_talkLogBoxPrefab", TalkLogBoxPrefab());
+            Set(detail, "_talkLogBoxPrefab", StageLogBoxPrefab("Stage/TalkLogBox", 0.1f, 0.35f).GetComponent<UITalkLogBox>());
             Set(view, "_agentDetailViewPrefab", detail);
             return view.gameObject;
-        }
-
-        /// <summary>A talk log: agent and user lines (messageText, timeText) and song cards, on a scroll view with a
-        /// background image.</summary>
-        public static UITalkLogBox TalkLogBoxPrefab()
-        {
-            return Prefab("UI/TalkLogBox", () =>
-            {
-                var box = new GameObject("talkLogBox", typeof(RectTransform), typeof(UITalkLogBox)).GetComponent<UITalkLogBox>();
-                Get<ScrollRect>(box, "_scrollRect").gameObject.AddComponent<Image>();
-                Set(box, "_agentItemPrefab", new GameObject("agentLine", typeof(UITalkLogListItem)));
-                Set(box, "_userItemPrefab", new GameObject("userLine", typeof(UITalkLogListItem)));
-                Set(box, "_tuneItemPrefab", new GameObject("tuneLine", typeof(UITalkLogListItemTune)));
-                return box.gameObject;
-            }).GetComponent<UITalkLogBox>();
         }
 
         /// <summary>A web box (UIWebBox) whose header's back button is named back.</summary>

@@ -32,11 +32,13 @@ namespace Start
                     });
                 }
             }
-            var root = Root("StageScene", typeof(StageScene), typeof(PlayMakerFSM));
+            // The camera starts at the far end of the zoom; TalkView frames the character's face from there.
             var camera = Root("Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -3f);
+            camera.transform.position = new Vector3(0f, 0f, -4f);
             Root("EventSystem", typeof(EventSystem));
+            var root = Root("StageScene", typeof(StageScene), typeof(PlayMakerFSM));
+            BuildDevelopMenu(true);
 
             var talkView = new GameObject("TalkView", typeof(TalkView), typeof(TapGesture), typeof(FlickGesture), typeof(TransformGesture));
             talkView.transform.SetParent(root.transform, false);
@@ -47,12 +49,12 @@ namespace Start
             Set(talk, "_talkLogBoxPrefab", StageLogBoxPrefab("Stage/TalkLogBox", 0.1f, 0.35f));
             Set(talk, "_talkLogHeaderPrefab", Box<UITalkLogHeader>("Stage/Header", 0f, 0.9f, 1f, 1f, HeaderParts).gameObject);
             Set(talk, "_talkLogModeButtonPrefab", ModeButtonPrefab("talkLogButton"));
-            Set(talk, "_tuneBoxPrefab", Box<UITalkTuneBox>("Stage/TuneBox", 0f, 0.35f, 1f, 0.45f).gameObject);
+            Set(talk, "_tuneBoxPrefab", TuneBoxPrefab());
             Set(talk, "_bgCoverPrefab", Box<UITalkBgCover>("Stage/BgCover", 0f, 0f, 1f, 1f).gameObject);
             Set(talk, "_stickerBoxPrefab", StickerBoxPrefab());
-            Set(talk, "_levelHeartPrefab", Box<UILevelHeart>("Stage/LevelHeart", 0f, 0.8f, 0.2f, 0.9f, LevelHeartParts).gameObject);
+            Set(talk, "_levelHeartPrefab", LevelHeartPrefab());
             Set(talk, "_loadingIndicatorPrefab", LoadingPrefab());
-            Set(talk, "_quizCoverPrefab", Box<UITalkQuizCover>("Stage/QuizCover", 0f, 0.1f, 1f, 0.35f).gameObject);
+            Set(talk, "_quizCoverPrefab", QuizCoverPrefab());
 
             var talkLogView = new GameObject("TalkLogView", typeof(TalkLogView));
             talkLogView.transform.SetParent(root.transform, false);
@@ -63,11 +65,10 @@ namespace Start
             Set(log, "_talkLogHeaderPrefab", Box<UITalkLogHeader>("Stage/Header", 0f, 0.9f, 1f, 1f, HeaderParts).gameObject);
             Set(log, "_talkModeButtonPrefab", ModeButtonPrefab("talkButton"));
             Set(log, "_loadingIndicatorPrefab", LoadingPrefab());
-            Set(log, "_tuneBoxPrefab", Box<UITalkTuneBox>("Stage/TuneBox", 0f, 0.35f, 1f, 0.45f).gameObject);
+            Set(log, "_tuneBoxPrefab", TuneBoxPrefab());
             Set(log, "_stickerBoxPrefab", StickerBoxPrefab());
-            Set(log, "_levelHeartSmallPrefab", Box<UILevelHeartSmall>("Stage/LevelHeartSmall", 0f, 0.8f, 0.2f, 0.9f,
-                small => Set(small, "_levelUpWindowPrefab", LevelUpWindow())).gameObject);
-            Set(log, "_quizCoverPrefab", Box<UITalkQuizCover>("Stage/QuizCover", 0f, 0.1f, 1f, 0.35f).gameObject);
+            Set(log, "_levelHeartSmallPrefab", LevelHeartSmallPrefab());
+            Set(log, "_quizCoverPrefab", QuizCoverPrefab());
             Set(log, "_debugHeartPrefab", Box<Develop.DebugHeartValue>("Stage/DebugHeart", 0.8f, 0.8f, 1f, 0.9f).gameObject);
 
             BuildStageFsm(root.GetComponent<PlayMakerFSM>(), talkView, talkLogView);
@@ -168,33 +169,6 @@ namespace Start
         static void HeaderParts(UITalkLogHeader header)
         {
             Get<Text>(Get<UIBadge>(header, "_couponBadgePrefab"), "_numberText").name = "couponBadge";
-        }
-
-        static GameObject StickerBoxPrefab()
-        {
-            return Box<UITalkStickerBox>("Stage/StickerBox", 0f, 0.1f, 1f, 0.4f, box =>
-                Set(box, "_stickerItemPrefab", new GameObject("stickerItem", typeof(RectTransform), typeof(UITalkStickerItem)))).gameObject;
-        }
-
-        // The heart beats (HeartIdle -> HeartBeat on StartAnim, back when it ends); each floating heart ends its
-        // animation with the event animationFinished.
-        static void LevelHeartParts(UILevelHeart heart)
-        {
-            Get<Image>(heart, "_animHeart").gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
-                .AddState("HeartIdle", 1f).AddState("HeartBeat", 1f, "HeartIdle").AddTransition(null, "StartAnim", "HeartBeat");
-            var flow = new GameObject("floatHeart", typeof(RectTransform), typeof(Image), typeof(UIFloatHeart), typeof(Animator));
-            flow.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().AddState("Float", 1.5f, null, "animationFinished");
-            Set(heart, "_flowHeartPrefab", flow);
-            Set(heart, "_levelUpWindowPrefab", LevelUpWindow());
-        }
-
-        // The level-up window; its close button ("closeLevelUp") carries the UIWindow that destroys the window.
-        static GameObject LevelUpWindow()
-        {
-            var window = new GameObject("levelUpWindow", typeof(RectTransform), typeof(UILevelUpWindow));
-            Dock(window, 0.1f, 0.4f, 0.9f, 0.7f);
-            Child(window, "closeLevelUp", typeof(Image), typeof(Button), typeof(UIWindow));
-            return window;
         }
 
         //--------------------------------------------------------------

@@ -220,7 +220,8 @@ namespace Main
         /// リマインダートークを実行できるか
         /// </summary>
         protected bool _reminderTalkEnabled() {
-            return ! _waitForInput && _localNotificationUserInfoStrings.Count > 0;
+            // Not while a talk is requested or a reply's next line is loading, which a reminder reply would cut.
+            return ! _waitForInput && ! _busy && _currentTalk == null && _localNotificationUserInfoStrings.Count > 0;
         }
         /// <summary>
         /// ローカル通知を受け取ったときイベント時

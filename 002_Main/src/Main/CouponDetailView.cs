@@ -42,7 +42,7 @@ namespace Main
         _InitQRReader (data);
       };
       // Same pattern as the QR flow: the detail box stays disabled until the confirm dialog is
-      // dismissed or the box is rebuilt.
+      // dismissed, the use fails or the box is rebuilt.
       d.InvokeUseCoupon += (CouponModel data) => {
         Analytics.instance.TrackCouponAction ("【タップ】クーポン使用", data);
         d.enabled = false;
@@ -155,6 +155,7 @@ namespace Main
           }, error => {
             Debug.Log(error);
             Destroy(loading.gameObject);
+            _detailBox.enabled = true;
             var e = (DataSource.ResponseError)error;
             fentedor.Dialog.AlertDialog.Builder()
               .Title(e.title)

@@ -566,7 +566,8 @@ namespace Main
         {
             UITalkBgCover bgCover = Instantiate(_bgCoverPrefab, parent).GetComponent<UITalkBgCover>();
             bgCover.setObjectActive(false);
-            bgCover.InvokeTalkIntarvalActive += (bool active) => _actorTalkController.SetIntervalTalk(active);
+            // Lifting the cover re-arms the interval, which would drop a pending first talk: that is armed again.
+            bgCover.InvokeTalkIntarvalActive += (bool active) => { _actorTalkController.SetIntervalTalk(active); if (active) _actorTalkController.ExecuteFirstTalkIfEnabled(App.instance.option.agentOptions.firstTalkDelaySeconds); };
             bgCover.InvokeInputBoxEnable += (bool state) => _inputBox.UpdateState(UITalkInputBox.State.IDLE);
             return bgCover;
         }

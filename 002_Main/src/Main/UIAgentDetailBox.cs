@@ -69,6 +69,7 @@ namespace Main
                         .Subscribe(_ =>
                         {
                             _toggleContent.SetActive(false);
+                            _toggleButton.gameObject.SetActive(true);
                         });
                 }
             });

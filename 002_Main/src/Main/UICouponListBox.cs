@@ -37,7 +37,7 @@ namespace Main
                 _AddItem(ls[i]);
             }
 
-            _alertText.gameObject.SetActive(_content.transform.childCount <= 0);
+            _alertText.gameObject.SetActive(!System.Array.Exists(ls, m => m.visible));
 
             return this;
         }

@@ -25,7 +25,6 @@ namespace Main
     	protected GameObject _goLeft;
         protected GameObject _goRight;
 
-        protected IDisposable _intervalDisposer;
 	    protected bool _isHeartBeatPlay;
 	    protected bool _isHeartBeatFinished;
 	    protected bool _isLevelUpWindowExecute;
@@ -70,7 +69,8 @@ namespace Main
 	    public void levelUpdata(){	      
 	        // 追加されたハートのまわりに、エフェクト用のハートを生成する。
 	        // 500 ms 毎に生成する。
-	        _intervalDisposer =
+	        IDisposable timer = null;
+	        timer =
 	            Observable
 	                .Interval(TimeSpan.FromMilliseconds(500))
 	                .Subscribe(count => {
@@ -82,8 +82,7 @@ namespace Main
 	                    if(heartCount >= (count + 1)){
 	                        Instantiate(_flowHeartPrefab, _goLeft.transform);
 	                    }else if(heartCount < (count + 1)){
-	                        _intervalDisposer.Dispose();
-	                        _intervalDisposer = null;
+	                        timer.Dispose();
 	                        _isHeartBeatPlay = true;
 	                    }
 	                })
@@ -100,14 +99,15 @@ namespace Main
 	        if(_isHeartBeatPlay){
 	            _heartBeat(); 
 	            _isHeartBeatPlay = false;
-	            _isHeartBeatFinished = true;
 	        }
 
 	        // ハートアニメの終了を検知
-	        if(_isHeartBeatFinished && _animator != null){
-	            // Only state 0 of the base layer is checked, so the clip must end in HeartIdle or
-	            // the window never opens.
-	            if (_animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.HeartIdle")) {
+	        if(_animator != null){
+	            // The beat runs from the animator leaving HeartIdle until it is back there. Only state
+	            // 0 of the base layer is checked, so the clip must end in HeartIdle or the window never opens.
+	            if (!_animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.HeartIdle")) {
+	                _isHeartBeatFinished = true;
+	            } else if (_isHeartBeatFinished) {
 	                _isHeartBeatFinished = false;
 	                _isLevelUpWindowExecute = true;
 	            }
@@ -164,13 +164,14 @@ namespace Main
 	                        },error => {
 	                            // APIのエラーを受け取る
 	                            DataSource.ResponseError responseError = (DataSource.ResponseError)error;
-	                            fentedor.Dialog.AlertDialog.Builder().Title(responseError.title).Message(responseError.Message).Build();
+	                            fentedor.Dialog.AlertDialog.Builder().Title(responseError.title).Message(responseError.text).Build();
 	                        });
 	            }
 
 		        // レベルUpエフェクト用ハートを生成する。
 		        // 500 ms 毎に生成する。
-		        _intervalDisposer =
+		        IDisposable timer = null;
+		        timer =
 		            Observable
 		                .Interval(TimeSpan.FromMilliseconds(500))
 		                .Subscribe(count => {
@@ -189,8 +190,7 @@ namespace Main
 		                        	Instantiate(_flowHeartPrefab, lvGoRight.transform);
 		                       	}
 		                    }else if(heartCount < (count + 1)){
-		                        _intervalDisposer.Dispose();
-		                        _intervalDisposer = null;
+		                        timer.Dispose();
 
 		                        // レベルUpエフェクト用ハートを生成するObjectを削除
 		                		Destroy(lvGoLeft);

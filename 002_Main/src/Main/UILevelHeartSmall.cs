@@ -64,7 +64,7 @@ namespace Main
 	                        },error => {
 	                            // APIのエラーを受け取る
 	                            DataSource.ResponseError responseError = (DataSource.ResponseError)error;
-	                            fentedor.Dialog.AlertDialog.Builder().Title(responseError.title).Message(responseError.Message).Build();
+	                            fentedor.Dialog.AlertDialog.Builder().Title(responseError.title).Message(responseError.text).Build();
 	                        });
 	            }
 	            // キャラクターとの親密度の保存

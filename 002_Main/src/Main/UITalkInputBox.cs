@@ -136,7 +136,7 @@ public class UITalkInputBox : MonoBehaviour
 
 	public void UpdateEnabledTune(bool enabled)
 	{
-		_UpdateEnabled(enabled, State.LISTENING);
+		_UpdateEnabled(enabled, enabled ? State.IDLE : State.LISTENING);
 	}
 
 	/// <summary>

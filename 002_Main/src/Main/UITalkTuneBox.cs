@@ -90,7 +90,7 @@ namespace Main
 
         /// <summary>
         /// Downloads the preview URL as an MPEG clip and hands it to the shared AudioPlayer.
-        /// Playing state, the button and the loading text change only when a clip arrives.
+        /// Without a clip the button, the loading text and the input are put back.
         /// </summary>
         private IEnumerator GetAudioClip()
         {
@@ -118,6 +118,12 @@ namespace Main
                     }
                 }
             }
+            if (!isTunePlaying)
+            {
+                _playStopButton.interactable = true;
+                _nowLoadingText.text = string.Empty;
+                _UserInputControl(true);
+            }
         }
 
 		/// <summary>
@@ -140,12 +146,12 @@ namespace Main
 				{
 					elapsedTime += Time.deltaTime;
 
-                    // Steps the fade about once per second of summed frame time, not on every
-                    // frame.
-                    if (elapsedTime >= 1f)
+                    // FadeInitTune sizes its step for 100 calls a second, so one step is taken for
+                    // every 10 ms of summed frame time.
+                    while (elapsedTime >= 0.01f)
                     {
 				        fentedor.Audio.AudioPlayer.Instance.FadeTune();
-						elapsedTime = 0f;
+						elapsedTime -= 0.01f;
                     }
 				}
 
@@ -193,8 +199,8 @@ namespace Main
 			isTunePlaying = false;
 			isTuneFade = false;
 			fentedor.Audio.AudioPlayer.Instance.StopTune();
-			InvokeTuneStopSend(string.Empty);
             _UserInputControl(true);
+			InvokeTuneStopSend(string.Empty);
 		}
 
 		protected void _UserInputControl(bool state)

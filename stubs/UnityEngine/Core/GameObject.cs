@@ -107,7 +107,7 @@ namespace UnityEngine
         {
             var any = false;
             foreach (var c in _components.ToArray())
-                if (!(c is Transform) && Lifecycle.Call(c, methodName, value)) any = true;
+                if (!(c is Transform) && Lifecycle.Call(c, methodName, value, true)) any = true;
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }

@@ -12,8 +12,8 @@ namespace UnityEngine
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
 
-        // The most derived method of that name (private ones of base classes too); argCount -1: any of 0 or 1 parameters.
-        internal static MethodInfo Find(Type type, string name, int argCount)
+        // The most derived method of that name with that many parameters (private ones of base classes too).
+        static MethodInfo Find(Type type, string name, int argCount)
         {
             var key = (type, name, argCount);
             lock (_methods)
@@ -21,8 +21,7 @@ namespace UnityEngine
                 if (_methods.TryGetValue(key, out var found)) return found;
                 for (var t = type; t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 {
-                    found = t.GetMethods(Flags).FirstOrDefault(m => m.Name == name && !m.IsGenericMethodDefinition &&
-                        (argCount < 0 ? m.GetParameters().Length <= 1 : m.GetParameters().Length == argCount));
+                    found = t.GetMethods(Flags).FirstOrDefault(m => m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == argCount);
                     if (found != null) break;
                 }
                 _methods[key] = found;
@@ -30,10 +29,11 @@ namespace UnityEngine
             }
         }
 
-        // Calls a message; exceptions are logged and swallowed, as in Unity. Returns whether the method exists.
+        // Calls a message (with an argument: a one-parameter method, else one without); exceptions are logged and
+        // swallowed, as in Unity. Returns whether the method exists.
         internal static bool Call(Component c, string name, object arg = null, bool withArg = false)
         {
-            var m = Find(c.GetType(), name, withArg ? 1 : -1);
+            var m = (withArg ? Find(c.GetType(), name, 1) : null) ?? Find(c.GetType(), name, 0);
             if (m == null) return false;
             var n = m.GetParameters().Length;
             try

@@ -25,7 +25,9 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == this._parent) return;
-            for (var t = p; t != null; t = t._parent) if (t == this) throw new InvalidOperationException("cannot parent to a child");
+            // As in Unity, a parent that is this transform or one of its children is refused (no exception: the
+            // app parents a web view component's own transform to itself).
+            for (var t = p; t != null; t = t._parent) if (t == this) return;
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
             var wasActive = gameObject.activeInHierarchy;
             _parent?._children.Remove(this);

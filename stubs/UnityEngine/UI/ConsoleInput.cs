@@ -20,7 +20,12 @@ namespace UnityEngine.UI
             {
                 var handlers = t.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
                 if (handlers.Length == 0) continue;
-                foreach (var h in handlers) h.OnPointerClick(eventData);
+                // As the event system does, an exception in a handler is logged and the app goes on.
+                foreach (var h in handlers)
+                {
+                    try { h.OnPointerClick(eventData); }
+                    catch (System.Exception e) { Debug.LogException(e); }
+                }
                 break;
             }
             return true;

@@ -1,0 +1,79 @@
+using System;
+using Main;
+using Main.DataSource;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class AgentSelectTests : IDisposable
+    {
+        readonly TestWorld _w = new TestWorld();
+
+        public void Dispose() => _w.Dispose();
+
+        string Since(int mark) => _w.Screen.Substring(mark);
+
+        void OpenSelect()
+        {
+            OverlayFlow.TitleIdle(_w);
+            OverlayFlow.Click(_w, "startButton");
+            OverlayFlow.Expect(_w, "[text navigationText] タクトを見る");
+            Assert.Contains("[text navigationText] コトハを見る", _w.Screen);
+        }
+
+        [Fact]
+        public void PickingAnAgentZoomsToItAndOpensItsDetailWithTalkTouchPinchAndBack()
+        {
+            OpenSelect();
+            var camera = Camera.main.transform;
+            var home = camera.position;
+            _w.Do("click agentItem 2");
+            OverlayFlow.Expect(_w, "[text nameText] タクト");
+            OverlayFlow.Expect(_w, "* COMPLETE");
+            Assert.Contains("GetVoiceUseCase : はじめまして。タクトです。よろしく。", _w.Screen);
+            Assert.NotEqual(home, camera.position);
+
+            _w.Do("click toggleButton");
+            _w.Do("wait 0.1");
+            Assert.NotNull(GameObject.Find("toggleContent"));
+            _w.Do("click contentImageAsButton");
+            _w.Do("wait 0.1");
+            Assert.Null(GameObject.Find("toggleContent"));
+            Assert.NotNull(GameObject.Find("toggleButton"));
+
+            var mark = _w.Screen.Length;
+            _w.Do("click speechButton");
+            Assert.True(_w.Until(() => Since(mark).Contains("はじめまして。タクトです。") && Since(mark).Contains("* COMPLETE")));
+            mark = _w.Screen.Length;
+            _w.Do("tap 540 1200");
+            Assert.True(_w.Until(() => Since(mark).Contains("Reaction : a02")));
+            var z = camera.position.z;
+            _w.Do("pinch 100");
+            Assert.True(camera.position.z > z);
+
+            _w.Do("click backButton");
+            _w.Do("wait 0.5");
+            Assert.Equal(home, camera.position);
+            Assert.NotNull(GameObject.Find("agentItem(Clone)"));
+        }
+
+        [Fact]
+        public void OkAsksToConfirmThenPlaysTheDecidedLinesSavesTheAgentAndGoesOnToTheStage()
+        {
+            OpenSelect();
+            _w.Do("click agentItem 1");
+            OverlayFlow.Expect(_w, "[text okText] コトハをポケフレにする");
+            OverlayFlow.Click(_w, "okButton");
+            OverlayFlow.Expect(_w, "[dialog] コトハでよろしいですか？ / 決定後の変更はできません。");
+            _w.Do("cancel");
+            Assert.True(string.IsNullOrEmpty(new UserStore().LoadOrCreate().mainAgentId));
+            _w.Do("click okButton");
+            _w.Do("ok");
+            OverlayFlow.Expect(_w, "[text agentMessage] 選んでくれてありがとう！");
+            OverlayFlow.Expect(_w, "[text agentMessage] これからよろしくね！");
+            OverlayFlow.Expect(_w, "[scene] StageScene");
+            Assert.Equal("a01", new UserStore().LoadOrCreate().mainAgentId);
+        }
+    }
+}
