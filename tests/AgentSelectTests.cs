@@ -20,6 +20,8 @@ namespace Tests
             OverlayFlow.Click(_w, "startButton");
             OverlayFlow.Expect(_w, "[text navigationText] タクトを見る");
             Assert.Contains("[text navigationText] コトハを見る", _w.Screen);
+            Assert.NotNull(GameObject.Find("a01").GetComponentInChildren<IActor>());
+            Assert.NotNull(GameObject.Find("a02").GetComponentInChildren<IActor>());
         }
 
         [Fact]
@@ -32,7 +34,8 @@ namespace Tests
             OverlayFlow.Expect(_w, "[text nameText] タクト");
             OverlayFlow.Expect(_w, "* COMPLETE");
             Assert.Contains("GetVoiceUseCase : はじめまして。タクトです。よろしく。", _w.Screen);
-            Assert.NotEqual(home, camera.position);
+            Assert.Equal(GameObject.Find("a02").transform.position.x, camera.position.x, 3);
+            Assert.True(camera.position.z > home.z);
 
             _w.Do("click toggleButton");
             _w.Do("wait 0.1");

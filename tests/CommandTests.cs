@@ -60,10 +60,15 @@ namespace Tests
         /// <summary>Types the line and sends it in one go (no idle talk can come between), then waits for the replies.</summary>
         public void Say(string line)
         {
+            Send(line);
+            Assert.True(Until(() => Usable("sendButton")), "no reply to " + line);
+        }
+
+        public void Send(string line)
+        {
             Assert.True(Until(() => Usable("sendButton")));
             Start.ConsoleCommands.Execute("type inputField " + line);
             Start.ConsoleCommands.Execute("click sendButton");
-            Assert.True(Until(() => Usable("sendButton")), "no reply to " + line);
         }
     }
 
@@ -74,7 +79,7 @@ namespace Tests
         public void TheSongLinePlaysThePreviewOverTheMutedBgmAndItsStopSendsTheTuneTalk()
         {
             using var w = new Stage();
-            w.Say("song");
+            w.Send("song");
             Assert.True(w.Until("[sound] http://127.0.0.1:8765/aac2mp3?url=http://127.0.0.1:8765/preview/1.m4a"));
             Assert.Contains("[text tuneName] Localhost Blues", w.Screen);
             Assert.Contains("[text TrackNameText] Localhost Blues", w.Screen);
@@ -105,6 +110,8 @@ namespace Tests
             Assert.True(Stage.Usable("talkLogButtonMode(Clone)"));
         }
 
+        static string Latest => Stage.Find<Actor>().data.latestTalk.data.saying;
+
         [Fact]
         public void SleepStopsTheIdleTalkAndTouchAndTypingGetTheSleepLines()
         {
@@ -116,9 +123,12 @@ namespace Tests
             Assert.Equal(talks, w.Count("/api/talk\n"));
             var sleepLines = AgentLocalTalkMasterRepository.instance.FindBy("a01", Situation.SLEEP).Select(m => m.saying).ToArray();
             w.Do("tap 540 1440");
-            Assert.True(w.Until(() => sleepLines.Any(s => w.Screen.EndsWith("[text agentMessage] " + s + "\n"))));
+            Assert.True(w.Until("[log] Reaction :"));
+            Assert.True(w.Until(() => w.Screen.Contains("[text agentMessage] " + Latest)));
+            Assert.Contains(Latest, sleepLines);
+            w.Say("sleep");
             w.Do("click inputField");
-            Assert.Contains(Stage.Find<Actor>().data.latestTalk.data.saying, sleepLines);
+            Assert.Contains(Latest, sleepLines);
         }
 
         [Fact]

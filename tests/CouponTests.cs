@@ -132,6 +132,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheStageHeadersCouponButtonOpensTheListAndClosingReturnsToTheTalk()
+        {
+            OverlayFlow.Stage(_w);
+            OverlayFlow.Click(_w, "couponButton");
+            OverlayFlow.Expect(_w, "[text titleText] ドリンク1杯無料");
+            Assert.True(_w.Until(() => GameObject.Find("couponImage").GetComponent<UnityEngine.UI.Image>().sprite != null));
+            var mark = _w.Screen.Length;
+            _w.Do("click couponTop");
+            Assert.Contains("[fsm StageScene] Talk", _w.Screen.Substring(mark));
+        }
+
+        [Fact]
         public void QrRedeemMakesTheCouponUsableAndAsksTheMemberQuestion()
         {
             OverlayFlow.Camera(_dir, "http://127.0.0.1:8765/qr?code=COUPON-1");

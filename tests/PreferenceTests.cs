@@ -35,6 +35,7 @@ namespace Tests
             Assert.Null(GameObject.Find("soundBack"));
             var audio = App.instance.option.audioOptions;
             Assert.Equal((30, 55), (audio.bgmVolume, audio.voiceVolume));
+            Application.Quit();
             Engine.Reset();
             audio = new OptionsStore().LoadOrCreate().audioOptions;
             Assert.Equal((0.3f, 0.55f), (audio.bgmVolumeFloat, audio.voiceVolumeFloat));

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
@@ -202,6 +201,22 @@ namespace Tests
             Assert.Equal("imageHolder(Clone)", background.name);
             Assert.True(background.sprite.texture.width > 2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<UILoadingIndicator>());
+        }
+
+        [Fact]
+        public void TheAppsOwnNightBackgroundWhenTheServerHasNoImage()
+        {
+            TestWorld.Admin("{\"mode\":\"normal\",\"background\":\"night\"}");
+            try
+            {
+                Enter();
+            }
+            finally
+            {
+                TestWorld.Admin("{\"mode\":\"normal\",\"background\":\"image\"}");
+            }
+            Assert.DoesNotContain("/images/background.png", _w.Screen);
+            Assert.Equal("NightTime(Clone)", GameObject.Find("backgroundContainer").transform.GetChild(0).name);
         }
 
         [Fact]

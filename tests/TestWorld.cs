@@ -45,8 +45,16 @@ namespace Tests
 
         public bool Until(Func<bool> cond, float seconds = 30f) => Engine.RunUntil(cond, seconds);
 
+        /// <summary>Switches the server stand-in (POST /admin/mode), e.g. {"mode":"normal","background":"night"}.</summary>
+        public static void Admin(string json)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            var body = new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            client.PostAsync("http://127.0.0.1:8765/admin/mode", body).Result.EnsureSuccessStatusCode();
+        }
+
         /// <summary>The app's process-wide singletons start anew, as at a new process.</summary>
-        static void ClearSingletons()
+        public static void ClearSingletons()
         {
             foreach (var t in typeof(Main.App).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
             {

@@ -14,7 +14,7 @@ namespace Start
     public static partial class Scenes
     {
         /// <summary>
-        /// StageScene: "StageScene" with StageScene and the stage state machine (/work/notes/FSM_TITLE.md), its views
+        /// StageScene: "StageScene" with StageScene and the stage state machine (the graph the actions imply), its views
         /// TalkView (active, with its gestures) and TalkLogView (inactive), the main camera, an EventSystem and the
         /// background container; each agent's day, night and download-holder backgrounds.
         /// </summary>

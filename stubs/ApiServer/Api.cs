@@ -164,20 +164,16 @@ namespace ApiServer
                 _AddCoupon(user, "ドリンク1杯無料", 1);
                 _AddCoupon(user, "デザート10%オフ", 2);
             }
-            var night = Environment.GetEnvironmentVariable("API_SERVER_NIGHT");
             int hour = DateTime.Now.Hour;
             long newest = Pages.News.Max(n => new DateTimeOffset(n.date).ToUnixTimeMilliseconds());
             var alert = Environment.GetEnvironmentVariable("API_SERVER_ALERT");
             var bundle = Pages.StickerBundle;
             return new {
                 user = new { userToken = token },
-                login = new {
-                    isNightTime = night != null ? night == "1" : (hour >= 18 || hour < 6),
-                    isBgExists = true,
-                    imageUrl = _root + "/images/background.png",
-                    news = Pages.News.Length > 0,
-                    updatedAt = newest,
-                },
+                login = Background == "image"
+                    ? (object)new { isNightTime = hour >= 18 || hour < 6, isBgExists = true, imageUrl = _root + "/images/background.png",
+                                    news = Pages.News.Length > 0, updatedAt = newest }
+                    : new { isNightTime = Background == "night", isBgExists = false, news = Pages.News.Length > 0, updatedAt = newest },
                 alert = string.IsNullOrEmpty(alert)
                     ? (object)new { userToken = token }
                     : new { userToken = token, title = "お知らせ", message = alert },
@@ -185,6 +181,9 @@ namespace ApiServer
                 session = true,
             };
         }
+
+        /// <summary>The stage background login offers: "image" (a downloaded one), "day" or "night" (the app's own).</summary>
+        public static string Background = Environment.GetEnvironmentVariable("API_SERVER_BG") ?? "image";
 
         private TalkLog[] _Talk(User user, JsonElement data)
         {

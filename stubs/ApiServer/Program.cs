@@ -2,7 +2,7 @@
 // default 8765). Every /api call and /voice/speech answers 200 with the envelope
 // {"data":…,"error":{"code":0,"title":"","text":""}}; it also serves the news, terms, policy and store
 // pages, images, the sticker bundle and song previews. API_SERVER_MODE (normal|maintenance|update) or
-// POST /admin/mode {"mode":"…"} switches the fatal modes.
+// POST /admin/mode {"mode":"…"[,"background":"image|day|night"]} switches the fatal modes and the stage background.
 using System;
 using System.IO;
 using System.Linq;
@@ -114,7 +114,8 @@ namespace ApiServer
                         var mode = Api.Str(root, "mode");
                         if (mode != "normal" && mode != "maintenance" && mode != "update") throw new ApiError(100, "不正なリクエスト", "mode は normal, maintenance, update のいずれかです。");
                         _mode = mode;
-                        data = new { mode };
+                        Api.Background = Api.Str(root, "background") is { Length: > 0 } bg ? bg : Api.Background;
+                        data = new { mode, background = Api.Background };
                     }
                     else if (path == "/voice/speech")
                     {
