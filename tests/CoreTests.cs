@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using fentedor.DataSource;
 using fentedor.Tween;
 using Main;
@@ -23,7 +22,7 @@ namespace Tests
         {
             Application.Quit();
             Engine.Reset();
-            typeof(TestWorld).GetMethod("ClearSingletons", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            TestWorld.ClearSingletons();
         }
 
         [Fact]

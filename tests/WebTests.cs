@@ -12,13 +12,19 @@ namespace Tests
 
         public void Dispose() => _w.Dispose();
 
-        [Fact]
-        public void ThePagesScriptAsksForTheUserTokenAndGetsIt()
+        // The terms page from the stage's preferences, in a web box.
+        void OpenTerms()
         {
             OverlayFlow.Stage(_w);
             OverlayFlow.Click(_w, "preferenceButton");
             _w.Do("click preferenceItem 3");
             OverlayFlow.Expect(_w, "[web] http://127.0.0.1:8765/terms");
+        }
+
+        [Fact]
+        public void ThePagesScriptAsksForTheUserTokenAndGetsIt()
+        {
+            OpenTerms();
             _w.Do("send webBox(Clone) CallFromJS method/userToken");
             Assert.Contains("[web] js window.onmethod('{\"method\":\"method\",\"userToken\":\"" + App.instance.user.userToken + "\"}')", _w.Screen);
         }
@@ -26,10 +32,7 @@ namespace Tests
         [Fact]
         public void TheCanvasAndTheWebBoxKeepToTheScreensSafeArea()
         {
-            OverlayFlow.Stage(_w);
-            OverlayFlow.Click(_w, "preferenceButton");
-            _w.Do("click preferenceItem 3");
-            OverlayFlow.Expect(_w, "[web] http://127.0.0.1:8765/terms");
+            OpenTerms();
             var safe = Screen.safeArea;
             var panel = UnityEngine.Object.FindObjectOfType<PreferenceView>().GetComponentInChildren<UICanvas>().container;
             Assert.Equal(new Vector2(0f, safe.yMin / Screen.height), panel.anchorMin);

@@ -12,10 +12,11 @@ namespace Start
         /// <summary>
         /// The overlays that the title and the stage open (what their prefabs held): the coupon list with its detail
         /// and QR reader, the preferences with the sound and web boxes, and the agent select with its detail. Buttons
-        /// are named for the console ("click NAME"): coupon list couponTop/howTo/infoClose and rows couponItem, coupon
-        /// detail couponList/qrButton/useButton, QR reader qrClose; preferences preferenceBack and rows preferenceItem,
-        /// soundBack with the sliders bgmSlider/voiceSlider, webBack; agent rows agentItem, detail backButton/okButton/
-        /// speechButton/toggleButton/contentImageAsButton. The safe-area hook is set from Screen.safeArea here.
+        /// are named for the console ("click NAME [N]", N for the Nth row): coupon list couponTop/howTo/infoClose and
+        /// rows couponItem, coupon detail couponList/qrButton/useButton, QR reader qrClose; preferences preferenceBack
+        /// and rows preferenceItem (in Data/Preference/Preference.json's order), soundBack with the sliders
+        /// bgmSlider/voiceSlider, webBack; agent rows agentItem, detail backButton/okButton/speechButton/toggleButton/
+        /// contentImageAsButton. The safe-area hook is set from Screen.safeArea here.
         /// </summary>
         static void RegisterOverlays()
         {
@@ -34,8 +35,6 @@ namespace Start
         }
 
         public static PreferenceView PreferenceViewPrefab() { return Resources.Load<GameObject>("UI/PreferenceView").GetComponent<PreferenceView>(); }
-
-        public static AgentSelectView AgentSelectViewPrefab() { return Resources.Load<GameObject>("Title/AgentSelectView").GetComponent<AgentSelectView>(); }
 
         static GameObject MakeCouponView()
         {
