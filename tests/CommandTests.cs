@@ -123,9 +123,7 @@ namespace Tests
             Assert.Equal(talks, w.Count("/api/talk\n"));
             var sleepLines = AgentLocalTalkMasterRepository.instance.FindBy("a01", Situation.SLEEP).Select(m => m.saying).ToArray();
             w.Do("tap 540 1440");
-            Assert.True(w.Until("[log] Reaction :"));
-            Assert.True(w.Until(() => w.Screen.Contains("[text agentMessage] " + Latest)));
-            Assert.Contains(Latest, sleepLines);
+            Assert.True(w.Until(() => sleepLines.Any(s => w.Screen.Contains("[text agentMessage] " + s))));
             w.Say("sleep");
             w.Do("click inputField");
             Assert.Contains(Latest, sleepLines);

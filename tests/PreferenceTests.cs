@@ -35,7 +35,7 @@ namespace Tests
             Assert.Null(GameObject.Find("soundBack"));
             var audio = App.instance.option.audioOptions;
             Assert.Equal((30, 55), (audio.bgmVolume, audio.voiceVolume));
-            Application.Quit();
+            PlayerPrefs.Save(); // as the app does when it quits
             Engine.Reset();
             audio = new OptionsStore().LoadOrCreate().audioOptions;
             Assert.Equal((0.3f, 0.55f), (audio.bgmVolumeFloat, audio.voiceVolumeFloat));

@@ -24,6 +24,8 @@ namespace Tests
             Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(_dir, "playerprefs.json"));
             Engine.Reset();
             ClearSingletons();
+            // A quit in an earlier test (a process that ended) must not stop UniRx's main-thread work in this one.
+            typeof(UniRx.MainThreadDispatcher).GetField("isQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Engine.Out = TextWriter.Synchronized(_screen);
             Start.Scenes.RegisterAll();
         }

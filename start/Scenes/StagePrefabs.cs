@@ -37,7 +37,7 @@ namespace Start
         }
 
         /// <summary>The small level box of the talk log screen.</summary>
-        static GameObject LevelHeartSmallPrefab()
+        public static GameObject LevelHeartSmallPrefab()
         {
             return Box<UILevelHeartSmall>("Stage/LevelHeartSmall", 0f, 0.8f, 0.2f, 0.9f,
                 small => Set(small, "_levelUpWindowPrefab", LevelUpWindow())).gameObject;
