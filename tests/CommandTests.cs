@@ -16,9 +16,8 @@ namespace Tests
     /// The stage scene entered by a user who agreed to the terms, chose a01 and saw the talk tips (no first talk; the
     /// idle talk after the given seconds), with the sticker bundle downloaded if asked and a saved level.
     /// </summary>
-    public class Stage : TestWorld, IDisposable
+    public class Stage : TestWorld
     {
-        public new void Dispose() { System.IO.File.WriteAllText("/tmp/h15/" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().Name + "-" + Guid.NewGuid().ToString("N").Substring(0,4) + ".txt", Screen); base.Dispose(); } // DEBUG
         public Stage(bool stickers = false, int level = 1, int interval = 600)
         {
             new AgreeTermsUseCase().Execute(App.instance.user).Subscribe();
@@ -34,7 +33,7 @@ namespace Tests
                 AssetBundleModel.instance.assetBundle = Stickers();
             }
             Load("StageScene");
-            if (!Until("[fsm StageScene] Talk")) { System.IO.File.WriteAllText("/tmp/h15/ctor.txt", Screen); Assert.Fail("x"); } // DEBUG
+            Assert.True(Until("[fsm StageScene] Talk"));
             Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<UITalkBgCover>() == null && Usable("sendButton")));
         }
 

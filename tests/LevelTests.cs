@@ -37,7 +37,7 @@ namespace Tests
             }
             w.Do("wait 3");
             Assert.Null(Stage.Find<UILevelUpWindow>());
-            w.Say("hello 5");   // the fifth heart: level 2, which brings a coupon
+            w.Send("song 5");   // the fifth heart: level 2 with a coupon, on the first of two lines
             bool beat = false;
             Assert.True(w.Until(() => (beat |= Beating) && Stage.Find<UILevelUpWindow>() != null));
             Assert.False(Beating);
