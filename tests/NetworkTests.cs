@@ -184,7 +184,7 @@ namespace Tests
             var bundle = AssetBundleModel.instance.assetBundle;
             Assert.NotNull(bundle);
             var names = bundle.LoadAssetWithSubAssets<Sprite>(bundle.name).Select(s => s.name);
-            Assert.Equal(Enumerable.Range(1, 8).Select(n => "stamp_" + n), names);
+            Assert.Equal(Enumerable.Range(0, 8).Select(n => "stamp_" + n), names);
             Assert.Equal(user.asset.version, new DownloadStore().Load());
             Assert.Equal(user.asset.version, App.instance.download);
 

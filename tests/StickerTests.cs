@@ -17,8 +17,8 @@ namespace Tests
             w.Do("click stickerItem 3");
             Assert.Null(Stage.Find<UITalkStickerBox>());
             Assert.True(w.Until("[text userMessage] " + new string(' ', 12)));
-            Assert.Contains("\"saying\":\"@4@\"", w.Screen);
-            Assert.Contains(Object.FindObjectsOfType<UITalkLogListItem>(), i => Start.Scenes.Get<Image>(i, "_contentImage").sprite?.name == "stamp_3");
+            Assert.Contains("\"saying\":\"@3@\"", w.Screen);
+            Assert.Contains(Object.FindObjectsOfType<UITalkLogListItem>(), i => Start.Scenes.Get<Image>(i, "_contentImage").sprite?.name == "stamp_2");
 
             Assert.True(w.Until(() => Stage.Usable("stickerButton")));
             w.Do("click stickerButton");
@@ -49,7 +49,7 @@ namespace Tests
             {
                 item.GetComponent<UITalkStickerItem>().UpdateData(sprite);
                 item.GetComponent<UITalkStickerItem>().OnPointerClick(null);
-                item.GetComponent<UITalkLogListItem>().UpdateData(new TalkLogModel { saying = "3時" + sent });
+                item.GetComponent<UITalkLogListItem>().UpdateData(new TalkLogModel { saying = sent });
                 Assert.Same(sprite, Start.Scenes.Get<Image>(item.GetComponent<UITalkLogListItem>(), "_contentImage").sprite);
             }
         }

@@ -64,14 +64,14 @@ namespace ApiServer
             });
         }
 
-        /// <summary>The sticker bundle: a ZIP holding stamp_1.png .. stamp_8.png.</summary>
+        /// <summary>The sticker bundle: a ZIP holding stamp_0.png .. stamp_7.png (the app sends stamp_N as "@N+1@").</summary>
         public static byte[] StickerBundle()
         {
             using (var ms = new MemoryStream())
             {
                 using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
                 {
-                    for (int n = 1; n <= 8; n++)
+                    for (int n = 0; n < 8; n++)
                     {
                         using (var s = zip.CreateEntry("stamp_" + n + ".png").Open())
                         {

@@ -15,19 +15,17 @@ public class UITalkLogListItem : MonoBehaviour
 	//. Method
 	public void UpdateData(TalkLogModel o)
 	{
-		// Stickers are encoded as "@N@" with a 1-based N; "@3@" shows the sprite named "xxx_2", as
-		// UITalkStickerItem numbers them.
+		// Stickers are encoded as "@N@" with a 1-based N; "@3@" shows the sprite at index 2.
 		if( Regex.IsMatch(o.saying, "@[0-9]+@") )
 		{
-			Match match = Regex.Match(o.saying, "@([0-9]+)@");
-			int index = int.Parse(match.Groups[1].Value) - 1;
+			Match match = Regex.Match(o.saying, "[0-9]+");
+			int index = int.Parse(match.ToString()) - 1;
 
 			var bundle = AssetBundleModel.instance.assetBundle;
 
 			if(bundle != null){
 				// Out-of-range numbers fall back to showing the raw text.
 				Sprite[] bundleAssets = bundle.LoadAssetWithSubAssets<Sprite>(bundle.name);
-				index = System.Array.FindIndex(bundleAssets, s => s.name.Split('_')[1] == "" + index);
 
 				if( index >= bundleAssets.Length || index < 0 )
 				{
