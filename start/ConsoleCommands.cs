@@ -70,6 +70,10 @@ namespace Start
                 case "wait":
                     Engine.RunFor(Num(1));
                     break;
+                case "pause":
+                    // The app going to the background (on) or coming back (off): OnApplicationPause.
+                    Engine.ApplicationPause(Arg(1) != "off");
+                    break;
                 case "send":
                     var target = GameObject.Find(Arg(1));
                     var rest = Arg(2).Split(' ', 2);
@@ -93,7 +97,7 @@ namespace Start
             return true;
         }
 
-        /// <summary>Prints what is shown now: the texts and buttons on active objects and the dialog on top.</summary>
+        /// <summary>Prints what is shown now: the texts, buttons and other tap targets on active objects and the dialog on top.</summary>
         static void ShowScreen()
         {
             foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
@@ -109,6 +113,14 @@ namespace Start
                 if (button.IsActive() && button.IsInteractable())
                 {
                     Engine.Show("screen button", button.gameObject.name);
+                }
+            }
+            // List rows and other tap targets that are not buttons (click NAME N picks the Nth).
+            foreach (var item in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                if (item is UnityEngine.EventSystems.IPointerClickHandler && !(item is Selectable) && item.isActiveAndEnabled)
+                {
+                    Engine.Show("screen item", item.gameObject.name);
                 }
             }
             if (PlatformDialog.Showing != null)

@@ -90,7 +90,8 @@ namespace Tests
             w.Do("click iTunesButton");
             Assert.Equal(2, w.Count("[url] http://127.0.0.1:8765/store?track=1&app=itunes&at=AFFILIATE_TOKEN"));
 
-            Assert.True(w.Until("\"saying\":\"\",\"reminderIds\":[],\"trackCode\":2"));
+            w.Do("click playStopButton");   // before the 8 s preview ends
+            Assert.True(w.Until("\"saying\":\"\",\"reminderIds\":[],\"trackCode\":2", 1f));
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.mute);
             Assert.True(w.Until(() => Stage.Find<UITalkTuneBox>() == null && Stage.Usable("sendButton")));
             Assert.DoesNotContain("試聴中", w.Screen.Substring(w.Screen.IndexOf("\"trackCode\":2")));

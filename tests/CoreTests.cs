@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using fentedor.DataSource;
 using fentedor.Tween;
 using Main;
@@ -84,6 +85,24 @@ namespace Tests
             Assert.True(_world.Until("[sound]", 2f));
             Assert.True(UnityEngine.Rendering.SplashScreen.isFinished);
             Assert.Matches(@"\[sound\] .* volume 0\.4, loop", _world.Screen);
+        }
+    }
+
+    /// <summary>OnApplicationPause, sent by name when the app goes to the background and comes back.</summary>
+    public class PauseTests
+    {
+        [Fact]
+        public void TheBackgroundStopsTheSongPreviewAndComingBackSendsTheTuneTalk()
+        {
+            using var w = new Stage();
+            w.Send("song");
+            Assert.True(w.Until("[sound] http://127.0.0.1:8765/aac2mp3"));
+            var tune = UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.isPlaying && s.clip.name.Contains("aac2mp3"));
+            w.Do("pause on");
+            Assert.False(tune.isPlaying);
+            Assert.DoesNotContain("\"trackCode\":2", w.Screen);
+            w.Do("pause off");
+            Assert.True(w.Until("\"saying\":\"\",\"reminderIds\":[],\"trackCode\":2", 1f));
         }
     }
 }

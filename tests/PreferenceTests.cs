@@ -23,13 +23,15 @@ namespace Tests
         public void TheSoundBoxAppliesTheBgmAtOnceAndSavesBothVolumes()
         {
             OpenPreferences();
+            var bgm = GameObject.Find("StageScene").GetComponent<AudioSource>();
+            Assert.Equal(0.8f, bgm.volume, 3); // the stage's BGM at the saved 80
             OverlayFlow.Click(_w, "preferenceItem");
             OverlayFlow.Expect(_w, "[text bgmValue] 80");
             Assert.Contains("[text voiceValue] 100", _w.Screen);
             _w.Do("slide bgmSlider 150");
             Assert.Contains("[text bgmValue] 100", _w.Screen);
             _w.Do("slide bgmSlider 30");
-            Assert.Equal(0.3f, GameObject.Find("StageScene").GetComponent<AudioSource>().volume, 3);
+            Assert.Equal(0.3f, bgm.volume, 3);
             _w.Do("slide voiceSlider 55");
             _w.Do("click soundBack");
             Assert.Null(GameObject.Find("soundBack"));

@@ -222,10 +222,12 @@ namespace Tests
         [Fact]
         public void TheTalkTipsShowTheFirstTimeOnly()
         {
-            Enter(tipsSeen: false);
-            _w.Do("wait 1");
+            Enter(tipsSeen: false, firstTalk: 3f);
+            _w.Do("wait 5");
+            Assert.Equal(0, Count("* Interval Talk"));   // no talk under the tips: the first comes once they close
             _w.Do("click tipsBackground");
             Wait(() => Count("[fsm StageScene] Talk\n") == 2);
+            Wait("* Interval Talk : 3[sec]", 5f);
             Assert.Null(UnityEngine.Object.FindObjectOfType<TalkTutorialTipsView>());
             _w.Load("StageScene");
             Wait(() => Count("[fsm StageScene] Talk\n") == 3);

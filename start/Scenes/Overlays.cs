@@ -151,6 +151,8 @@ namespace Start
         {
             var button = new GameObject(name, typeof(RectTransform), typeof(Button), typeof(UIHeaderButton)).GetComponent<UIHeaderButton>();
             Get<Text>(button, "_titleText").gameObject.name = name;
+            // The button is this object's own: the blank child button made for the field goes.
+            Object.DestroyImmediate(Get<Button>(button, "_button").gameObject);
             Set(button, "_button", button.GetComponent<Button>());
             return button;
         }

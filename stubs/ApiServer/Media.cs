@@ -136,10 +136,11 @@ namespace ApiServer
             return pcm;
         }
 
-        /// <summary>Song preview: a WAV (RIFF, PCM16 mono 22.05 kHz) of four 0.5 s notes chosen from the url.</summary>
+        /// <summary>Song preview: a WAV (RIFF, PCM16 mono 22.05 kHz) of sixteen 0.5 s notes chosen from the url
+        /// (8 s: long enough for a person to press stop).</summary>
         public static byte[] Preview(string url)
         {
-            const int rate = 22050, perNote = rate / 2, notes = 4;
+            const int rate = 22050, perNote = rate / 2, notes = 16;
             int h = Hash(url);
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
