@@ -15,7 +15,7 @@ namespace UnityEngine.Networking
         {
             get
             {
-                if (data == null) return null;
+                if (data == null) return "";   // as Unity: nothing received reads as empty text
                 int bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(data, bom, data.Length - bom);
             }
