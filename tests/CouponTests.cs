@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
 using Main;
 using Main.DataSource;
 using UniRx;
@@ -48,51 +46,14 @@ namespace Tests
 
         public static void Expect(TestWorld w, string text) => Assert.True(w.Until(text), "no \"" + text + "\" on the screen:\n" + w.Screen);
 
-        /// <summary>The camera's frames come from a PNG of a QR code for the text (env WEBCAM_IMAGE).</summary>
-        public static void Camera(string dir, string text)
+        /// <summary>The camera's frames come from the server's QR code PNG for that coupon code (env WEBCAM_IMAGE).</summary>
+        public static void Camera(string dir, string code)
         {
-            var qr = new ZXing.BarcodeWriterPixelData
-            {
-                Format = ZXing.BarcodeFormat.QR_CODE,
-                Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200, Margin = 2 },
-            }.Write(text);
+            using var client = new System.Net.Http.HttpClient();
             var path = Path.Combine(dir, "qr.png");
-            File.WriteAllBytes(path, GrayPng(qr.Width, qr.Height, (x, y) => qr.Pixels[(y * qr.Width + x) * 4]));
+            File.WriteAllBytes(path, client.GetByteArrayAsync("http://127.0.0.1:8765/qr.png?code=" + code).Result);
             Environment.SetEnvironmentVariable("WEBCAM_IMAGE", path);
         }
-
-        static byte[] GrayPng(int w, int h, Func<int, int, byte> gray)
-        {
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-            {
-                for (int y = 0; y < h; y++)
-                {
-                    z.WriteByte(0);
-                    for (int x = 0; x < w; x++) z.WriteByte(gray(x, y));
-                }
-            }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
-            Chunk(png, "IHDR", Be(w).Concat(Be(h)).Concat(new byte[] { 8, 0, 0, 0, 0 }).ToArray());
-            Chunk(png, "IDAT", raw.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void Chunk(Stream s, string kind, byte[] data)
-        {
-            var body = Encoding.ASCII.GetBytes(kind).Concat(data).ToArray();
-            uint crc = 0xFFFFFFFF;
-            foreach (var b in body)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-            }
-            s.Write(Be(data.Length)); s.Write(body); s.Write(Be((int)~crc));
-        }
-
-        static byte[] Be(int v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
     }
 
     public class CouponTests : IDisposable
@@ -146,7 +107,7 @@ namespace Tests
         [Fact]
         public void QrRedeemMakesTheCouponUsableAndAsksTheMemberQuestion()
         {
-            OverlayFlow.Camera(_dir, "http://127.0.0.1:8765/qr?code=COUPON-1");
+            OverlayFlow.Camera(_dir, "COUPON-1");
             OpenList();
             _w.Do("click couponItem 1");
             Assert.True(_w.Until("[text termsText] 1回限り有効です。"));
@@ -163,7 +124,7 @@ namespace Tests
         [Fact]
         public void AWrongQrShowsTheErrorWithRetryAndCancel()
         {
-            OverlayFlow.Camera(_dir, "http://127.0.0.1:8765/qr?code=WRONG");
+            OverlayFlow.Camera(_dir, "WRONG");
             OpenList();
             _w.Do("click couponItem 1");
             _w.Do("click qrButton");

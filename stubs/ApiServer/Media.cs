@@ -84,6 +84,17 @@ namespace ApiServer
             }
         }
 
+        /// <summary>A QR code of the text, as a PNG.</summary>
+        public static byte[] Qr(string text)
+        {
+            var qr = new ZXing.BarcodeWriterPixelData
+            {
+                Format = ZXing.BarcodeFormat.QR_CODE,
+                Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200, Margin = 2 },
+            }.Write(text);
+            return Png(qr.Width, qr.Height, (x, y) => { var v = qr.Pixels[(y * qr.Width + x) * 4]; return new byte[] { v, v, v, 255 }; });
+        }
+
         /// <summary>8-bit RGBA PNG (colour type 6, filter 0 on every row).</summary>
         public static byte[] Png(int width, int height, Func<int, int, byte[]> pixel)
         {

@@ -49,12 +49,13 @@ namespace ApiServer
         private static readonly object _lock = new object();
         private static string _mode = "normal";
         private static Api _api;
+        private static string _root;
 
         public static int Main(string[] args)
         {
             int port = int.TryParse(Environment.GetEnvironmentVariable("API_SERVER_PORT"), out var p) ? p : 8765;
             _mode = Environment.GetEnvironmentVariable("API_SERVER_MODE") ?? "normal";
-            string root = "http://127.0.0.1:" + port;
+            string root = _root = "http://127.0.0.1:" + port;
             _api = new Api(root);
             var listener = new HttpListener();
             listener.Prefixes.Add(root + "/");
@@ -164,6 +165,9 @@ namespace ApiServer
                     return _Send(context, 200, html, Encoding.UTF8.GetBytes(Pages.Html("利用規約", "本アプリのご利用にあたっては、この規約に同意していただく必要があります。")));
                 case "/policy":
                     return _Send(context, 200, html, Encoding.UTF8.GetBytes(Pages.Html("プライバシーポリシー", "お預かりした情報は、本アプリの提供のためにのみ利用します。")));
+                case "/qr.png":
+                    // The QR code the shop shows for a coupon, for the camera stand-in to read (WEBCAM_IMAGE).
+                    return _Send(context, 200, "image/png", Media.Qr(_root + "/qr?code=" + context.Request.QueryString["code"]));
                 case "/store":
                     return _Send(context, 200, html, Encoding.UTF8.GetBytes(Pages.Html("Store", "track " + context.Request.QueryString["track"])));
                 case "/assets/stickers.bundle":
