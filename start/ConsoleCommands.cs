@@ -97,7 +97,7 @@ namespace Start
             return true;
         }
 
-        /// <summary>Prints what is shown now: the texts, buttons and other tap targets on active objects and the dialog on top.</summary>
+        /// <summary>Prints what is shown now: the texts, buttons and other tap targets on active objects, the camera and the dialog on top.</summary>
         static void ShowScreen()
         {
             foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
@@ -122,6 +122,11 @@ namespace Start
                 {
                     Engine.Show("screen item", item.gameObject.name);
                 }
+            }
+            // Where the main camera is (pinch zooms it, drag tilts it).
+            if (Camera.main != null)
+            {
+                Engine.Show("screen camera", Camera.main.transform.position + " " + Camera.main.transform.eulerAngles);
             }
             if (PlatformDialog.Showing != null)
             {

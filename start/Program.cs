@@ -34,12 +34,10 @@ namespace Start
             double next = 0;
             while (true)
             {
-                while (lines.TryTake(out var line))
+                // One command a frame, so that what it started (a new canvas's Start, a press) runs before the next.
+                if (lines.TryTake(out var line) && !ConsoleCommands.Execute(line))
                 {
-                    if (!ConsoleCommands.Execute(line))
-                    {
-                        return 0;
-                    }
+                    return 0;
                 }
                 if (lines.IsCompleted || Engine.QuitRequested)
                 {

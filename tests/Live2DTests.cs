@@ -62,8 +62,12 @@ namespace Tests
         }
 
         [Fact]
-        public void EyesFollowTheTargetAndBlinkFromTheOpennessTheExpressionLeft()
+        public void EyesFollowTheTargetBreathGoesOnAndBlinkKeepsTheOpennessTheExpressionLeft()
         {
+            var breath = new List<float>();
+            _world.Until(() => { breath.Add(Param("ParamBreath")); return breath.Count > 90; }, 5f);
+            Assert.True(breath.Max() > 0.95f && breath.Min() < 0.05f, "one breath in and out in 3 s");
+
             Talk(0, 1);
             Assert.True(_world.Until(() => _model.motionQueue.IsFinished() && _model.faceQueue.IsFinished(), 10f));
             ((ICharacterEyes)_model).UpdateLookAt(new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height / 2f));
@@ -108,11 +112,17 @@ namespace Tests
         }
 
         [Fact]
-        public void FeaturePartFollowsTheOption()
+        public void FeaturePartFollowsTheOptionAndIsDrawnOnlyWhenShown()
         {
+            // Each frame draws the model's meshes through DrawParam_Unity: two triangles a part's mesh.
+            long Drawn() { var before = UnityEngine.Graphics.drawnTriangles; Engine.Frame(); return UnityEngine.Graphics.drawnTriangles - before; }
             Assert.Equal(App.instance.option.agentOptions.visibleFeature ? 1f : 0f, _model.live2DModel.getPartsOpacity("PARTS_01_CAT_001"));
+            _model.SetVisibleFeature(false);
+            var hidden = Drawn();
             _model.SetVisibleFeature(true);
             Assert.Equal(1f, _model.live2DModel.getPartsOpacity("PARTS_01_CAT_001"));
+            Assert.Equal(hidden + 2, Drawn());
+            Assert.Equal(20, hidden);
         }
 
         [Fact]

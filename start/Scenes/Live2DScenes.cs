@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Develop;
 using UnityEngine;
 
@@ -16,12 +18,20 @@ namespace Start
 
         /// <summary>
         /// Live2DStateMachineTest: a01's model with its state machine, the motion and state texts, auto play on; a tap on
-        /// the right half plays the next motion, on the left half the one before.
+        /// the right half plays the next motion, on the left half the one before. "Live2DStateMachineTest RANDOM" (or ALL)
+        /// on the command line picks the player.
         /// </summary>
         static void BuildLive2DStateMachineTest()
         {
             Live2DCamera();
-            Set(Root("Live2DStateMachineTest", typeof(Live2DStateMachineTest)).GetComponent<Live2DStateMachineTest>(), "_autoPlay", true);
+            var test = Root("Live2DStateMachineTest", typeof(Live2DStateMachineTest)).GetComponent<Live2DStateMachineTest>();
+            Set(test, "_autoPlay", true);
+            // The player mode, set in the inspector in Unity, is named after the scene on the command line (ORDER by default).
+            var mode = Array.Find(Environment.GetCommandLineArgs(), a => Enum.GetNames(typeof(Live2DStateMachineTest.PlayType)).Contains(a));
+            if (mode != null)
+            {
+                Set(test, "_playType", Enum.Parse(typeof(Live2DStateMachineTest.PlayType), mode));
+            }
             Live2DModel("Actor/a01", 0f);
         }
 
@@ -34,7 +44,7 @@ namespace Start
 
         static void Live2DModel(string prefab, float x)
         {
-            var model = Object.Instantiate(Resources.Load<GameObject>(prefab));
+            var model = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
             model.transform.position = new Vector3(x, 0f, 0f);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Repro SDK (app analytics): it records what the app tracks and logs it through Debug.Log.
+// Stand-in for the Repro SDK (app analytics): it logs what the app tracks through Debug.Log.
 // The user id (GetUserID) is made once for the install and kept in a file next to the PlayerPrefs file
 // (<prefs name>.repro.json), so it outlives PlayerPrefs.DeleteAll as the SDK's own store does.
 using System;
@@ -9,11 +9,6 @@ using UnityEngine;
 
 public static class Repro
 {
-    static readonly List<string> _events = new List<string>();
-
-    // Stand-in only: the events tracked in this run, oldest first.
-    public static IReadOnlyList<string> Events { get { return _events; } }
-
     public static void Setup(string token)
     {
         Debug.Log("[Repro] Setup " + token);
@@ -36,13 +31,11 @@ public static class Repro
 
     public static void Track(string name)
     {
-        _events.Add(name);
         Debug.Log("[Repro] Track " + name);
     }
 
     public static void Track(string name, Dictionary<string, object> properties)
     {
-        _events.Add(name);
         Debug.Log("[Repro] Track " + name + " " + JsonSerializer.Serialize(properties));
     }
 
