@@ -566,9 +566,13 @@ namespace Main
         {
             UITalkBgCover bgCover = Instantiate(_bgCoverPrefab, parent).GetComponent<UITalkBgCover>();
             bgCover.setObjectActive(false);
-            // Lifting the cover re-arms the interval, which would drop a pending first talk: that is armed again; not under
-            // the talk tips (TutorialStore 2), whose close enters the view again.
-            bgCover.InvokeTalkIntarvalActive += (bool active) => { if (new TutorialStore().Load() == 2) return; _actorTalkController.SetIntervalTalk(active); if (active) _actorTalkController.ExecuteFirstTalkIfEnabled(App.instance.option.agentOptions.firstTalkDelaySeconds); };
+            // Lifting the cover re-arms the interval, which would drop a pending first talk, so that is armed again;
+            // not under the talk tips (TutorialStore 2), whose close enters the view again.
+            bgCover.InvokeTalkIntarvalActive += (bool active) => {
+                if (new TutorialStore().Load() == 2) return;
+                _actorTalkController.SetIntervalTalk(active);
+                if (active) _actorTalkController.ExecuteFirstTalkIfEnabled(App.instance.option.agentOptions.firstTalkDelaySeconds);
+            };
             bgCover.InvokeInputBoxEnable += (bool state) => _inputBox.UpdateState(UITalkInputBox.State.IDLE);
             return bgCover;
         }
