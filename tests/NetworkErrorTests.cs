@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
@@ -17,13 +15,6 @@ namespace Tests
         readonly TestWorld _world = new TestWorld();
 
         public void Dispose() { _world.Dispose(); }
-
-        static void Mode(string mode)
-        {
-            using var client = new HttpClient();
-            var body = new StringContent("{\"mode\":\"" + mode + "\"}", Encoding.UTF8, "application/json");
-            client.PostAsync("http://127.0.0.1:8765/admin/mode", body).Result.EnsureSuccessStatusCode();
-        }
 
         [Fact]
         public void ErrorEnvelopeFailsTheCallWithItsCode()
@@ -44,7 +35,7 @@ namespace Tests
         {
             FatalError fatal = null;
             App.instance.InvokeFatalError += e => fatal = e;
-            Mode(mode);
+            TestWorld.Admin(mode);
             try
             {
                 App.instance.user.mainAgentId = "a01";
@@ -57,7 +48,7 @@ namespace Tests
                 Assert.False(answered);
                 Assert.Null(App.instance.user.login);
             }
-            finally { Mode("normal"); }
+            finally { TestWorld.Admin("normal"); }
         }
 
         [Fact]

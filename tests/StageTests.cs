@@ -206,14 +206,14 @@ namespace Tests
         [Fact]
         public void TheAppsOwnNightBackgroundWhenTheServerHasNoImage()
         {
-            TestWorld.Admin("{\"mode\":\"normal\",\"background\":\"night\"}");
+            TestWorld.Admin("normal", "night");
             try
             {
                 Enter();
             }
             finally
             {
-                TestWorld.Admin("{\"mode\":\"normal\",\"background\":\"image\"}");
+                TestWorld.Admin("normal", "image");
             }
             Assert.DoesNotContain("/images/background.png", _w.Screen);
             Assert.Equal("NightTime(Clone)", GameObject.Find("backgroundContainer").transform.GetChild(0).name);

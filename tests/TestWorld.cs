@@ -47,9 +47,11 @@ namespace Tests
 
         public bool Until(Func<bool> cond, float seconds = 30f) => Engine.RunUntil(cond, seconds);
 
-        /// <summary>Switches the server stand-in (POST /admin/mode), e.g. {"mode":"normal","background":"night"}.</summary>
-        public static void Admin(string json)
+        /// <summary>Switches the server stand-in (POST /admin/mode): normal, maintenance or update, and optionally the
+        /// stage background it offers (image, day or night).</summary>
+        public static void Admin(string mode, string background = null)
         {
+            var json = "{\"mode\":\"" + mode + "\"" + (background == null ? "" : ",\"background\":\"" + background + "\"") + "}";
             using var client = new System.Net.Http.HttpClient();
             var body = new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json");
             client.PostAsync("http://127.0.0.1:8765/admin/mode", body).Result.EnsureSuccessStatusCode();

@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
@@ -33,13 +31,6 @@ namespace Tests
         void WaitState(string state, float seconds = 30f) { Wait(() => State == state, seconds); }
 
         int Count(string text) => Regex.Matches(_w.Screen, Regex.Escape(text)).Count;
-
-        static void Mode(string mode)
-        {
-            using var client = new HttpClient();
-            var body = new StringContent("{\"mode\":\"" + mode + "\"}", Encoding.UTF8, "application/json");
-            client.PostAsync("http://127.0.0.1:8765/admin/mode", body).Result.EnsureSuccessStatusCode();
-        }
 
         void ToOpening()
         {
@@ -183,7 +174,7 @@ namespace Tests
         [Fact]
         public void MaintenanceShowsTheDialogThenTheMaintenanceLoop()
         {
-            Mode("maintenance");
+            TestWorld.Admin("maintenance");
             try
             {
                 ToOpening();
@@ -197,13 +188,13 @@ namespace Tests
                 Assert.Equal("Maintenance", State);
                 Assert.StartsWith("メンテナンス中です", PlatformDialog.Showing);
             }
-            finally { Mode("normal"); }
+            finally { TestWorld.Admin("normal"); }
         }
 
         [Fact]
         public void ForcedUpdateShowsTheStorePageThatCannotBeClosed()
         {
-            Mode("update");
+            TestWorld.Admin("update");
             try
             {
                 ToOpening();
@@ -214,14 +205,14 @@ namespace Tests
                 Wait("[web] http://www.store.example/");
                 Assert.Null(GameObject.Find("webBack"));
             }
-            finally { Mode("normal"); }
+            finally { TestWorld.Admin("normal"); }
         }
 
         [Fact]
         public void FatalErrorInTheStageLogsOutAndLoadsTheTitle()
         {
             OverlayFlow.Stage(_w);
-            Mode("maintenance");
+            TestWorld.Admin("maintenance");
             try
             {
                 _w.Do("type inputField hello");
@@ -232,7 +223,7 @@ namespace Tests
                 Click("skipButton");
                 Wait(() => PlatformDialog.Showing != null);
             }
-            finally { Mode("normal"); }
+            finally { TestWorld.Admin("normal"); }
         }
     }
 }

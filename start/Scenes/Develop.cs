@@ -18,14 +18,14 @@ namespace Start
         /// </summary>
         static void BuildDevelopMenu(bool stage)
         {
-            var menu = Root("DevelopMenu", typeof(DevelopMenu)).GetComponent<DevelopMenu>();
+            var menu = new GameObject("DevelopMenu", typeof(DevelopMenu)).GetComponent<DevelopMenu>();
             var button = Get<Button>(menu, "_menuButton");
             button.gameObject.AddComponent<Image>();
             Label(button.transform, "menuText", "DEBUG");
             Set(menu, "_debugCanvasPrefab", stage ? DebugStageCanvasPrefab() : DebugTitleCanvasPrefab());
             if (stage)
             {
-                Root("DevelopLogMessage", typeof(DevelopLogMessage));
+                new GameObject("DevelopLogMessage", typeof(DevelopLogMessage));
             }
         }
 

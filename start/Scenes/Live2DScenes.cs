@@ -10,8 +10,8 @@ namespace Start
         /// <summary>Live2DTest: both agents' models side by side; a tap ("tap X Y") steps the motions of every model.</summary>
         static void BuildLive2DTest()
         {
-            Live2DCamera();
-            Root("Live2DTest", typeof(Live2DTest));
+            MainCamera(-3f);
+            new GameObject("Live2DTest", typeof(Live2DTest));
             Live2DModel("Actor/a01", -1f);
             Live2DModel("Actor/a02", 1f);
         }
@@ -23,8 +23,8 @@ namespace Start
         /// </summary>
         static void BuildLive2DStateMachineTest()
         {
-            Live2DCamera();
-            var test = Root("Live2DStateMachineTest", typeof(Live2DStateMachineTest)).GetComponent<Live2DStateMachineTest>();
+            MainCamera(-3f);
+            var test = new GameObject("Live2DStateMachineTest", typeof(Live2DStateMachineTest)).GetComponent<Live2DStateMachineTest>();
             Set(test, "_autoPlay", true);
             // The player mode, set in the inspector in Unity, is named after the scene on the command line (ORDER by default).
             var mode = Array.Find(Environment.GetCommandLineArgs(), a => Enum.GetNames(typeof(Live2DStateMachineTest.PlayType)).Contains(a));
@@ -33,13 +33,6 @@ namespace Start
                 Set(test, "_playType", Enum.Parse(typeof(Live2DStateMachineTest.PlayType), mode));
             }
             Live2DModel("Actor/a01", 0f);
-        }
-
-        static void Live2DCamera()
-        {
-            var camera = Root("Main Camera", typeof(Camera));
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -3f);
         }
 
         static void Live2DModel(string prefab, float x)

@@ -26,14 +26,6 @@ namespace Start
             Engine.RegisterPrefab("Title/AgentSelectView", MakeAgentSelectView);
         }
 
-        /// <summary>What the title's agent select needs in its scene: the main camera in front of the actors (as on the
-        /// stage: the camera controller keeps between z -4 and -1), and an EventSystem for the touch's UI hit test.</summary>
-        static void AgentSelectParts()
-        {
-            GameObject.Find("Main Camera").transform.position = new Vector3(0f, 0f, -3f);
-            Root("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
-        }
-
         public static PreferenceView PreferenceViewPrefab() { return Resources.Load<GameObject>("UI/PreferenceView").GetComponent<PreferenceView>(); }
 
         static GameObject MakeCouponView()

@@ -18,10 +18,12 @@ namespace Start
             RegisterOverlays();
         }
 
-        /// <summary>A root object carrying the given components.</summary>
-        public static GameObject Root(string name, params System.Type[] components)
+        /// <summary>The main camera (tagged, as Camera.main finds it) on the axis at z, facing the actors.</summary>
+        static void MainCamera(float z)
         {
-            return new GameObject(name, components);
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, z);
         }
     }
 }

@@ -33,11 +33,9 @@ namespace Start
                 }
             }
             // The camera starts at the far end of the zoom; TalkView frames the character's face from there.
-            var camera = Root("Main Camera", typeof(Camera));
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -4f);
-            Root("EventSystem", typeof(EventSystem));
-            var root = Root("StageScene", typeof(StageScene), typeof(PlayMakerFSM));
+            MainCamera(-4f);
+            new GameObject("EventSystem", typeof(EventSystem));
+            var root = new GameObject("StageScene", typeof(StageScene), typeof(PlayMakerFSM));
             BuildDevelopMenu(true);
 
             var talkView = new GameObject("TalkView", typeof(TalkView), typeof(TapGesture), typeof(FlickGesture), typeof(TransformGesture));
