@@ -33,34 +33,30 @@ namespace TouchScript.Gestures
             State = state;
             StateChanged?.Invoke(this, new GestureStateChangeEventArgs(state, previous));
         }
+
+        // A one-step gesture at a screen point: possible, recognized (raising its event), then idle again.
+        internal void Recognize(Vector2 position, Action raise)
+        {
+            ScreenPosition = position;
+            SetState(GestureState.Possible);
+            SetState(GestureState.Recognized);
+            raise();
+            SetState(GestureState.Idle);
+        }
     }
 
     public class TapGesture : Gesture
     {
         public event EventHandler<EventArgs> Tapped;
 
-        internal void Tap(Vector2 position)
-        {
-            ScreenPosition = position;
-            SetState(GestureState.Possible);
-            SetState(GestureState.Recognized);
-            Tapped?.Invoke(this, EventArgs.Empty);
-            SetState(GestureState.Idle);
-        }
+        internal void Tap(Vector2 position) { Recognize(position, () => Tapped?.Invoke(this, EventArgs.Empty)); }
     }
 
     public class FlickGesture : Gesture
     {
         public event EventHandler<EventArgs> Flicked;
 
-        internal void Flick(Vector2 position)
-        {
-            ScreenPosition = position;
-            SetState(GestureState.Possible);
-            SetState(GestureState.Recognized);
-            Flicked?.Invoke(this, EventArgs.Empty);
-            SetState(GestureState.Idle);
-        }
+        internal void Flick(Vector2 position) { Recognize(position, () => Flicked?.Invoke(this, EventArgs.Empty)); }
     }
 }
 

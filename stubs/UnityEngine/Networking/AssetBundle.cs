@@ -89,16 +89,5 @@ namespace UnityEngine
         internal static byte[] Find(string url, Hash128 hash) => _bundles.TryGetValue(Key(url, hash), out var b) ? b : null;
 
         internal static void Keep(string url, Hash128 hash, byte[] bundle) => _bundles[Key(url, hash)] = bundle;
-
-        internal static uint Crc32(byte[] data)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in data)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1));
-            }
-            return ~crc;
-        }
     }
 }

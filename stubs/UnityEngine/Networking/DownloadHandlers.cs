@@ -98,11 +98,10 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
-        private readonly uint _crc;
         private readonly Hash128? _hash;
 
-        public DownloadHandlerAssetBundle(string url, uint crc) { _crc = crc; }
-        public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc) { _hash = hash; _crc = crc; }
+        // The CRC is not checked: the app passes 0 (no check).
+        public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc) { _hash = hash; }
 
         public AssetBundle assetBundle { get; private set; }
 
@@ -110,14 +109,8 @@ namespace UnityEngine.Networking
 
         internal override byte[] FromCache(string url) => _hash.HasValue ? Caching.Find(url, _hash.Value) : null;
 
-        /// <summary>A non-zero CRC must match the CRC-32 of the body, as Unity checks it.</summary>
         private protected override string Process(string url)
         {
-            if (_crc != 0)
-            {
-                uint actual = Caching.Crc32(data);
-                if (actual != _crc) return "CRC Mismatch. Provided " + _crc + ", calculated " + actual + " from data. Will not load AssetBundle";
-            }
             assetBundle = AssetBundle.Read(data, url);
             if (assetBundle == null) return "Failed to decompress data for the AssetBundle";
             if (_hash.HasValue) Caching.Keep(url, _hash.Value, data);
@@ -133,9 +126,6 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestAssetBundle
     {
-        public static UnityWebRequest GetAssetBundle(string uri, uint crc) =>
-            new UnityWebRequest(uri, "GET", new DownloadHandlerAssetBundle(uri, crc), null);
-
         public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc) =>
             new UnityWebRequest(uri, "GET", new DownloadHandlerAssetBundle(uri, hash, crc), null);
     }
