@@ -122,9 +122,13 @@ namespace Tests
             w.Do("wait 12");
             Assert.Equal(talks, w.Count("/api/talk\n"));
             var sleepLines = AgentLocalTalkMasterRepository.instance.FindBy("a01", Situation.SLEEP).Select(m => m.saying).ToArray();
-            w.Do("tap 540 1440");
-            Assert.True(w.Until(() => sleepLines.Any(s => w.Screen.Contains("[text agentMessage] " + s))));
-            w.Say("sleep");
+            for (int i = 0; i < 2; i++)   // a line said while asleep keeps the agent asleep
+            {
+                w.Do("tap 540 1440");
+                Assert.True(w.Until(() => w.Count("[log] Reaction :") == i + 1));
+                w.Do("wait 3");
+                Assert.Contains(Latest, sleepLines);
+            }
             w.Do("click inputField");
             Assert.Contains(Latest, sleepLines);
         }

@@ -17,7 +17,7 @@ namespace Tests
         [Fact]
         public void ALineWithALevelFloatsItsHeartAndBeats()
         {
-            using var w = new Stage();
+            using var w = new Stage(interval: 5);
             w.Say("hello");
             Assert.True(w.Until(() => Hearts == 1));
             Assert.True(w.Until(() => Beating));
@@ -25,6 +25,9 @@ namespace Tests
             Assert.True(w.Until("[log] NOW LEVEL : 1 / NEW LEVEL : 1"));
             Assert.Null(Stage.Find<UILevelUpWindow>());
             Assert.Equal(1, new LevelHeartsStore().Load());
+            Assert.True(w.Until("* Interval Talk"));   // an idle line carries the level and hearts too
+            Assert.True(w.Until(() => Stage.Usable("sendButton")));
+            Assert.Equal((1, 1), (LevelHeartModel.instance.lv, LevelHeartModel.instance.hearts));
         }
 
         [Fact]
@@ -37,7 +40,7 @@ namespace Tests
             }
             w.Do("wait 3");
             Assert.Null(Stage.Find<UILevelUpWindow>());
-            w.Send("song 5");   // the fifth heart: level 2 with a coupon, on the first of two lines
+            w.Send("song 5");   // the fifth heart: level 2 with a coupon, on the last of two lines
             bool beat = false;
             Assert.True(w.Until(() => (beat |= Beating) && Stage.Find<UILevelUpWindow>() != null));
             Assert.False(Beating);

@@ -62,6 +62,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AMotionAskedForDuringARelayEndsTheRelay()
+        {
+            var started = new List<int>();
+            _model.motionQueue.InvokeMotionStart += started.Add;
+            Talk(0, 0);
+            Talk(2, 1);   // the relay: motion 1, then 2
+            Talk(2, 0);   // a line of the new state (e.g. a face tap) while motion 1 plays
+            Assert.True(_world.Until(() => _model.motionQueue.IsFinished(), 10f));
+            Engine.RunFor(1f);
+            Assert.Equal(new[] { 0, 1, 2 }, started);
+        }
+
+        [Fact]
         public void EyesFollowTheTargetBreathGoesOnAndBlinkKeepsTheOpennessTheExpressionLeft()
         {
             var breath = new List<float>();

@@ -81,7 +81,7 @@ namespace Tests
             Assert.Equal(SpeakerType.USER, r.userLog.speakerType);
             Assert.Equal(2, r.agentLogs.Length);
             Assert.All(r.agentLogs, l => Assert.Equal("a01", l.agentId));
-            Assert.Equal(1, r.agentLogs[0].level.addedHearts);
+            Assert.Equal(1, r.agentLogs[1].level.addedHearts);
             // trackCode 1*10+2 went out as "1,2": the server answers the coupon-view track with a second line.
             Assert.Equal("クーポン、見てくれたんだね。", r.agentLogs[1].saying);
             Assert.False(user.actionTrack.done);

@@ -187,6 +187,16 @@ namespace Tests
             Wait(() => Usable("sendButton"));
             Say("again");
             Wait("[text agentMessage] 「again」だね。");
+            _w.Do("click couponButton");   // the overlays open from the log view and close back to it
+            Wait("[fsm StageScene] CouponFromTalkLog");
+            Wait(() => GameObject.Find("couponTop") != null);
+            _w.Do("click couponTop");
+            Wait(() => Count("[fsm StageScene] TalkLog\n") == 2);
+            _w.Do("click preferenceButton");
+            Wait("[fsm StageScene] PreferenceFromTalkLog");
+            Wait(() => GameObject.Find("preferenceBack") != null);
+            _w.Do("click preferenceBack");
+            Wait(() => Count("[fsm StageScene] TalkLog\n") == 3);
             _w.Do("click talkButton");
             Wait(() => Count("[fsm StageScene] Talk\n") == 2);
         }

@@ -150,6 +150,13 @@ namespace Tests
             Click("startButton");
             WaitState("AgentSelect");
             Assert.Null(GameObject.Find("startButton"));
+
+            ToOpening();   // a second start: no news since the last login, so no news page
+            Click("skipButton");
+            Wait(() => Count("[dialog] コンテンツダウンロード") == 2);
+            _w.Do("cancel");
+            WaitState("Idle");
+            Assert.Equal(2, Count("[web] http://127.0.0.1:8765/news"));
         }
 
         [Fact]

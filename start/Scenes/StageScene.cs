@@ -86,7 +86,7 @@ namespace Start
             fsm.AddState("Login", new LoginStateAction { errorEvent = FsmEvent.GetFsmEvent("RETRY") }).On("FINISHED", "Talk").On("RETRY", "Login");
             ViewState(fsm, "Talk", current, talk)
                 .On("TALK_LOG", "TalkLog").On("COUPON", "CouponFromTalk").On("PREFERENCE", "PreferenceFromTalk").On("TUTORIAL", "Tutorial");
-            ViewState(fsm, "TalkLog", current, log).On("TALK", "Talk").On("COUPON", "CouponFromLog").On("PREFERENCE", "PreferenceFromLog");
+            ViewState(fsm, "TalkLog", current, log).On("TALK", "Talk").On("COUPON", "CouponFromTalkLog").On("PREFERENCE", "PreferenceFromTalkLog");
             foreach (var from in new[] { "Talk", "TalkLog" })
             {
                 OverlayState(fsm, "CouponFrom" + from, CouponViewPrefab().gameObject, coupon).On("CLOSE", from);

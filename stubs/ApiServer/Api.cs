@@ -107,6 +107,7 @@ namespace ApiServer
             public List<Reminder> reminders = new List<Reminder>();
             public int songs;
             public bool redeemed;
+            public long lastLogin;
 
             public AgentState Agent(string id)
             {
@@ -158,22 +159,25 @@ namespace ApiServer
         {
             // An empty token makes a new user; an unknown one (e.g. kept from an earlier server run) is adopted.
             if (string.IsNullOrEmpty(token)) token = Guid.NewGuid().ToString("N");
-            if (!_users.ContainsKey(token))
+            if (!_users.TryGetValue(token, out var user))
             {
-                var user = _users[token] = new User();
+                user = _users[token] = new User();
                 _AddCoupon(user, "ドリンク1杯無料", 1);
                 _AddCoupon(user, "デザート10%オフ", 2);
             }
             int hour = DateTime.Now.Hour;
             long newest = Pages.News.Max(n => new DateTimeOffset(n.date).ToUnixTimeMilliseconds());
+            // News is new when its newest item came after the user's previous login (a first login always has news).
+            bool news = user.lastLogin == 0 || newest > user.lastLogin;
+            user.lastLogin = Now();
             var alert = Environment.GetEnvironmentVariable("API_SERVER_ALERT");
             var bundle = Pages.StickerBundle;
             return new {
                 user = new { userToken = token },
                 login = Background == "image"
                     ? (object)new { isNightTime = hour >= 18 || hour < 6, isBgExists = true, imageUrl = _root + "/images/background.png",
-                                    news = Pages.News.Length > 0, updatedAt = newest }
-                    : new { isNightTime = Background == "night", isBgExists = false, news = Pages.News.Length > 0, updatedAt = newest },
+                                    news, updatedAt = newest }
+                    : new { isNightTime = Background == "night", isBgExists = false, news, updatedAt = newest },
                 alert = string.IsNullOrEmpty(alert)
                     ? (object)new { userToken = token }
                     : new { userToken = token, title = "お知らせ", message = alert },
@@ -258,8 +262,13 @@ namespace ApiServer
             if (saying.Length > 0 && lines.Count < 2 && tracks.Contains("1")) lines.Add(_Line("クーポン、見てくれたんだね。"));
             if (saying.Length > 0 && lines.Count < 2 && tracks.Contains("2")) lines.Add(_Line("さっきの曲、どうだった？"));
 
+            // Every agent line carries the user's level and hearts as they stand at that line. The reply's last line earns
+            // the heart for the user's line, and only it carries what was earned (added hearts, the coupon, the bonus
+            // message), so no later line of the reply overwrites that before the level-up window shows it.
             foreach (var line in lines)
             {
+                line.level = saying.Length > 0 && line == lines[lines.Count - 1]
+                    ? _AddHeart(user, state) : new Level { lv = 1 + state.hearts / HeartsPerLevel, hearts = state.hearts };
                 line.id = _nextLogId++;
                 line.agentId = agentId;
                 line.createdAt = now;
@@ -268,7 +277,6 @@ namespace ApiServer
                 line.expressionCode = line.saying.Length % 3;
                 line.emotionCode = line.saying.Contains("！") ? 1 : line.saying.Contains("？") ? 2 : 0;
             }
-            if (saying.Length > 0) lines[0].level = _AddHeart(user, state);
             result.AddRange(lines);
             state.logs.AddRange(result);
             return result.ToArray();

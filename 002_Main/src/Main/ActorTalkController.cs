@@ -308,9 +308,9 @@ namespace Main
                 }
             }
             //レベルをアップデートする
-            if (o != null && o.data.level.lv > 0) {
-                // Only a line with a level (above 0) is copied, so a later line of the same reply
-                // does not clear the level that the heart box is still showing.
+            if (o != null) {
+                // The level is always copied. Hearts, coupon and bonus message are copied only
+                // when the level is above 0.
                 LevelHeartModel.instance.lv = o.data.level.lv;
                 //レベル0は基本的にあり得ない
                 if (LevelHeartModel.instance.lv > 0){ 

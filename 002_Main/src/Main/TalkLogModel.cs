@@ -38,17 +38,21 @@ namespace Main
             commandData = e.commandData;
             createdAt = e.createdAt;
             level = e.level;
+            var local = e as AgentLocalTalkMaster;
+            _asleep = local != null && local.situation == Situation.SLEEP;
         }
+
+        protected bool _asleep;
 
         public SpeakerType speakerType {
             get { return string.IsNullOrEmpty(agentId) ? SpeakerType.USER : SpeakerType.AGENT; }
         }
 
         /// <summary>
-        /// The line that puts the agent to sleep.
+        /// The line that puts the agent to sleep, or a local line said while asleep (it keeps the agent asleep).
         /// </summary>
         public bool sleep {
-            get { return commandCode == (int)CommandCodeType.SLEEP; }
+            get { return commandCode == (int)CommandCodeType.SLEEP || _asleep; }
         }
 
         public string dateTimeString {

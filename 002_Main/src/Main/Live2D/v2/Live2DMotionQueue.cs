@@ -81,15 +81,21 @@ namespace Main.Live2D.v2
 				}
 				// The index moves forward before playing, so a slot with a null file is skipped
 				// and not retried.
-				playResult = this.Play (this._playList [this._playListIndex++]);
+				playResult = this.PlayTrack (this._playList [this._playListIndex++]);
 			} while (false == playResult);
 		}
 
 		/// <summary>
-		/// トラック番号に対応したモーションを再生する
+		/// トラック番号に対応したモーションを再生する（残りのプレイリストは終わる）
 		/// </summary>
 		/// <param name="i">The index.</param>
 		public bool Play (int i)
+		{
+			this._playList = new int[0];
+			return this.PlayTrack (i);
+		}
+
+		protected bool PlayTrack (int i)
 		{
 			if (null == this.files || 0 == this.files.Length) {
 				return false;
