@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -97,7 +98,25 @@ namespace Start
             return true;
         }
 
-        /// <summary>Prints what is shown now: the texts, buttons and other tap targets on active objects, the camera and the dialog on top.</summary>
+        static readonly string[] _modelParams = { "ParamAngleX", "ParamAngleY", "ParamEyeLOpen", "ParamEyeROpen", "ParamEyeBallX",
+            "ParamEyeBallY", "ParamMouthOpenY", "ParamBreath" };
+
+        /// <summary>A picture shown: its object and its asset (a sprite made from a texture goes by the texture's name).</summary>
+        static void ShowPicture(Component shown, UnityEngine.Object asset, bool active)
+        {
+            if (asset == null || !active)
+            {
+                return;
+            }
+            if (asset is Sprite sprite && string.IsNullOrEmpty(sprite.name) && sprite.texture != null)
+            {
+                asset = sprite.texture;
+            }
+            Engine.Show("screen image", shown.gameObject.name + " " + (string.IsNullOrEmpty(asset.name) ? asset.GetType().Name : asset.name));
+        }
+
+        /// <summary>Prints what is shown now: the texts, buttons and other tap targets on active objects, the pictures, the Live2D
+        /// models, the camera and the dialog on top.</summary>
         static void ShowScreen()
         {
             foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
@@ -122,6 +141,34 @@ namespace Start
                 {
                     Engine.Show("screen item", item.gameObject.name);
                 }
+            }
+            // Pictures: each active Image, RawImage or SpriteRenderer that shows a sprite or texture, and its asset.
+            foreach (var image in UnityEngine.Object.FindObjectsOfType<Image>())
+            {
+                ShowPicture(image, image.sprite, image.isActiveAndEnabled);
+            }
+            foreach (var raw in UnityEngine.Object.FindObjectsOfType<RawImage>())
+            {
+                ShowPicture(raw, raw.texture, raw.isActiveAndEnabled);
+            }
+            foreach (var sprite in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>())
+            {
+                ShowPicture(sprite, sprite.sprite, true);
+            }
+            // Each drawn Live2D model: the motion and expression playing, the values that the eyes, blink, lip sync and
+            // breath move, and the parts shown.
+            foreach (var model in UnityEngine.Object.FindObjectsOfType<Main.Live2D.v2.SimpleModel>())
+            {
+                var live2D = model.live2DModel;
+                if (live2D == null || !model.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                string Playing(Main.Live2D.v2.Live2DMotionQueue queue) => queue.IsFinished() ? "-" : queue.index.ToString();
+                var values = _modelParams.Select(id => id + "=" + live2D.getParamFloat(id).ToString("0.00", CultureInfo.InvariantCulture));
+                var parts = live2D.getModelImpl().getPartsDataList().Select(p => p.getPartsDataID().ToString()).Where(id => live2D.getPartsOpacity(id) > 0f);
+                Engine.Show("screen model", model.gameObject.name + " motion " + Playing(model.motionQueue) + " expression " + Playing(model.faceQueue)
+                    + " " + string.Join(" ", values) + " parts " + string.Join(",", parts));
             }
             // Where the main camera is (pinch zooms it, drag tilts it).
             if (Camera.main != null)

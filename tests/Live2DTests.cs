@@ -88,6 +88,7 @@ namespace Tests
             Assert.Equal(30f, Param("ParamAngleX"), 2);
             Assert.Equal(1f, Param("ParamEyeBallX"), 2);
 
+            Assert.True(_world.Until(() => Param("ParamEyeLOpen") > 0.79f, 10f));   // open, between blinks
             var eyes = new List<float>();
             _world.Until(() => { eyes.Add(Param("ParamEyeLOpen")); return eyes.Min() < 0.01f && eyes.Last() == eyes.Max(); }, 10f);
             Assert.Equal(0.8f, eyes.Max(), 3);

@@ -169,6 +169,9 @@ namespace Tests
             _w.Do("pinch 500");
             Assert.Equal(-3f, camera.position.z, 3);
             _w.Do("drag 0 -2");
+            _w.Do("wait 0.1");   // while the finger moves down, the eyes follow it
+            Assert.True(UnityEngine.Object.FindObjectOfType<Main.Live2D.v2.SimpleModel>().live2DModel.getParamFloat("ParamEyeBallY") < -0.1f);
+            _w.Do("wait 0.5");
             Assert.Equal(0.5f, camera.position.y, 3);
             _w.Do("pinch -5000");
             Assert.Equal(-4f, camera.position.z, 3);

@@ -85,7 +85,9 @@ namespace Start
         static GameObject MakeAgentSelectView()
         {
             var view = new GameObject("AgentSelectView", typeof(AgentSelectView)).GetComponent<AgentSelectView>();
-            Set(view, "_detailCameraDistance", new Vector3(0f, 0f, -2f));
+            // The detail frames the agent so that, as on the stage, a tap at (540, 1440) touches the face and a flick at
+            // (540, 1630) the top of the head.
+            Set(view, "_detailCameraDistance", new Vector3(0f, 0.48f, -2.8f));
             // One slot per agent, named by its id, side by side.
             var slots = Get<Transform>(view, "_actorContainer");
             var masters = AgentMasterRepository.instance.FindAll();

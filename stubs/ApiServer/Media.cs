@@ -9,8 +9,6 @@ namespace ApiServer
 {
     public static class Media
     {
-        private static readonly uint[] _crcTable = _MakeCrcTable();
-
         /// <summary>A stable hash (string.GetHashCode differs per process).</summary>
         public static int Hash(string s)
         {
@@ -95,31 +93,16 @@ namespace ApiServer
             return Png(qr.Width, qr.Height, (x, y) => { var v = qr.Pixels[(y * qr.Width + x) * 4]; return new byte[] { v, v, v, 255 }; });
         }
 
-        /// <summary>8-bit RGBA PNG (colour type 6, filter 0 on every row).</summary>
+        /// <summary>8-bit RGBA PNG, written by StbImageWriteSharp.</summary>
         public static byte[] Png(int width, int height, Func<int, int, byte[]> pixel)
         {
-            var raw = new MemoryStream();
+            var rgba = new byte[width * height * 4];
             for (int y = 0; y < height; y++)
             {
-                raw.WriteByte(0);
-                for (int x = 0; x < width; x++) raw.Write(pixel(x, y), 0, 4);
+                for (int x = 0; x < width; x++) Array.Copy(pixel(x, y), 0, rgba, (y * width + x) * 4, 4);
             }
-            var idat = new MemoryStream();
-            using (var z = new ZLibStream(idat, CompressionLevel.Optimal, true))
-            {
-                raw.Position = 0;
-                raw.CopyTo(z);
-            }
-            var ihdr = new byte[13];
-            _PutBE(ihdr, 0, width);
-            _PutBE(ihdr, 4, height);
-            ihdr[8] = 8;
-            ihdr[9] = 6;
             var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            _Chunk(png, "IHDR", ihdr);
-            _Chunk(png, "IDAT", idat.ToArray());
-            _Chunk(png, "IEND", new byte[0]);
+            new StbImageWriteSharp.ImageWriter().WritePng(rgba, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, png);
             return png.ToArray();
         }
 
@@ -178,41 +161,6 @@ namespace ApiServer
             }
             w.Flush();
             return ms.ToArray();
-        }
-
-        private static void _Chunk(Stream s, string type, byte[] data)
-        {
-            var head = new byte[8];
-            _PutBE(head, 0, data.Length);
-            Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
-            s.Write(head, 0, 8);
-            s.Write(data, 0, data.Length);
-            uint crc = 0xffffffff;
-            for (int i = 4; i < 8; i++) crc = _crcTable[(crc ^ head[i]) & 0xff] ^ (crc >> 8);
-            foreach (byte b in data) crc = _crcTable[(crc ^ b) & 0xff] ^ (crc >> 8);
-            var tail = new byte[4];
-            _PutBE(tail, 0, (int)~crc);
-            s.Write(tail, 0, 4);
-        }
-
-        private static void _PutBE(byte[] b, int at, int v)
-        {
-            b[at] = (byte)(v >> 24);
-            b[at + 1] = (byte)(v >> 16);
-            b[at + 2] = (byte)(v >> 8);
-            b[at + 3] = (byte)v;
-        }
-
-        private static uint[] _MakeCrcTable()
-        {
-            var table = new uint[256];
-            for (uint n = 0; n < 256; n++)
-            {
-                uint c = n;
-                for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xedb88320 ^ (c >> 1) : c >> 1;
-                table[n] = c;
-            }
-            return table;
         }
     }
 }

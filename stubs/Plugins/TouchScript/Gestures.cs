@@ -1,7 +1,8 @@
 // Stand-in for TouchScript (the touch gesture library): the Gesture components the app reads (TapGesture,
 // FlickGesture, TransformGesture) with their events, and ConsoleGestures, through which the start's console
-// performs a tap, a flick or a one-finger drag on the active gestures.
+// performs a tap, a flick or a one-finger drag (over a few frames) on the active gestures.
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace TouchScript.Gestures
@@ -67,12 +68,22 @@ namespace TouchScript.Gestures.TransformGestures
         // The movement of this step, in world units.
         public Vector3 DeltaPosition { get; private set; }
 
-        // One drag: it begins with the whole movement as its first step, then ends with no movement.
-        internal void Drag(Vector2 position, Vector3 delta)
+        // One drag: the finger goes down (began), moves over a few frames (changed, one step a frame) and lets go
+        // (ended). DeltaPosition is the movement of each step in world units; ScreenPosition follows the finger.
+        internal IEnumerator Drag(Vector2 position, Vector2 pixels, Vector3 delta)
         {
+            const int steps = 5;
             ScreenPosition = position;
-            DeltaPosition = delta;
+            DeltaPosition = Vector3.zero;
             SetState(GestureState.Began);
+            for (int i = 1; i <= steps; i++)
+            {
+                yield return null;
+                ScreenPosition = position + pixels * ((float)i / steps);
+                DeltaPosition = delta / steps;
+                SetState(GestureState.Changed);
+            }
+            yield return null;
             DeltaPosition = Vector3.zero;
             SetState(GestureState.Ended);
             SetState(GestureState.Idle);
@@ -105,8 +116,13 @@ namespace TouchScript
 
         public static bool Drag(float dx, float dy)
         {
+            // From the screen centre; the finger moves as far on the screen as the world moves at the actors' plane
+            // (z 0) seen from the main camera.
             var g = First<TransformGesture>();
-            if (g != null) g.Drag(new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector3(dx, dy, 0f));
+            var camera = Camera.main;
+            float halfHeight = camera != null ? Mathf.Abs(camera.transform.position.z) * Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad) : 1f;
+            float pixelsPerUnit = Screen.height / 2f / halfHeight;
+            if (g != null) g.StartCoroutine(g.Drag(new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector2(dx, dy) * pixelsPerUnit, new Vector3(dx, dy, 0f)));
             return g != null;
         }
 

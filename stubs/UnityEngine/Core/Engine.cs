@@ -86,7 +86,7 @@ namespace UnityEngine
         /// <summary>One frame: scene load, Start, Update, coroutines, LateUpdate, posts, end of frame, destroys.</summary>
         public static void Frame()
         {
-            if (_inFrame) return;
+            if (_inFrame || Paused) return;
             _inFrame = true;
             try
             {
@@ -104,9 +104,10 @@ namespace UnityEngine
             finally { _inFrame = false; }
         }
 
-        /// <summary>Runs frames for that many simulated seconds.</summary>
+        /// <summary>Runs frames for that many simulated seconds; while paused the time passes with no frame run.</summary>
         public static void RunFor(float seconds)
         {
+            if (Paused) return;
             var end = Time.unscaledTime + seconds - FrameTime / 2f;
             while (Time.unscaledTime < end && !QuitRequested) { WaitForWork(); Frame(); }
         }
@@ -119,7 +120,7 @@ namespace UnityEngine
             while (true)
             {
                 if (cond()) return true;
-                if (Time.unscaledTime >= end || QuitRequested) return false;
+                if (Time.unscaledTime >= end || QuitRequested || Paused) return false;
                 WaitForWork();
                 Frame();
             }
@@ -176,8 +177,17 @@ namespace UnityEngine
         }
 
         // ---- application events and reset ----
-        /// <summary>Sends OnApplicationPause(paused) to every active component (the app going to the background).</summary>
-        public static void ApplicationPause(bool paused) { Lifecycle.Broadcast("OnApplicationPause", paused, true); }
+        /// <summary>True while the app is in the background: no frames run (no Update, coroutines or timers).</summary>
+        public static bool Paused { get; private set; }
+
+        /// <summary>Sends OnApplicationPause(paused) to every active component (the app going to the background or
+        /// coming back); frames stop while paused.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            if (!paused) Paused = false;
+            Lifecycle.Broadcast("OnApplicationPause", paused, true);
+            Paused = paused;
+        }
         internal static void ApplicationQuit() { Lifecycle.Broadcast("OnApplicationQuit", null, false); }
 
         /// <summary>A clean world for tests: every object destroyed, time at zero, PlayerPrefs reloaded from their file.</summary>
@@ -196,6 +206,7 @@ namespace UnityEngine
             Time.Reset();
             Application.targetFrameRate = -1;
             QuitRequested = false;
+            Paused = false;
             PlayerPrefs.Reload();
             Input.Reset();
         }

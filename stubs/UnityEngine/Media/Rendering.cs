@@ -181,6 +181,9 @@ namespace UnityEngine
 
     public sealed class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
+        // Serialized, so that a copy of a prefab shows the same sprite.
+        Sprite _sprite;
+
+        public Sprite sprite { get { return _sprite; } set { _sprite = value; } }
     }
 }

@@ -47,7 +47,8 @@ namespace UnityEngine.Networking
 
         private protected override string Process(string url)
         {
-            var t = new Texture2D(2, 2);
+            // Named by the last part of its URL, as the console screen shows it.
+            var t = new Texture2D(2, 2) { name = url.Substring(url.LastIndexOf('/') + 1) };
             if (!t.LoadImage(data)) return "Failed to decode the downloaded image (PNG expected)";
             texture = t;
             return null;
