@@ -16,9 +16,9 @@ namespace Tests
 
         void OpenSelect()
         {
-            OverlayFlow.TitleIdle(_w);
-            OverlayFlow.Click(_w, "startButton");
-            OverlayFlow.Expect(_w, "[text navigationText] タクトを見る");
+            _w.TitleIdle();
+            _w.Click("startButton");
+            _w.Wait("[text navigationText] タクトを見る");
             Assert.Contains("[text navigationText] コトハを見る", _w.Screen);
             Assert.NotNull(GameObject.Find("a01").GetComponentInChildren<IActor>());
             Assert.NotNull(GameObject.Find("a02").GetComponentInChildren<IActor>());
@@ -31,8 +31,8 @@ namespace Tests
             var camera = Camera.main.transform;
             var home = camera.position;
             _w.Do("click agentItem 2");
-            OverlayFlow.Expect(_w, "[text nameText] タクト");
-            OverlayFlow.Expect(_w, "* COMPLETE");
+            _w.Wait("[text nameText] タクト");
+            _w.Wait("* COMPLETE");
             Assert.Contains("GetVoiceUseCase : はじめまして。タクトです。よろしく。", _w.Screen);
             Assert.Equal(GameObject.Find("a02").transform.position.x, camera.position.x, 3);
             Assert.True(camera.position.z > home.z);
@@ -66,16 +66,16 @@ namespace Tests
         {
             OpenSelect();
             _w.Do("click agentItem 1");
-            OverlayFlow.Expect(_w, "[text okText] コトハをポケフレにする");
-            OverlayFlow.Click(_w, "okButton");
-            OverlayFlow.Expect(_w, "[dialog] コトハでよろしいですか？ / 決定後の変更はできません。");
+            _w.Wait("[text okText] コトハをポケフレにする");
+            _w.Click("okButton");
+            _w.Wait("[dialog] コトハでよろしいですか？ / 決定後の変更はできません。");
             _w.Do("cancel");
             Assert.True(string.IsNullOrEmpty(new UserStore().LoadOrCreate().mainAgentId));
             _w.Do("click okButton");
             _w.Do("ok");
-            OverlayFlow.Expect(_w, "[text agentMessage] 選んでくれてありがとう！");
-            OverlayFlow.Expect(_w, "[text agentMessage] これからよろしくね！");
-            OverlayFlow.Expect(_w, "[scene] StageScene");
+            _w.Wait("[text agentMessage] 選んでくれてありがとう！");
+            _w.Wait("[text agentMessage] これからよろしくね！");
+            _w.Wait("[scene] StageScene");
             Assert.Equal("a01", new UserStore().LoadOrCreate().mainAgentId);
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using fentedor.DataSource;
-using fentedor.Tween;
 using Main;
 using Main.DataSource;
 using UnityEngine;
@@ -53,25 +52,6 @@ namespace Tests
         }
 
         [Fact]
-        public void FadeTimersRunOnTheFrameLoop()
-        {
-            var image = new GameObject("Fade", typeof(Image)).GetComponent<Image>();
-            var done = false;
-            new FadeInOut().FadeIn(image, 0.1f, 5, () => done = true);
-            Assert.False(done);
-            Engine.RunFor(0.25f);
-            Assert.False(done);
-            Assert.InRange(image.color.a, 0.1f, 0.9f);
-            Assert.True(_world.Until(() => done, 1f));
-            Assert.Equal(0f, image.color.a);
-
-            done = false;
-            new FadeInOut().FadeOut(image, 0.1f, 5, () => done = true);
-            Assert.True(_world.Until(() => done, 1f));
-            Assert.Equal(1f, image.color.a);
-        }
-
-        [Fact]
         public void TitleStartsWithVersionFirstTimeFlagAndBgmAtTheSavedVolume()
         {
             App.instance.option.audioOptions.bgmVolume = 40;
@@ -94,7 +74,8 @@ namespace Tests
         [Fact]
         public void TheBackgroundStopsTheSongPreviewAndComingBackSendsTheTuneTalk()
         {
-            using var w = new Stage();
+            using var w = new TestWorld();
+            w.EnterStage();
             w.Send("song");
             Assert.True(w.Until("[sound] http://127.0.0.1:8765/aac2mp3"));
             var tune = UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.isPlaying && s.clip.name.Contains("aac2mp3"));

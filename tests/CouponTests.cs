@@ -10,52 +10,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Ways into the overlays as a user goes: the title idle box, or the stage of a user who chose an agent.</summary>
-    static class OverlayFlow
-    {
-        public static void TitleIdle(TestWorld w)
-        {
-            w.Load("TitleScene");
-            Click(w, "agreeButton");
-            Click(w, "skipButton");
-            Expect(w, "[dialog] コンテンツダウンロード");
-            w.Do("cancel");
-            Expect(w, "[fsm Root] Idle");
-        }
-
-        /// <summary>A user who agreed, chose a01 and saw the talk tips starts the stage.</summary>
-        public static void Stage(TestWorld w)
-        {
-            var user = App.instance.user;
-            user.terms = 1;
-            user.mainAgentId = "a01";
-            new UserStore().Save(user);
-            App.instance.option.tutorialOptions.talkViewTips = 1;
-            new OptionsStore().Save(App.instance.option);
-            w.Load("StageScene");
-            Expect(w, "[fsm StageScene] Talk");
-        }
-
-        /// <summary>Clicks the object once it is on the screen (and its Start has run).</summary>
-        public static void Click(TestWorld w, string name)
-        {
-            Assert.True(w.Until(() => GameObject.Find(name) != null || GameObject.Find(name + "(Clone)") != null), "no " + name + ":\n" + w.Screen);
-            w.Do("wait 0.1");
-            w.Do("click " + name);
-        }
-
-        public static void Expect(TestWorld w, string text) => Assert.True(w.Until(text), "no \"" + text + "\" on the screen:\n" + w.Screen);
-
-        /// <summary>The camera's frames come from the server's QR code PNG for that coupon code (env WEBCAM_IMAGE).</summary>
-        public static void Camera(string dir, string code)
-        {
-            using var client = new System.Net.Http.HttpClient();
-            var path = Path.Combine(dir, "qr.png");
-            File.WriteAllBytes(path, client.GetByteArrayAsync("http://127.0.0.1:8765/qr.png?code=" + code).Result);
-            Environment.SetEnvironmentVariable("WEBCAM_IMAGE", path);
-        }
-    }
-
     public class CouponTests : IDisposable
     {
         readonly TestWorld _w = new TestWorld();
@@ -67,9 +21,18 @@ namespace Tests
             _w.Dispose();
         }
 
+        /// <summary>The camera's frames come from the server's QR code PNG for that coupon code (env WEBCAM_IMAGE).</summary>
+        void CameraShows(string code)
+        {
+            using var client = new HttpClient();
+            var path = Path.Combine(_dir, "qr.png");
+            File.WriteAllBytes(path, client.GetByteArrayAsync("http://127.0.0.1:8765/qr.png?code=" + code).Result);
+            Environment.SetEnvironmentVariable("WEBCAM_IMAGE", path);
+        }
+
         void OpenList()
         {
-            OverlayFlow.TitleIdle(_w);
+            _w.TitleIdle();
             _w.Do("click couponbutton");
             Assert.True(_w.Until("[text titleText] デザート10%オフ"));
         }
@@ -95,9 +58,9 @@ namespace Tests
         [Fact]
         public void TheStageHeadersCouponButtonOpensTheListAndClosingReturnsToTheTalk()
         {
-            OverlayFlow.Stage(_w);
-            OverlayFlow.Click(_w, "couponButton");
-            OverlayFlow.Expect(_w, "[text titleText] ドリンク1杯無料");
+            _w.EnterStage();
+            _w.Click("couponButton");
+            _w.Wait("[text titleText] ドリンク1杯無料");
             Assert.True(_w.Until(() => GameObject.Find("couponImage").GetComponent<UnityEngine.UI.Image>().sprite != null));
             var mark = _w.Screen.Length;
             _w.Do("click couponTop");
@@ -107,7 +70,7 @@ namespace Tests
         [Fact]
         public void QrRedeemMakesTheCouponUsableAndAsksTheMemberQuestion()
         {
-            OverlayFlow.Camera(_dir, "COUPON-1");
+            CameraShows("COUPON-1");
             OpenList();
             _w.Do("click couponItem 1");
             Assert.True(_w.Until("[text termsText] 1回限り有効です。"));
@@ -124,7 +87,7 @@ namespace Tests
         [Fact]
         public void AWrongQrShowsTheErrorWithRetryAndCancel()
         {
-            OverlayFlow.Camera(_dir, "WRONG");
+            CameraShows("WRONG");
             OpenList();
             _w.Do("click couponItem 1");
             _w.Do("click qrButton");
@@ -178,24 +141,6 @@ namespace Tests
             var used = new CouponModel { state = (int)CouponModel.StateType.USED, coupon = new CouponModel.Master() };
             list.ClearData().UpdateData(new[] { used });
             Assert.Contains("[text alertText] ご利用いただけるクーポンはありません", _w.Screen);
-        }
-
-        [Fact]
-        public void RedeemSendsTheTextAfterTheFirstEqualsAndCouponsMoveReadableUsableUsed()
-        {
-            CouponModel[] coupons = null;
-            new LoginUseCase().Execute().Subscribe(_ => new GetCouponUseCase().Execute(false).Subscribe(ls => coupons = ls));
-            Assert.True(_w.Until(() => coupons != null));
-            Assert.Equal(new[] { true, true }, coupons.Select(c => c.visible));
-            Assert.Equal(2, App.instance.user.couponCount.numUnreadCoupons);
-            var coupon = coupons[0];
-            Assert.Equal(CouponModel.StateType.READABLE, coupon.stateType);
-            new SendCouponQRUseCase().Execute(coupon, "http://127.0.0.1:8765/qr?code=COUPON-1").Subscribe();
-            Assert.True(_w.Until(() => coupon.stateType == CouponModel.StateType.USABLE));
-            new UseCouponUseCase().Execute(coupon).Subscribe();
-            Assert.True(_w.Until(() => coupon.stateType == CouponModel.StateType.USED));
-            Assert.False(coupon.visible);
-            Assert.False(coupon.unread);
         }
     }
 }

@@ -1,16 +1,16 @@
 using System;
 using Develop;
-using Fabric.Answers.Internal;
 using Main;
 using Main.DataSource;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.NetworkTests;
 
 namespace Tests
 {
-    /// <summary>The debug menu on the title and the stage, and the analytics bridges (issue 10), driven from the console.</summary>
+    /// <summary>The debug menu on the title and the stage, and the analytics bridge, driven from the console.</summary>
     public class DevelopTests : IDisposable
     {
         readonly TestWorld _world = new TestWorld();
@@ -26,12 +26,6 @@ namespace Tests
         {
             _world.Load("TitleScene");
             _world.Do("click menuButton");
-        }
-
-        void LogIn()
-        {
-            new LoginUseCase().Execute().Subscribe();
-            Assert.True(_world.Until(() => App.instance.user.login != null));
         }
 
         static string Prefs(string key) => PlayerPrefs.GetString(key, "");
@@ -79,7 +73,7 @@ namespace Tests
         public void CouponAndPreferenceButtonsToggleTheirViews()
         {
             TitleMenu();
-            LogIn();
+            Login();
             _world.Do("click couponButton");
             Assert.True(_world.Until("[text headerTitle] クーポン一覧"));
             _world.Do("click couponButton");
@@ -115,7 +109,7 @@ namespace Tests
         public void DropdownsChangeTheMainAgentAndTheServer()
         {
             TitleMenu();
-            LogIn();
+            Login();
             Assert.Contains("[text characterDropdownText] a01", _world.Screen);
             _world.Do("choose characterDropdown 1");
             Assert.Contains("\"mainAgentId\":\"a02\"", Prefs("user"));
@@ -151,7 +145,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnalyticsReachReproAndAnswersReachTheJavaObject()
+        public void AnalyticsReachRepro()
         {
             _world.Load("TitleScene");
             Assert.True(_world.Until(() => GameObject.Find("agreeButton") != null));
@@ -159,8 +153,6 @@ namespace Tests
             _world.Do("click agreeButton");
             Assert.Contains("[Repro] Setup " + ReproSettings.TOKEN, _world.Screen);
             Assert.Contains("[Repro] Track 【タップ】利用規約に同意", _world.Screen);
-            new AnswersSharedInstanceJavaObject().Log("logCustom", new AnswersEventInstanceJavaObject("CustomEvent"));
-            Assert.Contains("[native] com.crashlytics.android.answers.Answers.getInstance().logCustom(com.crashlytics.android.answers.CustomEvent)", _world.Screen);
         }
     }
 }

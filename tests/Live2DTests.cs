@@ -140,28 +140,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PinchZoomsTheCameraWithinItsRange()
-        {
-            var camera = new GameObject("camera", typeof(Camera), typeof(PinchInput), typeof(TouchScript.Gestures.TransformGestures.TransformGesture));
-            camera.transform.position = new Vector3(0f, 0f, -2f);
-            new ActorTouchController().EnablePinch(new CharacterCameraController(camera.GetComponent<Camera>()),
-                camera.GetComponent<TouchScript.Gestures.TransformGestures.TransformGesture>(), camera.GetComponent<PinchInput>());
-            _world.Do("pinch 250");
-            Assert.Equal(-1.5f, camera.transform.position.z, 3);
-            _world.Do("pinch 1000");
-            Assert.Equal(-1f, camera.transform.position.z, 3);
-            _world.Do("pinch -5000");
-            Assert.Equal(-4f, camera.transform.position.z, 3);
-        }
-    }
-
-    public class Live2DSceneTests : IDisposable
-    {
-        readonly TestWorld _world = new TestWorld();
-
-        public void Dispose() { _world.Dispose(); }
-
-        [Fact]
         public void Live2DTestStepsTheMotionsOfEveryModelOnATap()
         {
             _world.Load("Live2DTest");

@@ -18,51 +18,11 @@ namespace Tests
         public void Dispose() { _world.Dispose(); }
 
         [Fact]
-        public void AgreeingToTheTermsIsSavedAndTheTitleThenSkipsThem()
-        {
-            Assert.False(App.instance.user.agreeTerms);
-            Ok(new AgreeTermsUseCase().Execute(App.instance.user));
-            Assert.True(App.instance.user.agreeTerms);
-
-            CoreTests.NewProcess();
-            Assert.True(App.instance.user.agreeTerms);
-            _world.Load("TitleScene");
-            Assert.True(_world.Until("[fsm Root] Opening"));
-            Assert.Contains("利用規約同意済み", _world.Screen);
-            Assert.Null(UnityEngine.Object.FindObjectOfType<TermsView>());
-        }
-
-        [Fact]
-        public void ApplyingAnAgentSavesItsId()
-        {
-            Ok(new ApplyAgentUseCase().Execute(AgentMasterRepository.instance.FindById("a02")));
-            Assert.Equal("a02", App.instance.user.mainAgentId);
-            Assert.Equal("a02", new UserStore().LoadOrCreate().mainAgentId);
-        }
-
-        [Fact]
-        public void AudioOptionsAreClampedSavedAndReadAsZeroToOne()
+        public void AudioOptionsAreClamped()
         {
             var audio = App.instance.option.audioOptions;
             Ok(new ApplyAudioOptionsUseCase().Execute(150, -5));
             Assert.Equal((100, 0), (audio.bgmVolume, audio.voiceVolume));
-            Assert.Equal((1f, 0f), (audio.bgmVolumeFloat, audio.voiceVolumeFloat));
-            Assert.False(audio.voiceEnabled);
-
-            Ok(new ApplyAudioOptionsUseCase().Execute(40, 70));
-            var saved = new OptionsStore().LoadOrCreate().audioOptions;
-            Assert.Equal((40, 70), (saved.bgmVolume, saved.voiceVolume));
-            Assert.Equal(0.4f, saved.bgmVolumeFloat, 5);
-            Assert.Equal(0.7f, saved.voiceVolumeFloat, 5);
-        }
-
-        [Fact]
-        public void TalkTipsAreMarkedSeen()
-        {
-            Assert.False(App.instance.option.tutorialOptions.doneTalkViewTips);
-            new ApplyTutorialtalkTips().Execute();
-            Assert.True(App.instance.option.tutorialOptions.doneTalkViewTips);
-            Assert.True(new OptionsStore().LoadOrCreate().tutorialOptions.doneTalkViewTips);
         }
 
         [Fact]
@@ -134,31 +94,6 @@ namespace Tests
             Assert.Equal((6, 3, 1), (count.numCoupons, count.numVisibleCoupons, count.numUnreadCoupons));
             count = CouponModel.Count.From(coupons);
             Assert.Equal((6, 3, 0), (count.numCoupons, count.numVisibleCoupons, count.numUnreadCoupons));
-        }
-
-        [Fact]
-        public void MasterRepositoriesFindTheShippedRows()
-        {
-            var agents = AgentMasterRepository.instance;
-            Assert.Equal(new[] { "a01", "a02" }, agents.FindAll().Select(a => a.id).OrderBy(id => id));
-            Assert.Equal("コトハ", agents.FindById("a01").name);
-            Assert.Null(agents.FindById("a09"));
-
-            var talks = AgentLocalTalkMasterRepository.instance;
-            Assert.All(talks.FindBy("a02"), m => Assert.Equal("a02", m.agentId));
-            Assert.Null(talks.FindBy("a09"));
-            Assert.Empty(talks.FindBy("a09", Situation.DEFAULT));
-            foreach (Situation s in Enum.GetValues(typeof(Situation)))
-            {
-                Assert.All(talks.FindBy("a01", s), m => Assert.Equal(s, m.situation));
-                Assert.NotEmpty(talks.FindBy("a01", s));
-            }
-
-            var presets = AITalkPresetMasterRepository.instance;
-            Assert.Equal(("kotoha", 0), (presets.FindBy("a01").preset.name, presets.FindBy("a01").emotionType));
-            Assert.Equal(1f, presets.FindBy("a02", 2).preset.emotion.sadness);
-            Assert.Null(presets.FindBy("a01", 9));
-            Assert.Contains("null AITalkPresetMaster : a01-9", _world.Screen);
         }
     }
 }

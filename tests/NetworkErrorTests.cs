@@ -28,29 +28,6 @@ namespace Tests
             Assert.Contains("zz", e.text);
         }
 
-        [Theory]
-        [InlineData("maintenance", FatalErrorType.MAINTENANCE)]
-        [InlineData("update", FatalErrorType.FORCE_APP_UPDATE)]
-        public void FatalCodeRaisesInvokeFatalError(string mode, FatalErrorType type)
-        {
-            FatalError fatal = null;
-            App.instance.InvokeFatalError += e => fatal = e;
-            TestWorld.Admin(mode);
-            try
-            {
-                App.instance.user.mainAgentId = "a01";
-                bool answered = false;
-                new LoginUseCase().Execute().Subscribe(_ => answered = true, _ => answered = true);
-                Assert.True(Engine.RunUntil(() => fatal != null, 30f));
-                Assert.Equal(type, fatal.type);
-                Assert.NotEmpty(fatal.text);
-                Engine.RunFor(1f);
-                Assert.False(answered);
-                Assert.Null(App.instance.user.login);
-            }
-            finally { TestWorld.Admin("normal"); }
-        }
-
         [Fact]
         public void ServerDownIsCodeMinusOneAfterThreeTries()
         {

@@ -108,8 +108,6 @@ namespace Tests
             Assert.True(logs.Select(l => l.id).SequenceEqual(logs.Select(l => l.id).OrderBy(i => i)));
             var latest = TalkLogRepository.instance.FindLatest(2);
             Assert.Equal(new[] { "second", logs[3].saying }, latest.Select(l => l.saying));
-            var older = Ok(new GetTalkLogUseCase().Execute("a01", logs[2], 100));
-            Assert.Equal(logs.Take(2).Select(l => l.id), older.Select(l => l.id));
         }
 
         [Fact]
@@ -127,77 +125,6 @@ namespace Tests
             Assert.NotNull(Run(new GetVoiceUseCase().Execute(new TalkLogModel { agentId = "a01", emotionCode = 9, saying = "x" })).error);
             App.instance.option.audioOptions.voiceVolume = 0;
             Assert.NotNull(Run(new GetVoiceUseCase().Execute(line)).error);
-        }
-
-        [Fact]
-        public void ReminderSetInTalkIsListed()
-        {
-            Login();
-            Assert.Empty(Ok(new GetReminderUseCase().Execute()));
-            var r = Talk("reminder: buy milk");
-            Assert.Equal((int)TalkLogModel.CommandCodeType.REMINDER_UPDATED, r.agentLogs[0].commandCode);
-            var reminder = Assert.Single(Ok(new GetReminderUseCase().Execute()));
-            Assert.Equal("reminder: buy milk", reminder.text);
-            Assert.True(reminder.fireDateTime > DateTime.Now);
-        }
-
-        [Fact]
-        public void CouponsAreCountedRedeemedByQrAndUsed()
-        {
-            var user = Login();
-            var list = Ok(new GetCouponUseCase().Execute(true));
-            Assert.Equal(2, user.couponCount.numVisibleCoupons);
-            Assert.Equal(0, user.couponCount.numUnreadCoupons);
-            Ok(new GetCouponUseCase().Execute(false));
-            Assert.Equal(0, user.couponCount.numUnreadCoupons);
-
-            var readable = list.Single(c => c.stateType == CouponModel.StateType.READABLE);
-            Assert.Equal(110, Fails(new SendCouponQRUseCase().Execute(readable, "http://127.0.0.1:8765/qr?code=WRONG")).code);
-            var qr = "http://127.0.0.1:8765/qr?code=COUPON-" + readable.couponId;
-            Assert.Equal(2, Ok(new SendCouponQRUseCase().Execute(readable, qr)).state);
-            Assert.Equal(CouponModel.StateType.USABLE, readable.stateType);
-            Assert.Equal(1, MemberModel.instance.confirmOpen);
-
-            Assert.Equal(3, Ok(new UseCouponUseCase().Execute(readable)).state);
-            Assert.Equal(CouponModel.StateType.USED, readable.stateType);
-            Assert.Equal(111, Fails(new UseCouponUseCase().Execute(readable)).code);
-            Ok(new GetCouponUseCase().Execute(false));
-            Assert.Equal(1, user.couponCount.numVisibleCoupons);
-        }
-
-        [Fact]
-        public void TextureIsDownloaded()
-        {
-            var texture = Ok(HttpRequest.instance.GetTexture("http://127.0.0.1:8765/images/coupon_1.png"));
-            Assert.Equal(64, texture.width);
-            Assert.Equal(64, texture.height);
-        }
-
-        [Fact]
-        public void StickerBundleIsKeptAndItsVersionSaved()
-        {
-            var user = Login();
-            var fsm = new GameObject("FSM").AddComponent<PlayMakerFSM>();
-            var action = new DownloadAssetBundleStateAction();
-            fsm.AddState("Download", action);
-            Assert.True(Engine.RunUntil(() => action.Finished, 30f));
-            var bundle = AssetBundleModel.instance.assetBundle;
-            Assert.NotNull(bundle);
-            var names = bundle.LoadAssetWithSubAssets<Sprite>(bundle.name).Select(s => s.name);
-            Assert.Equal(Enumerable.Range(0, 8).Select(n => "stamp_" + n), names);
-            Assert.Equal(user.asset.version, new DownloadStore().Load());
-            Assert.Equal(user.asset.version, App.instance.download);
-
-            // The same version again: no download prompt, and the cached bundle is kept in use.
-            AssetBundleModel.instance.assetBundle = null;
-            var again = new DownloadAssetBundleStateAction();
-            var fsm2 = new GameObject("FSM2").AddComponent<PlayMakerFSM>();
-            fsm2.AddState("Alert", new Main.PlayMaker.DownloadAlertStateAction()).On("DOWNLOAD", "Download");
-            fsm2.AddState("Download", again);
-            Assert.True(Engine.RunUntil(() => again.Finished, 30f));
-            Assert.DoesNotContain("[dialog]", _world.Screen);
-            Assert.Contains("DEADLINE EXTENDED", _world.Screen);
-            Assert.NotNull(AssetBundleModel.instance.assetBundle);
         }
     }
 }

@@ -14,9 +14,9 @@ namespace Tests
 
         void OpenPreferences()
         {
-            OverlayFlow.Stage(_w);
-            OverlayFlow.Click(_w, "preferenceButton");
-            OverlayFlow.Expect(_w, "[text headerTitle] 設定");
+            _w.EnterStage();
+            _w.Click("preferenceButton");
+            _w.Wait("[text headerTitle] 設定");
         }
 
         [Fact]
@@ -25,8 +25,8 @@ namespace Tests
             OpenPreferences();
             var bgm = GameObject.Find("StageScene").GetComponent<AudioSource>();
             Assert.Equal(0.8f, bgm.volume, 3); // the stage's BGM at the saved 80
-            OverlayFlow.Click(_w, "preferenceItem");
-            OverlayFlow.Expect(_w, "[text bgmValue] 80");
+            _w.Click("preferenceItem");
+            _w.Wait("[text bgmValue] 80");
             Assert.Contains("[text voiceValue] 100", _w.Screen);
             _w.Do("slide bgmSlider 150");
             Assert.Contains("[text bgmValue] 100", _w.Screen);
@@ -48,12 +48,12 @@ namespace Tests
         {
             OpenPreferences();
             _w.Do("click preferenceItem 2");
-            OverlayFlow.Expect(_w, "[web]   2025-06-01 10:00:00 スタンプを8種類追加しました");
-            OverlayFlow.Click(_w, "webBack");
+            _w.Wait("[web]   2025-06-01 10:00:00 スタンプを8種類追加しました");
+            _w.Click("webBack");
             _w.Do("wait 0.1");
             Assert.Null(GameObject.Find("webBack"));
             _w.Do("click preferenceItem 4");
-            OverlayFlow.Expect(_w, "[web] http://127.0.0.1:8765/policy");
+            _w.Wait("[web] http://127.0.0.1:8765/policy");
             _w.Do("click webBack");
             var mark = _w.Screen.Length;
             _w.Do("click preferenceBack");

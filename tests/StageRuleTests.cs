@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Main;
@@ -7,8 +8,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The rules the stage's talk rests on: the talk queue, the end-of-talk order, the interval timer.</summary>
-    public class StageRuleTests : StageWorld
+    public class StageRuleTests : IDisposable
     {
+        readonly TestWorld _w = new TestWorld();
+
+        public void Dispose() { _w.Dispose(); }
+
         [Fact]
         public void TheQueueKeepsOnlyAgentLinesAndGivesOnePerNext()
         {
@@ -30,10 +35,10 @@ namespace Tests
             var ids = new List<string>();
             foreach (var text in texts)
             {
-                Say("reminder " + text);
-                Wait(() => Regex.IsMatch(_w.Screen, "\"id\":[0-9]+,\"title\":\"リマインダー\",\"text\":\"reminder " + text + "\""));
+                _w.Say("reminder " + text);
+                _w.Wait(() => Regex.IsMatch(_w.Screen, "\"id\":[0-9]+,\"title\":\"リマインダー\",\"text\":\"reminder " + text + "\""));
                 ids.Add(Regex.Match(_w.Screen, "\"id\":([0-9]+),\"title\":\"リマインダー\",\"text\":\"reminder " + text + "\"").Groups[1].Value);
-                Wait(() => Usable("sendButton"));
+                _w.Wait(() => TestWorld.Usable("sendButton"));
             }
             return ids.ToArray();
         }
@@ -43,9 +48,9 @@ namespace Tests
         [Fact]
         public void ALineEndsWithItsLogThenItsCommand()
         {
-            Enter();
-            Say("reminder 歯医者");
-            Wait("* ReminderUpdatedCommand");
+            _w.EnterStage();
+            _w.Say("reminder 歯医者");
+            _w.Wait("* ReminderUpdatedCommand");
             var s = _w.Screen;
             int logged = s.IndexOf("[text agentMessage] 1分後にお知らせするね。");
             Assert.True(logged > 0 && logged < s.IndexOf("POST : http://127.0.0.1:8765/api/reminder"));
@@ -54,15 +59,15 @@ namespace Tests
         [Fact]
         public void AReminderArrivingDuringAReplyWaitsUntilItsLastLine()
         {
-            Enter();
+            _w.EnterStage();
             var ids = Reminders("A", "B");
-            Say("hello");
+            _w.Send("hello");
             Notify(ids[0]);   // queued while the talk is requested
             Notify(ids[1]);
-            Wait("\"reminderIds\":[" + ids[0] + "," + ids[1] + "]");
-            Wait("GetVoiceUseCase : リマインダーの時間だよ。reminder A");
+            _w.Wait("\"reminderIds\":[" + ids[0] + "," + ids[1] + "]");
+            _w.Wait("GetVoiceUseCase : リマインダーの時間だよ。reminder A");
             Notify(ids[0]);   // during the first of the two lines
-            Wait(() => Regex.Matches(_w.Screen, "\\[text agentMessage\\] リマインダーの時間だよ。").Count == 3);
+            _w.Wait(() => Regex.Matches(_w.Screen, "\\[text agentMessage\\] リマインダーの時間だよ。").Count == 3);
             var s = _w.Screen;
             int a = s.IndexOf("[text agentMessage] リマインダーの時間だよ。reminder A"), b = s.IndexOf("[text agentMessage] リマインダーの時間だよ。reminder B");
             Assert.True(s.IndexOf("GetVoiceUseCase : リマインダーの時間だよ。reminder B") < a);   // the next line first
@@ -73,12 +78,12 @@ namespace Tests
         [Fact]
         public void TheIntervalTimerStartsAgainAtTheEndOfEachTalk()
         {
-            Enter(interval: 10);
-            Say("hello");
-            Wait("[text agentMessage] 「hello」だね。");
+            _w.EnterStage(interval: 10);
+            _w.Say("hello");
+            _w.Wait("[text agentMessage] 「hello」だね。");
             _w.Do("wait 9");
             Assert.DoesNotContain("* Interval Talk", _w.Screen);
-            Wait("* Interval Talk : 10[sec]", 3f);
+            _w.Wait("* Interval Talk : 10[sec]", 3f);
         }
     }
 }

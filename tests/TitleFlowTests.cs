@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
 using UnityEngine;
@@ -16,40 +15,17 @@ namespace Tests
 
         static string State => GameObject.Find("Root")?.GetComponent<PlayMakerFSM>().ActiveStateName;
 
-        void Wait(Func<bool> cond, float seconds = 30f) { Assert.True(_w.Until(cond, seconds), "waited in vain; screen:\n" + _w.Screen); }
-
-        void Wait(string text) { Wait(() => _w.Screen.Contains(text)); }
-
-        /// <summary>Clicks the object once it is shown and a moment has passed, as a person does.</summary>
-        void Click(string name)
-        {
-            Wait(() => GameObject.Find(name) != null);
-            _w.Do("wait 0.2");
-            _w.Do("click " + name);
-        }
-
-        void WaitState(string state, float seconds = 30f) { Wait(() => State == state, seconds); }
-
-        int Count(string text) => Regex.Matches(_w.Screen, Regex.Escape(text)).Count;
+        void WaitState(string state, float seconds = 30f) { _w.Wait(() => State == state, seconds); }
 
         void ToOpening()
         {
             _w.Load("TitleScene");
-            Wait(() => GameObject.Find("agreeButton") != null || State == "Opening");
+            _w.Wait(() => GameObject.Find("agreeButton") != null || State == "Opening");
             if (State == "Terms")
             {
-                Click("agreeButton");
+                _w.Click("agreeButton");
             }
             WaitState("Opening");
-        }
-
-        void ToIdle()
-        {
-            ToOpening();
-            Click("skipButton");
-            Wait("[dialog] コンテンツダウンロード");
-            _w.Do("cancel");
-            WaitState("Idle");
         }
 
         [Fact]
@@ -58,21 +34,21 @@ namespace Tests
             _w.Load("TitleScene");
             WaitState("Terms");
             Assert.Contains("[fsm Root] Splash", _w.Screen);
-            Wait("[sound] bgmAudioClip");
-            Click("termsButton");
-            Wait("[web] http://127.0.0.1:8765/terms");
-            Click("webBack");
+            _w.Wait("[sound] bgmAudioClip");
+            _w.Click("termsButton");
+            _w.Wait("[web] http://127.0.0.1:8765/terms");
+            _w.Click("webBack");
             Assert.Null(GameObject.Find("webBack"));
-            Click("policyButton");
-            Wait("[web] http://127.0.0.1:8765/policy");
-            Click("webBack");
-            Click("agreeButton");
+            _w.Click("policyButton");
+            _w.Wait("[web] http://127.0.0.1:8765/policy");
+            _w.Click("webBack");
+            _w.Click("agreeButton");
             WaitState("Opening");
             Assert.Null(GameObject.Find("agreeButton"));
             Assert.Contains("\"terms\":1", PlayerPrefs.GetString("user"));
 
             _w.Load("TitleScene");
-            Wait("* 利用規約同意済み");
+            _w.Wait("* 利用規約同意済み");
             WaitState("Opening");
         }
 
@@ -98,84 +74,84 @@ namespace Tests
             try
             {
                 ToOpening();
-                Click("skipButton");
-                Wait("[dialog] 通信に失敗しました");
+                _w.Click("skipButton");
+                _w.Wait("[dialog] 通信に失敗しました");
                 Assert.NotNull(GameObject.Find("LoadingImage"));
             }
             finally { settings.baseUrl = baseUrl; }
             _w.Do("ok");
-            Wait("[dialog] コンテンツダウンロード");
-            Assert.Equal(2, Count("[fsm Root] Login"));
+            _w.Wait("[dialog] コンテンツダウンロード");
+            Assert.Equal(2, _w.Count("[fsm Root] Login"));
             Assert.NotNull(App.instance.user.login);
         }
 
         [Fact]
         public void StickerPromptCancelGoesOnOkDownloadsAndSavesAndTheSameVersionAsksNoMore()
         {
-            ToIdle();
+            _w.TitleIdle();
             Assert.Equal(0, new DownloadStore().Load());
 
             ToOpening();
-            Click("skipButton");
-            Wait(() => Count("[dialog] コンテンツダウンロード") == 2);
+            _w.Click("skipButton");
+            _w.Wait(() => _w.Count("[dialog] コンテンツダウンロード") == 2);
             _w.Do("ok");
             WaitState("Idle");
             Assert.Equal(1, new DownloadStore().Load());
             Assert.NotEmpty(AssetBundleModel.instance.assetBundle.LoadAssetWithSubAssets<Sprite>("stamp_1"));
 
             ToOpening();
-            Click("skipButton");
+            _w.Click("skipButton");
             WaitState("Idle");
-            Assert.Equal(2, Count("[dialog] コンテンツダウンロード"));
+            Assert.Equal(2, _w.Count("[dialog] コンテンツダウンロード"));
         }
 
         [Fact]
         public void IdleBoxNewsBadgeNewsPageCouponListAndStart()
         {
-            ToIdle();
-            Wait("[text numberText] NEW");
-            Click("webBack");
-            Click("newsbutton");
+            _w.TitleIdle();
+            _w.Wait("[text numberText] NEW");
+            _w.Click("webBack");
+            _w.Click("newsbutton");
             Assert.Matches("^20[0-9]{12}$", new NewsStore().Load());
             Assert.Null(GameObject.Find("numberText"));
-            Wait(() => Count("[web] http://127.0.0.1:8765/news") == 2);
-            Click("webBack");
+            _w.Wait(() => _w.Count("[web] http://127.0.0.1:8765/news") == 2);
+            _w.Click("webBack");
 
-            Click("couponbutton");
-            Wait("[text headerTitle] クーポン一覧");
+            _w.Click("couponbutton");
+            _w.Wait("[text headerTitle] クーポン一覧");
             Assert.Equal("Coupon", State);
-            Click("couponTop");
+            _w.Click("couponTop");
             WaitState("Idle");
 
-            Click("startButton");
+            _w.Click("startButton");
             WaitState("AgentSelect");
             Assert.Null(GameObject.Find("startButton"));
 
             ToOpening();   // a second start: no news since the last login, so no news page
-            Click("skipButton");
-            Wait(() => Count("[dialog] コンテンツダウンロード") == 2);
+            _w.Click("skipButton");
+            _w.Wait(() => _w.Count("[dialog] コンテンツダウンロード") == 2);
             _w.Do("cancel");
             WaitState("Idle");
-            Assert.Equal(2, Count("[web] http://127.0.0.1:8765/news"));
+            Assert.Equal(2, _w.Count("[web] http://127.0.0.1:8765/news"));
         }
 
         [Fact]
         public void StartLogsInAgainWhenLoggedOutAndGoesToTheStageWithAMainAgent()
         {
-            ToIdle();
-            Click("webBack");
+            _w.TitleIdle();
+            _w.Click("webBack");
             App.instance.user.login = null;
-            Click("startButton");
-            Wait(() => Count("[dialog] コンテンツダウンロード") == 2);
-            Assert.Equal(2, Count("POST : http://127.0.0.1:8765/api/login"));
+            _w.Click("startButton");
+            _w.Wait(() => _w.Count("[dialog] コンテンツダウンロード") == 2);
+            Assert.Equal(2, _w.Count("POST : http://127.0.0.1:8765/api/login"));
             _w.Do("cancel");
             WaitState("Idle");
 
             App.instance.user.mainAgentId = "a01";
-            Click("startButton");
-            Wait("[scene] StageScene");
+            _w.Click("startButton");
+            _w.Wait("[scene] StageScene");
             Assert.Contains("[fsm Root] GoStage", _w.Screen);
-            Wait("StartUp : 1");
+            _w.Wait("StartUp : 1");
         }
 
         [Fact]
@@ -185,13 +161,13 @@ namespace Tests
             try
             {
                 ToOpening();
-                Click("skipButton");
-                Wait(() => PlatformDialog.Showing != null);
+                _w.Click("skipButton");
+                _w.Wait(() => PlatformDialog.Showing != null);
                 _w.Do("ok");
                 WaitState("Maintenance");
                 Assert.Null(GameObject.Find("LoadingImage"));
                 _w.Do("ok");
-                Wait("[fsm Root] MaintenanceLoop");
+                _w.Wait("[fsm Root] MaintenanceLoop");
                 Assert.Equal("Maintenance", State);
                 Assert.StartsWith("メンテナンス中です", PlatformDialog.Showing);
             }
@@ -205,11 +181,11 @@ namespace Tests
             try
             {
                 ToOpening();
-                Click("skipButton");
-                Wait(() => PlatformDialog.Showing != null);
+                _w.Click("skipButton");
+                _w.Wait(() => PlatformDialog.Showing != null);
                 _w.Do("ok");
                 WaitState("ForceUpdate");
-                Wait("[web] http://www.store.example/");
+                _w.Wait("[web] http://www.store.example/");
                 Assert.Null(GameObject.Find("webBack"));
             }
             finally { TestWorld.Admin("normal"); }
@@ -218,17 +194,17 @@ namespace Tests
         [Fact]
         public void FatalErrorInTheStageLogsOutAndLoadsTheTitle()
         {
-            OverlayFlow.Stage(_w);
+            _w.EnterStage();
             TestWorld.Admin("maintenance");
             try
             {
                 _w.Do("type inputField hello");
-                Click("sendButton");
-                Wait("[scene] TitleScene");
+                _w.Click("sendButton");
+                _w.Wait("[scene] TitleScene");
                 Assert.Null(App.instance.user.login);
                 WaitState("Opening");
-                Click("skipButton");
-                Wait(() => PlatformDialog.Showing != null);
+                _w.Click("skipButton");
+                _w.Wait(() => PlatformDialog.Showing != null);
             }
             finally { TestWorld.Admin("normal"); }
         }

@@ -15,10 +15,10 @@ namespace Tests
         // The terms page from the stage's preferences, in a web box.
         void OpenTerms()
         {
-            OverlayFlow.Stage(_w);
-            OverlayFlow.Click(_w, "preferenceButton");
+            _w.EnterStage();
+            _w.Click("preferenceButton");
             _w.Do("click preferenceItem 3");
-            OverlayFlow.Expect(_w, "[web] http://127.0.0.1:8765/terms");
+            _w.Wait("[web] http://127.0.0.1:8765/terms");
         }
 
         [Fact]

@@ -3,9 +3,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-// The tests reach 001's internal runtime pieces (LDAffineTransform, ClippingManagerUnity) directly.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace live2d
 {
 	public static class Live2D
