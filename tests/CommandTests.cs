@@ -1,13 +1,9 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Main;
 using Main.Command;
 using Main.DataSource;
-using UniRx;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests

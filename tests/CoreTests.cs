@@ -4,7 +4,6 @@ using fentedor.DataSource;
 using Main;
 using Main.DataSource;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests

@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using Main;
 using Main.DataSource;
-using UniRx;
 using UnityEngine;
 using Xunit;
 

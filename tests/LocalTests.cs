@@ -4,7 +4,6 @@ using System.Linq;
 using Main;
 using Main.DataSource;
 using UniRx;
-using UnityEngine;
 using Xunit;
 using static Tests.NetworkTests;
 

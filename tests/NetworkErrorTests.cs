@@ -2,8 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
-using UniRx;
-using UnityEngine;
 using Xunit;
 using static Tests.NetworkTests;
 

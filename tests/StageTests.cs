@@ -2,9 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
-using UniRx;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests

@@ -267,8 +267,7 @@ namespace ApiServer
             // message), so no later line of the reply overwrites that before the level-up window shows it.
             foreach (var line in lines)
             {
-                line.level = saying.Length > 0 && line == lines[lines.Count - 1]
-                    ? _AddHeart(user, state) : new Level { lv = 1 + state.hearts / HeartsPerLevel, hearts = state.hearts };
+                line.level = saying.Length > 0 && line == lines[lines.Count - 1] ? _AddHeart(user, state) : _Level(state);
                 line.id = _nextLogId++;
                 line.agentId = agentId;
                 line.createdAt = now;
@@ -282,11 +281,18 @@ namespace ApiServer
             return result.ToArray();
         }
 
+        /// <summary>The level and hearts the user has with this agent now.</summary>
+        private static Level _Level(AgentState state)
+        {
+            return new Level { lv = 1 + state.hearts / HeartsPerLevel, hearts = state.hearts };
+        }
+
         private Level _AddHeart(User user, AgentState state)
         {
-            int before = 1 + state.hearts / HeartsPerLevel;
+            int before = _Level(state).lv;
             state.hearts++;
-            var level = new Level { lv = 1 + state.hearts / HeartsPerLevel, hearts = state.hearts, addedHearts = 1 };
+            var level = _Level(state);
+            level.addedHearts = 1;
             if (level.lv > before)
             {
                 // Every even level grants a coupon.
