@@ -62,6 +62,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ASlotWithoutAnActorIsPassedOverAndAnAgentWithoutOneIsNotOpened()
+        {
+            // The first slot is named for no agent, so no actor is built for it and a01 has none.
+            var view = Resources.Load<GameObject>("Title/AgentSelectView").GetComponent<AgentSelectView>();
+            Start.Scenes.Get<Transform>(view, "_actorContainer").Find("a01").name = "x99";
+            _w.TitleIdle();
+            _w.Click("startButton");
+            _w.Wait("* null actor : x99");
+            _w.Do("click agentItem 1");
+            _w.Do("wait 1");
+            Assert.DoesNotContain("[text nameText] コトハ", _w.Screen);
+            _w.Do("click agentItem 2");
+            _w.Wait("[text nameText] タクト");
+            _w.Wait("* COMPLETE");
+            _w.Do("click backButton");
+            _w.Do("wait 1");
+            Assert.NotNull(GameObject.Find("agentItem(Clone)"));
+        }
+
+        [Fact]
         public void OkAsksToConfirmThenPlaysTheDecidedLinesSavesTheAgentAndGoesOnToTheStage()
         {
             OpenSelect();

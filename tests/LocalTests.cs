@@ -33,6 +33,8 @@ namespace Tests
             Assert.Equal(SpeakerType.AGENT, one.data.speakerType);
             Assert.Equal(TalkModel.MIN_SECONDS, one.seconds);
 
+            TouchReactionModel.instance.LayerParts = 10;   // a part past the nine lines gives the first
+            Assert.Equal("頭をなでてくれるの？ありがとう！", Ok(new GetLocalTalkUseCase().Execute("a01", Situation.DEFAULT)).data.saying);
             TouchReactionModel.instance.LayerParts = 0;
             Assert.Equal("むにゃむにゃ……", Ok(new GetLocalTalkUseCase().Execute("a01", Situation.SLEEP)).data.saying);
 
@@ -45,6 +47,11 @@ namespace Tests
             Assert.Equal(2, all.Select(t => t.data.saying).Distinct().Count());
 
             Assert.NotNull(Run(new GetLocalTalkUseCase().Execute("a09", Situation.DEFAULT)).error);
+            // A touch whose lines fail to come leaves the controller free for the next touch.
+            App.instance.user.mainAgentId = "a09";
+            var controller = new ActorLocalTalkController(false);
+            controller.ExecuteLocalTalk(Situation.DEFAULT);
+            Assert.False(controller.busy);
         }
 
         // The rules the jobs rest on.

@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using Main;
 using Main.DataSource;
+using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -163,6 +164,18 @@ namespace Tests
             Assert.Equal("imageHolder(Clone)", background.name);
             Assert.True(background.sprite.texture.width > 2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<UILoadingIndicator>());
+        }
+
+        [Fact]
+        public void AFailedBackgroundDownloadStillLiftsTheCoverAndTheLoadingIndicator()
+        {
+            _w.TitleIdle();
+            App.instance.user.login.imageUrl = "http://127.0.0.1:8765/missing/background.png";
+            new ApplyAgentUseCase().Execute(AgentMasterRepository.instance.FindById("a01")).Subscribe();
+            new ApplyTutorialtalkTips().Execute();
+            _w.Load("StageScene");
+            _w.Wait("GET : http://127.0.0.1:8765/missing/background.png");
+            _w.Wait(() => TestWorld.Find<UILoadingIndicator>() == null && TestWorld.Find<UITalkBgCover>() == null && TestWorld.Usable("sendButton"));
         }
 
         [Fact]

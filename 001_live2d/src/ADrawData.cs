@@ -233,7 +233,7 @@ namespace live2d {
         str += " parentDeformer:" + this.targetBaseDataID.ToString();
       }
       if (this.clipIDList != null) {
-        str += " clip:" + this.clipIDList.ToString();
+        str += " clip:" + string.Join<DrawDataID>(",", this.clipIDList);
       }
       return str;
     }

@@ -19,13 +19,13 @@ namespace live2d
         internal RenderTexture maskRenderTexture;
 
         /// <summary>
-        /// The field is cleared after destroying, so a repeated call returns early.
+        /// The texture belongs to the shared temporary pool, which releases it once no frame asks
+        /// for it, so only this manager's reference is dropped. A repeated call returns early.
         /// </summary>
         internal void ReleaseMaskTexture()
         {
             if (maskRenderTexture == null) return;
 
-            GameObject.Destroy(maskRenderTexture);
             maskRenderTexture = null;
         }
 
@@ -245,14 +245,14 @@ namespace live2d
          */
         public static void releaseUnusedRenderTextures()
         {
-            // A texture not requested in the previous frame still has frameNo == currFrame - 2 and
-            // goes back to Unity's temporary pool. Its entry stays in the list with tex null,
-            // which the lookup skips.
+            // A texture not requested in the previous frame (frameNo currFrame - 2 or older, as
+            // after frames with no request at all) goes back to Unity's temporary pool. Its entry
+            // stays in the list with tex null, which the lookup skips.
             int currFrame = Time.frameCount;
 
             foreach (RenderTextureRes res in maskTextures)
             {
-                if (res.frameNo == currFrame - 2)
+                if (res.tex != null && res.frameNo <= currFrame - 2)
                 {
                     RenderTexture.ReleaseTemporary(res.tex);
                     res.frameNo = NOT_USED_FRAME;
@@ -342,6 +342,8 @@ namespace live2d
                 for (int cci = 0; cci < clipContextList.Count; cci++)
                 {
                     ClipContext cc = clipContextList[cci];
+                    // A context with nothing to clip this frame has no cell and is not drawn.
+                    if (!cc.isUsing) continue;
                     // calucurate matrix
                     LDRectF allClippedDrawRect = cc.allClippedDrawRect; //モデル座標上の矩形、範囲内すべてのマスク対象物を含む
 
@@ -589,7 +591,8 @@ namespace live2d
             int countPerSheetDiv; // 分割数
 
 
-            // 配置したコンテキストの番号として使う
+            // 配置したコンテキストの番号として使う。セルは使用中のコンテキストにだけ割り当てる
+            List<ClipContext> usingList = clipContextList.FindAll(c => c.isUsing);
             usingClipCount = 0;
             for (int cdi = 0; cdi < CHANNEL_COUNT; cdi++)
             {
@@ -599,9 +602,9 @@ namespace live2d
                 {
                     if (countPerSheetDiv == 1)
                     {
-                        // Contexts are assigned in list order, with usingClipCount reused as the
-                        // running index.
-                        ClipContext cc = clipContextList[usingClipCount++];
+                        // Contexts in use are assigned in list order, with usingClipCount reused as
+                        // the running index.
+                        ClipContext cc = usingList[usingClipCount++];
                         cc.layoutChannelNo = cdi;
                         cc.layoutBounds.setRect(0f, 0f, 1f, 1f);
                     }
@@ -610,7 +613,7 @@ namespace live2d
                         for (int loop = 0; loop < countPerSheetDiv; loop++)
                         {
                             int xpos = loop % 2;
-                            ClipContext cc = clipContextList[usingClipCount++];
+                            ClipContext cc = usingList[usingClipCount++];
                             cc.layoutChannelNo = cdi;
                             cc.layoutBounds.setRect((float)xpos * 0.5f, 0f, 0.5f, 1f);
                         }
@@ -623,7 +626,7 @@ namespace live2d
                             // 2x2 grid filled row by row; with 3 masks the last cell stays empty.
                             int xpos = loop % 2;
                             int ypos = loop / 2;
-                            ClipContext cc = clipContextList[usingClipCount++];
+                            ClipContext cc = usingList[usingClipCount++];
                             cc.layoutChannelNo = cdi;
                             cc.layoutBounds.setRect((float)xpos * 0.5f, (float)ypos * 0.5f, 0.5f, 0.5f);
                         }
@@ -636,7 +639,7 @@ namespace live2d
                             // 3x3 grid, each cell a third of the side.
                             int xpos = loop % 3;
                             int ypos = loop / 3;
-                            ClipContext cc = clipContextList[usingClipCount++];
+                            ClipContext cc = usingList[usingClipCount++];
                             cc.layoutChannelNo = cdi;
                             cc.layoutBounds.setRect((float)xpos / 3f, (float)ypos / 3f, 1.0f / 3, 1.0f / 3);
                         }

@@ -67,7 +67,7 @@ namespace live2d
 		private Material currentMaterial__testImpl;
 
 
-		private static bool HIDE_FLAGS_DONT_SAVE = (Application.platform != RuntimePlatform.IPhonePlayer) || (!(Application.platform == RuntimePlatform.Android));
+		private static bool HIDE_FLAGS_DONT_SAVE = (Application.platform != RuntimePlatform.IPhonePlayer) && (!(Application.platform == RuntimePlatform.Android));
 		private static HideFlags HIDE_FLAG = HideFlags.DontSave;
 		private static bool DISABLE_CLIP_BUF_PRE = false;
 
@@ -113,7 +113,8 @@ namespace live2d
 			{
 				_shaderSets[index] = loadShader(SHADER_NAMES[index]);
 				setupMaterial(_shaderSets[index].material);
-				if (anisoLevel >= 0)
+				// A fresh material has no main texture yet; the next setAnisoLevel reaches it.
+				if (anisoLevel >= 0 && _shaderSets[index].material.mainTexture != null)
 				{
 					_shaderSets[index].material.mainTexture.anisoLevel = anisoLevel;
 				}
@@ -200,7 +201,7 @@ namespace live2d
 			this.anisoLevel = level;
 			for (int i = this._shaderSets.Length - 1; i >= 0; i--)
 			{
-				if (_shaderSets[i] != null)
+				if (_shaderSets[i] != null && _shaderSets[i].material.mainTexture != null)
 				{
 					this._shaderSets[i].material.mainTexture.anisoLevel = level;
 				}

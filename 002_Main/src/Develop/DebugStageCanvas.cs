@@ -27,8 +27,7 @@ namespace Develop
 
 		private void OnEnable()
 		{
-			// Listeners are added on every enable, so enabling this again would run each click
-			// handler more than once.
+			// Listeners are added on every enable and removed on disable, so each click runs once.
 			_closeButton.onClick.AddListener(()=>
 			{
 				Destroy( gameObject );
@@ -56,6 +55,8 @@ namespace Develop
 
 		private void OnDisable()
 		{
+			_closeButton.onClick.RemoveAllListeners();
+			_titleButton.onClick.RemoveAllListeners();
 			_logMessage.InvokeLogMessageAdded -= this._OnLogMessage;	
 			_logMessage = null;
 		}

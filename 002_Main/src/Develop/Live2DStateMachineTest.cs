@@ -185,7 +185,8 @@ namespace Develop {
 				if ( this._basePlayed ) {
 					nextCode = this._targetPlayer.Next( this._preMotionCode, delta );
 
-					if ( nextCode < this._preMotionCode ) {
+					// A wrap goes below the previous code stepping forward, above it stepping back.
+					if ( 0 > delta ? this._preMotionCode < nextCode : nextCode < this._preMotionCode ) {
 						this._baseMotionCode = this._basePlayer.Next( this._baseMotionCode, delta );
 					}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Main
 {
@@ -23,11 +24,12 @@ namespace Main
 
             /// <summary>
             /// Emits {"name":[volume,speed,pitch,intonation,short,long,end(,"J:..,A:..,S:..")]}.
-            /// Numbers are formatted with the current culture and the name is not escaped.
+            /// Numbers are written with a decimal point whatever the culture; the name is not escaped.
             /// </summary>
             public string ToJsonString () {
+                var c = CultureInfo.InvariantCulture;
                 return "{\"" + name + "\":" +
-                    "[" + volume + "," + speed + "," + pitch + "," + intonation + "," +
+                    "[" + volume.ToString (c) + "," + speed.ToString (c) + "," + pitch.ToString (c) + "," + intonation.ToString (c) + "," +
                     poseShortSentence + "," + poseLongSentence + "," + poseEndSentence +
                     (null != emotion ? ",\"" + emotion.ToString () + "\"" : string.Empty) +
                     "]}";
@@ -43,7 +45,8 @@ namespace Main
 
             public override string ToString ()
             {
-                return "J:" + joy + ",A:" + angry + ",S:" + sadness;
+                var c = CultureInfo.InvariantCulture;
+                return "J:" + joy.ToString (c) + ",A:" + angry.ToString (c) + ",S:" + sadness.ToString (c);
             }
         }
 

@@ -20,10 +20,11 @@ namespace Main
 
 		public static IActor Create (AgentMaster master, Transform parent = null)
 		{
-			// Any failure while loading or wiring the actor is logged and returns null instead of
-			// throwing.
+			// Any failure while loading or wiring the actor is logged, the half-built object is
+			// destroyed and null is returned instead of throwing.
+			GameObject gameObject = null;
 			try {
-				var gameObject = GameObject.Instantiate (Resources.Load ("Actor/" + master.id)) as GameObject;
+				gameObject = GameObject.Instantiate (Resources.Load ("Actor/" + master.id)) as GameObject;
 
 				gameObject.SetActive (true);
 
@@ -51,6 +52,9 @@ namespace Main
 				return actor;
 			} catch (Exception e) {
 				Debug.Log (e);
+				if (null != gameObject) {
+					GameObject.Destroy (gameObject);
+				}
 				return null;
 			}
 		}

@@ -46,7 +46,7 @@ namespace Main
         public void ExecuteLocalTalk(Situation situation)
         {
 			// Busy is set before the fetch, so touch reactions that arrive meanwhile are dropped.
-			// _EndTalk or StopTalk clears it.
+			// _EndTalk, StopTalk or a failed fetch clears it.
 			_busy = true;
             var useCase = new GetLocalTalkUseCase();
             var observable = useCase.Execute(_GetAgentId(), situation, GetLocalTalkUseCase.Option.RANDOM_ONE);
@@ -60,6 +60,7 @@ namespace Main
             }, error => 
             {
                 Debug.Log(error);
+                _busy = false;
                 InvokeError(error);
             });
         }
@@ -81,6 +82,7 @@ namespace Main
             }, error => 
             {
                 Debug.Log(error);
+                _busy = false;
                 InvokeError(error);
             }, () => 
             {

@@ -57,9 +57,9 @@ namespace Main
 		/// </summary>
 		public ActorTouchController DisableTouchReaction()
 		{
-            // This reads the local talk controller, so it expects EnableTouchReaction to have
-            // stored one. Each gesture is detached only if it was stored.
-            var actor = _actorTalkLocalController.actor;
+            // The actor and each gesture are detached only if EnableTouchReaction stored them, so
+            // a second call, or one after a skipped setup, does nothing.
+            var actor = null != _actorTalkLocalController ? _actorTalkLocalController.actor : null;
             if (null != actor)
             {
                 actor.InvokeReaction -= _OnReaction;

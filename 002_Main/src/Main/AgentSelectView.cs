@@ -76,8 +76,14 @@ namespace Main
 	
 		protected void _InitDetail(AgentMaster data)
         {
-			// Matches on agentId == master.id and returns null when nothing matches.
+			// Matches on agentId == master.id and returns null when nothing matches; then the list
+			// takes input again and no detail opens.
 			var actor = _GetActorBy(_actors, data);
+			if (actor == null)
+			{
+				_agentSelectBox.enabled = true;
+				return;
+			}
 			var facePosition = actor.gameObject.GetComponentInChildren<ICharacterFacePosition>();
 
 			_cameraController.ZoomToFacePosition(actor.transform, _detailCameraDistance, facePosition, delegate
@@ -121,7 +127,7 @@ namespace Main
 		{
 			foreach (var actor in _actors)
 			{
-				if (except == actor) continue;
+				if (actor == null || except == actor) continue;
 				actor.gameObject.SetActive(active);
 			}
 		}
@@ -131,7 +137,7 @@ namespace Main
 			for (int i = 0, max = actors.Length; i < max; i++)
 			{
 				var actor = actors[i];
-				if (actor.data.agentId == master.id) return actor;
+				if (actor != null && actor.data.agentId == master.id) return actor;
 			}
 
 			return null;

@@ -35,7 +35,17 @@ namespace Main
                 // Dedicated voice text is preferred; the displayed text is the fallback.
                 string sendText = !string.IsNullOrEmpty(talkLogModel.voice) ? talkLogModel.voice : talkLogModel.saying;
                 new VoiceApi().Execute(sendText, aitMaster).Subscribe(data => {
-                    byte[] bytes = Convert.FromBase64String(data.speech);
+                    byte[] bytes;
+                    try
+                    {
+                        bytes = Convert.FromBase64String(data.speech);
+                    }
+                    catch (Exception e)
+                    {
+                        // A missing or malformed payload is passed to the subscriber as an error.
+                        observer.OnError(e);
+                        return;
+                    }
                     // An empty decoded payload is reported as an error, not as a silent clip.
                     if (bytes != null && bytes.Length > 0)
                     {

@@ -359,7 +359,9 @@ namespace Main
       switch (type) {
         case TalkLogBoxSlideType.KEYBOARD_UP:
           // Polls every 50 ms until the on-screen keyboard is reported visible. The slide waits
-          // for the keyboard rather than the input event.
+          // for the keyboard rather than the input event. A new start ends an earlier poll, and
+          // the polls end with this view.
+          if (_slideDisposer != null) _slideDisposer.Dispose();
           _slideDisposer = Observable.Interval(TimeSpan.FromMilliseconds(50)).Subscribe(_ => {
             if(TouchScreenKeyboard.visible) {
               _slideDisposer.Dispose();
@@ -374,9 +376,9 @@ namespace Main
                   _kbDownDisposer.Dispose();
                   _talkLogBoxSlideMove(0f);
                 }
-              });
+              }).AddTo(this);
             }
-          });
+          }).AddTo(this);
           break;
         case TalkLogBoxSlideType.STICKER_UP:
           RectTransform rt = _stickerBox.GetComponent<RectTransform>();

@@ -252,10 +252,16 @@ namespace Main
                                    float ppu = texture.width == IMAGE_SIZE_512 ? 50f : 100f;
                                    background.sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f), ppu);
                                    _downloadedFlag = true;
-                               });
+                               }, (Exception error) =>
+                               {
+                                   // A failed download keeps the holder's own sprite; the cover still lifts.
+                                   Debug.Log(error);
+                                   _downloadedFlag = true;
+                               })
+                               .AddTo(this);
 
-                    // Polls every 50 ms until the download sets the flag, then removes the
-                    // indicator, fades the cover over 2.5 s and stops itself.
+                    // Polls every 50 ms until the download ends and sets the flag, then removes the
+                    // indicator, fades the cover over 2.5 s and stops itself. Both end with this view.
                     fadeCover = Observable.Interval(TimeSpan.FromMilliseconds(50)).Subscribe((long l) =>
                     {
                         if (_downloadedFlag)
@@ -265,7 +271,7 @@ namespace Main
                             _bgCover.fadeStart(2.5f);
                             fadeCover.Dispose();
                         }
-                    });
+                    }).AddTo(this);
                 }
                 // Old backgrounds are removed before the new one is attached, so the container
                 // holds only one.
@@ -610,6 +616,8 @@ namespace Main
             switch (type)
             {
                 case TalkLogBoxSlideType.KEYBOARD_UP:
+                    // A new start ends an earlier poll, and the polls end with this view.
+                    if (_slideDisposer != null) _slideDisposer.Dispose();
                     _slideDisposer = Observable.Interval(TimeSpan.FromMilliseconds(50)).Subscribe((long _) =>
                     {
                         if (TouchScreenKeyboard.visible)
@@ -629,9 +637,9 @@ namespace Main
                                     _kbDownDisposer.Dispose();
                                     _talkLogBoxSlideMove(0);
                                 }
-                            });
+                            }).AddTo(this);
                         }
-                    });
+                    }).AddTo(this);
                     break;
                 case TalkLogBoxSlideType.STICKER_UP:
                     RectTransform stickerBoxRT = _stickerBox.GetComponent<RectTransform>();

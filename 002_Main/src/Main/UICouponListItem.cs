@@ -19,6 +19,8 @@ namespace Main
 		[SerializeField] protected Text _expirationDateText;
 		[SerializeField] protected Image _couponImage;
 
+		protected Sprite _sprite;
+
 		public void UpdateData(CouponModel o)
 		{
 			CouponModel.Master model = o.coupon;
@@ -30,13 +32,27 @@ namespace Main
 				t => {
 					// Pivot is Vector2.zero with 1 pixel per unit, so a 320x200 texture becomes a
 					// 320x200 sprite anchored at its lower-left corner.
-					_couponImage.sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.zero, 1);
+					_sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.zero, 1);
+					_couponImage.sprite = _sprite;
 					_couponImage.preserveAspect = true;
 				},
 				error => {
 					// On a failed download the image keeps whatever sprite it already had.
 					Debug.Log(error);
-				});
+				})
+				// A row destroyed before its image arrives drops the image.
+				.AddTo(this);
+		}
+
+		/// <summary>
+		/// The downloaded texture and its sprite go with the row.
+		/// </summary>
+		private void OnDestroy()
+		{
+			if (null != _sprite) {
+				Destroy(_sprite.texture);
+				Destroy(_sprite);
+			}
 		}
 
 		public void OnPointerClick(PointerEventData ped)

@@ -24,6 +24,7 @@ namespace Main
 
 		protected WebCamTexture _webCamTexture;
 		protected IDisposable _webCamUpdateDisposable;
+		protected bool _hiding;
 
 		public void Show()
 		{
@@ -34,6 +35,11 @@ namespace Main
 
 		public void Hide()
 		{
+			// Only the first call closes; the panel is already on its way out after it.
+			if (_hiding) {
+				return;
+			}
+			_hiding = true;
 			_StopQRReader();
 
 			// The slide-out starts 0.1 s after the camera is stopped, and the object is destroyed
@@ -97,7 +103,8 @@ namespace Main
 		}
 
 		/// <summary>
-		/// Both fields are set to null, so calling this twice is harmless.
+		/// The camera texture is stopped and destroyed. Both fields are set to null, so calling
+		/// this twice is harmless.
 		/// </summary>
 		protected void _StopQRReader()
 		{
@@ -108,6 +115,7 @@ namespace Main
 
             if (null != _webCamTexture) {
                 _webCamTexture.Stop();
+                Destroy(_webCamTexture);
             }
             _webCamTexture = null;
 		}

@@ -1,8 +1,13 @@
+using System;
+using UniRx;
+
 namespace Main {
 
 public class UITalkBgCover : UnityEngine.MonoBehaviour
 {
 	[UnityEngine.SerializeField] protected UnityEngine.UI.Image _fadeImage;
+
+	protected IDisposable _fadeEnd;
 
 	//. Event
 	public event mg.Event.EventHandler<bool> InvokeTalkIntarvalActive	= (bool a) => {};
@@ -14,6 +19,7 @@ public class UITalkBgCover : UnityEngine.MonoBehaviour
 	/// </summary>
 	public void fadeReset()
 	{
+		if (_fadeEnd != null) _fadeEnd.Dispose();
 		setObjectActive(true);
 		_fadeImage.color = new UnityEngine.Color(0.0f, 0.0f, 0.0f, 1);
 		this.InvokeTalkIntarvalActive(false);
@@ -22,10 +28,9 @@ public class UITalkBgCover : UnityEngine.MonoBehaviour
 
 	public void fadeStart(float duration = 1f)
 	{
-		// The GameObject is deactivated right after the cross-fade starts, so the cover disappears
-		// at once whatever the duration.
+		// The GameObject is deactivated once the cross-fade has run for the duration.
 		_fadeImage.CrossFadeAlpha(0f, duration, false);
-		setObjectActive(false);
+		_fadeEnd = Observable.Timer(TimeSpan.FromSeconds(duration)).Subscribe(_ => setObjectActive(false)).AddTo(this);
 		this.InvokeTalkIntarvalActive(true);
 		this.InvokeInputBoxEnable(true);
 	}

@@ -18,8 +18,10 @@ public class UITalkLogListItem : MonoBehaviour
 		// Stickers are encoded as "@N@" with a 1-based N; "@3@" shows the sprite at index 2.
 		if( Regex.IsMatch(o.saying, "@[0-9]+@") )
 		{
-			Match match = Regex.Match(o.saying, "[0-9]+");
-			int index = int.Parse(match.ToString()) - 1;
+			Match match = Regex.Match(o.saying, "@([0-9]+)@");
+			int index;
+			// A number too large for an int is out of range too.
+			index = int.TryParse(match.Groups[1].Value, out index) ? index - 1 : -1;
 
 			var bundle = AssetBundleModel.instance.assetBundle;
 

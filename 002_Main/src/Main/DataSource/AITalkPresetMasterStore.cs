@@ -1,7 +1,9 @@
+using System.Globalization;
+
 namespace Main.DataSource
 {
     /// <summary>
-    /// Reads voice presets; each row needs ten columns.
+    /// Reads voice presets; each row needs ten columns, numbers written with a decimal point.
     /// </summary>
     public class AITalkPresetMasterStore
     {
@@ -22,14 +24,14 @@ namespace Main.DataSource
                     preset = new AITalkPresetMaster.XPreset
                     {
                         name = p[3],
-                        speed = float.Parse(p[4]),
-                        pitch = float.Parse(p[5]),
-                        intonation = float.Parse(p[6]),
+                        speed = float.Parse(p[4], CultureInfo.InvariantCulture),
+                        pitch = float.Parse(p[5], CultureInfo.InvariantCulture),
+                        intonation = float.Parse(p[6], CultureInfo.InvariantCulture),
                         emotion = new AITalkPresetMaster.XPresetEmotion
                         {
-                            joy = float.Parse(p[7]),
-                            angry = float.Parse(p[8]),
-                            sadness = float.Parse(p[9]),
+                            joy = float.Parse(p[7], CultureInfo.InvariantCulture),
+                            angry = float.Parse(p[8], CultureInfo.InvariantCulture),
+                            sadness = float.Parse(p[9], CultureInfo.InvariantCulture),
                         },
                     },
                 };

@@ -9,6 +9,8 @@ namespace Main.PlayMaker
         public FsmGameObject target;
         public FsmEvent closeEvent;
 
+        protected IInvokeClose _invoker;
+
         public override void OnEnter()
         {
             // Only the first IInvokeClose under target is used.
@@ -18,9 +20,22 @@ namespace Main.PlayMaker
                 // With no invoker the state never finishes.
                 return;
             }
-            invoker.InvokeClose += () => {
-                Fsm.Event(closeEvent);
-            };
+            // Removed again on exit, so a target that lives on fires the event once per entry.
+            invoker.InvokeClose += _OnClose;
+            _invoker = invoker;
+        }
+
+        public override void OnExit()
+        {
+            if (_invoker != null) {
+                _invoker.InvokeClose -= _OnClose;
+                _invoker = null;
+            }
+        }
+
+        protected void _OnClose()
+        {
+            Fsm.Event(closeEvent);
         }
     }
 }

@@ -24,10 +24,10 @@ namespace Main.PlayMaker
                 int localSaveAssetVersion = new DownloadStore().Load();
                 // Bytes to MiB. For example, 5,242,880 bytes gives 5.
                 var DataMB = assetModel.size / 1024F / 1024F;
-                var dataMB = DataMB.ToString();
+                var dataMB = DataMB.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 var DataMBStr = "";
                 // Truncates, not rounds, to at most three decimals: 1.23456 gives "1.234", and 5
-                // gives "5.0". The text depends on the culture's decimal separator.
+                // gives "5.0", with a decimal point whatever the culture.
                 if(dataMB.Contains(".")){
                     var splitData = dataMB.Split('.');
                     DataMBStr = splitData[0] + "." + splitData[1].Substring(0, System.Math.Min(3, splitData[1].Length));

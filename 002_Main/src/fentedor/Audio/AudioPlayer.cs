@@ -168,7 +168,7 @@ namespace fentedor.Audio
             }
             
             // すでに再生中であれば処理終了
-            if (_bgmAudioSource.clip == audioClip)
+            if (_bgmAudioSource.clip == audioClip && _bgmAudioSource.isPlaying)
             {
                 return;
             }

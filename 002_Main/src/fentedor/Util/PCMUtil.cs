@@ -41,7 +41,7 @@ namespace fentedor.Util
             var simpleSize = 16;
             
             // 16000 × 2 × 1 = 32000 bytes per second.
-            var bytesPerSec = sampleRate * (simpleSize / 2) * channels;
+            var bytesPerSec = sampleRate * (simpleSize / 8) * channels;
             var dataLength = bytes.Length;
             // RIFF size counts everything after the first 8 bytes: 36 header bytes plus the data.
             var fileSize = dataLength + 36;
@@ -81,7 +81,7 @@ namespace fentedor.Util
             numByte [29] = (byte)((bytesPerSec >> 8)  & 0xFF);
             numByte [30] = (byte)((bytesPerSec >> 16) & 0xFF);
             numByte [31] = (byte)((bytesPerSec >> 24) & 0xFF);
-            numByte [32] = (byte)(simpleSize / 2 * channels); // ブロックサイズ
+            numByte [32] = (byte)(simpleSize / 8 * channels); // ブロックサイズ
             numByte [33] = 0; // 固定
             numByte [34] = (byte)(simpleSize); // サンプルあたりのビット数
             numByte [35] = 0; // 固定
