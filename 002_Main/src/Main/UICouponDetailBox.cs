@@ -42,7 +42,9 @@ namespace Main
                     _couponImage.sprite = Sprite.Create(texture,
                         new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                     _couponImage.preserveAspect = true;
-                });
+                })
+                // A box closed before its image arrives drops the image.
+                .AddTo(this);
 
             UpdateState(o);
         }
