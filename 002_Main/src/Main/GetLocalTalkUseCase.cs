@@ -30,9 +30,9 @@ namespace Main
                         // Not random: the index is LayerParts minus one, so LayerParts 3 picks the
                         // third entry.
                         int pos = TouchReactionModel.instance.LayerParts - 1;
-                        // Falls back to the first entry when the index is negative, past the last
-                        // entry or only one entry exists.
-                        if (pos < 0 || pos >= masters.Length || masters.Length <= 1)
+                        // Falls back to the first entry when the index is negative or past the last
+                        // entry (so always when only one entry exists).
+                        if (pos < 0 || pos >= masters.Length)
                         {
                             pos = 0;
                         }
