@@ -1,5 +1,5 @@
 // Stand-in for the Live2D Cubism 2 runtime core (a renderer: not rebuilt): the shapes of the binary
-// moc reader, the pivot manager and the deformer bases that 001's deformers and drawables build on.
+// moc reader, the pivot manager and the deformer bases that src/live2d's deformers and drawables build on.
 // The stand-in model (Live2DModel.cs) loads a moc text and none of these objects, so they only
 // have to compile; what would need the real core says so.
 using System;

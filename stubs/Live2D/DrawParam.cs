@@ -1,5 +1,5 @@
 // Stand-in for the Live2D Cubism 2 runtime core (a renderer: not rebuilt): the renderer-independent
-// draw state that 001's DrawParam_Unity/UnityDM build on, and the per-drawable cached mesh.
+// draw state that src/live2d's DrawParam_Unity/UnityDM build on, and the per-drawable cached mesh.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Live2D Cubism 2 runtime core (a renderer: not rebuilt): the interned ID types.
-// 001 compares IDs by reference, so each name maps to one object until the tables are cleared.
+// src/live2d compares IDs by reference, so each name maps to one object until the tables are cleared.
 using System.Collections.Generic;
 
 namespace live2d.io

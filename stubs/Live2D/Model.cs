@@ -1,7 +1,7 @@
 // Stand-in for the Live2D Cubism 2 runtime core (a renderer: not rebuilt): the model. A binary moc
 // needs the core, so the stand-in reads a moc text of its own (format below) with the canvas size,
 // the parameters (min, max, default) and the parts, each with rectangular textured meshes that are
-// drawn through 001's DrawParam_Unity and hit-tested by the app's touch code.
+// drawn through src/live2d's DrawParam_Unity and hit-tested by the app's touch code.
 //
 //   # comment
 //   canvas <width> <height>

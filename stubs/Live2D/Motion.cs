@@ -4,7 +4,7 @@
 //   $fps=30  $fadein=1000  $fadeout=1000     (ms; other $ keys and LAYOUT: lines are ignored)
 //   <PARAM_ID>=v0,v1,...                    one value per frame, eased in and out by the fades
 //   VISIBLE:<PARTS_ID>=v0,v1,...            sets the parameter named by the part, which the pose reads
-// A motion lasts frames / fps; MotionQueueManager plays them on 001's MotionQueueEnt.
+// A motion lasts frames / fps; MotionQueueManager plays them on src/live2d's MotionQueueEnt.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
