@@ -31,11 +31,11 @@ namespace live2d {
 		/// Values are read in file order, so reordering these reads shifts every later value.
 		/// </summary>
 		public void readV2(BReader br) {
-			this.originX     = (float)br.readFloat();
-			this.originY     = (float)br.readFloat();
-			this.scaleX      = (float)br.readFloat();
-			this.scaleY      = (float)br.readFloat();
-			this.rotateDeg   = (float)br.readFloat();
+			this.originX     = br.readFloat();
+			this.originY     = br.readFloat();
+			this.scaleX      = br.readFloat();
+			this.scaleY      = br.readFloat();
+			this.rotateDeg   = br.readFloat();
 
 			// Mirroring flags exist only from format version 10 on; older files leave them at the
 			// constructor's false defaults.

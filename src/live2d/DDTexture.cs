@@ -269,9 +269,8 @@ namespace live2d {
         return;
       }
 
-      bool[] tmp_ba_1_ = tmp_ba_1;
-      tmp_ba_1_[0] = false;
-      UtInterpolate.interpolatePoints(mdc, this.pivotManager, tmp_ba_1_, this.numPts, this.pivotPoints, cdata.interpolatedPoints, 0, 2);
+      tmp_ba_1[0] = false;
+      UtInterpolate.interpolatePoints(mdc, this.pivotManager, tmp_ba_1, this.numPts, this.pivotPoints, cdata.interpolatedPoints, 0, 2);
     }
 
     public override void setupTransform(ModelContext mdc, IDrawContext _cdata) {

@@ -89,7 +89,7 @@ namespace live2d
 		{
 			// Nearly invisible parts are skipped, except while a mask context is set or clipping
 			// is in progress.
-			if ((double) opacity < 0.01 && clipBufPre_clipContextMask == null && clippingProcess == 0)
+			if (opacity < 0.01 && clipBufPre_clipContextMask == null && clippingProcess == 0)
 			{
 				return false;
 			}
@@ -108,7 +108,7 @@ namespace live2d
 			{
 				for (int i = this.textures.Count; i < textureNo + 1; i++)
 				{
-					this.textures.Add((Texture2D) null);
+					this.textures.Add(null);
 				}
 			}
 			this.textures[textureNo] = texture;
@@ -169,7 +169,7 @@ namespace live2d
 		{
 			if (this.textures.Count > no)
 			{
-				this.textures[no] = (Texture2D) null;
+				this.textures[no] = null;
 			}
 		}
 

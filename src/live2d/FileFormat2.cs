@@ -40,7 +40,7 @@ namespace live2d {
         /// Only logs; each caller returns null itself.
         /// </summary>
         private static void skipClass(int classNo) {
-            UtDebug.print("FileFormat1 :: not implemented classNo : {0}\n", (object) classNo);
+            UtDebug.print("FileFormat1 :: not implemented classNo : {0}\n", classNo);
         }
 
         /// <summary>

@@ -24,9 +24,9 @@ namespace live2d {
         /// every later value.
         /// </summary>
         public void readV2(BReader br) {
-            minValue = (float)br.readFloat();
-            maxValue = (float)br.readFloat();
-            defaultValue = (float)br.readFloat();
+            minValue = br.readFloat();
+            maxValue = br.readFloat();
+            defaultValue = br.readFloat();
             paramID = (ParamID)br.readObject();
         }
 
