@@ -56,7 +56,7 @@ namespace live2d {
       BDBoxGridContext _data = new BDBoxGridContext(this);
 
       // Example: col=2, row=3 gives 3*4 = 12 points, so each array holds 24 floats.
-      int numPts = (int)((col + 1) * (row + 1));
+      int numPts = (col + 1) * (row + 1);
 
       if(_data.interpolatedPoints!=null){
           _data.interpolatedPoints = null;
@@ -117,7 +117,7 @@ namespace live2d {
       BaseDataID targetBaseDataID = getTargetBaseDataID();
       // -2 marks an index not yet looked up. The lookup runs once, and its result is cached even
       // when it is a miss.
-      if(data.tmpBaseDataIndex == -2) {
+      if(data.tmpBaseDataIndex == ADrawData.BASE_INDEX_NOT_INIT) {
         data.tmpBaseDataIndex = mdc.getBaseDataIndex(targetBaseDataID);
       }
       // A negative index after lookup means the target is absent. Because the miss is cached, the
@@ -182,7 +182,7 @@ namespace live2d {
       float vy_x = 0;
       float vy_y = 0;
 
-      bool tata_flag = false;
+      bool outerFrameReady = false;
 
       for(int ii = src_offset; ii < numPt2; ii += src_step) {
         // p = (u, v)が格子目(i,j)のセルの中にあるかどうかを調査
@@ -215,8 +215,8 @@ namespace live2d {
           }
         } else {
           // 格子目の外
-          if(tata_flag == false) {
-            tata_flag = true;
+          if(outerFrameReady == false) {
+            outerFrameReady = true;
 
             int ti = _col + 1;
             // m0 starts as the mean of the four corners.
@@ -528,7 +528,7 @@ namespace live2d {
       /// <summary>
       /// -2 means the target index has not been looked up yet.
       /// </summary>
-      internal int tmpBaseDataIndex = -2;
+      internal int tmpBaseDataIndex = ADrawData.BASE_INDEX_NOT_INIT;
 
       internal BDBoxGridContext(BDBoxGrid src)
         : base(src) {

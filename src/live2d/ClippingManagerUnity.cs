@@ -77,7 +77,7 @@ namespace live2d
         {
             // Set as soon as any drawable has a clip list; only then is the one-time availability
             // check below run.
-            bool clipInNotUpdate = false;
+            bool hasClip = false;
             for (int dtid = 0; dtid < drawDataList.Count; dtid++)
             {
                 DrawDataID[] clips = ((ADrawData)drawDataList[dtid]).getClipIDList();
@@ -103,14 +103,14 @@ namespace live2d
                 // Uses the same dtid as drawDataList, so both lists must be in the same order and
                 // drawContextList at least as long.
                 drawContextList[dtid].clipBufPre_clipContext = clipContext;
-                clipInNotUpdate = true;
+                hasClip = true;
             }
 
 
             // The static flag limits the check and its log to once per process, across all
             // managers.
             if(firstError_isProIfUnity4 &&
-                clipInNotUpdate)
+                hasClip)
             {
                 firstError_isProIfUnity4 = false;
                 if (!UtUnity.isClippingMaskAvailable())
@@ -319,7 +319,7 @@ namespace live2d
 
                 //maskDp はAndroidから踏襲したため、setupDrawではなく独自に初期化呼び出ししている。
                 drawParamClip.setupDraw();
-                ((DrawParam)drawParamClip).setMatrix(currentMatrix);
+                drawParamClip.setMatrix(currentMatrix);
                 // The clip param gets the same matrix and textures as the main one, so mask meshes
                 // are textured the same way.
                 List<Texture2D> textures = dp2.getTextures();
@@ -615,7 +615,7 @@ namespace live2d
                             int xpos = loop % 2;
                             ClipContext cc = usingList[usingClipCount++];
                             cc.layoutChannelNo = cdi;
-                            cc.layoutBounds.setRect((float)xpos * 0.5f, 0f, 0.5f, 1f);
+                            cc.layoutBounds.setRect(xpos * 0.5f, 0f, 0.5f, 1f);
                         }
                     }
                     else if (countPerSheetDiv <= 4)
@@ -628,7 +628,7 @@ namespace live2d
                             int ypos = loop / 2;
                             ClipContext cc = usingList[usingClipCount++];
                             cc.layoutChannelNo = cdi;
-                            cc.layoutBounds.setRect((float)xpos * 0.5f, (float)ypos * 0.5f, 0.5f, 0.5f);
+                            cc.layoutBounds.setRect(xpos * 0.5f, ypos * 0.5f, 0.5f, 0.5f);
                         }
                     }
                     else if (countPerSheetDiv <= 9)
@@ -641,7 +641,7 @@ namespace live2d
                             int ypos = loop / 3;
                             ClipContext cc = usingList[usingClipCount++];
                             cc.layoutChannelNo = cdi;
-                            cc.layoutBounds.setRect((float)xpos / 3f, (float)ypos / 3f, 1.0f / 3, 1.0f / 3);
+                            cc.layoutBounds.setRect(xpos / 3f, ypos / 3f, 1.0f / 3, 1.0f / 3);
                         }
                     }
                     else

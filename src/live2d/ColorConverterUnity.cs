@@ -9,7 +9,7 @@ namespace live2d
 		protected Texture2D convertTexture;
 
         protected Matrix4x4 matrixCache;
-		protected bool needUpdateMatrixCache;
+		protected bool matrixCacheValid;
 
 		public void setTexture(Texture2D tex)
 		{
@@ -24,9 +24,9 @@ namespace live2d
 
 		public Matrix4x4 getConvertMatrix()
 		{
-			// While needUpdateMatrixCache is true the cached matrix is returned as is; clearCache
+			// While matrixCacheValid is true the cached matrix is returned as is; clearCache
 			// sets it false so the next call copies data's matrix again.
-			if (needUpdateMatrixCache)
+			if (matrixCacheValid)
 			{
 				return matrixCache;
 			}
@@ -38,14 +38,14 @@ namespace live2d
 				matrixCache[i] = array[i];
 			}
 
-			needUpdateMatrixCache = true;
+			matrixCacheValid = true;
 			return matrixCache;
 		}
 
 
 		public override void clearCache()
 		{
-			needUpdateMatrixCache = false;
+			matrixCacheValid = false;
 		}
 	}
 

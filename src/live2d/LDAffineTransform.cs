@@ -63,8 +63,8 @@ namespace live2d {
             float x = srcPts[srcoff++];
             float y = srcPts[srcoff++];
 
-            dstPts[dstoff++] = (float)(M00 * x + M01 * y + M02);
-            dstPts[dstoff++] = (float)(M10 * x + M11 * y + M12);
+            dstPts[dstoff++] = M00 * x + M01 * y + M02;
+            dstPts[dstoff++] = M10 * x + M11 * y + M12;
           }
           return;
 
@@ -76,8 +76,8 @@ namespace live2d {
           while (--numPts >= 0) {
             float x = srcPts[srcoff++];
             float y = srcPts[srcoff++];
-            dstPts[dstoff++] = (float)(M00 * x + M01 * y);
-            dstPts[dstoff++] = (float)(M10 * x + M11 * y);
+            dstPts[dstoff++] = M00 * x + M01 * y;
+            dstPts[dstoff++] = M10 * x + M11 * y;
           }
           return;
 
@@ -89,8 +89,8 @@ namespace live2d {
           M12 = m12;
           while (--numPts >= 0) {
             float x = srcPts[srcoff++];
-            dstPts[dstoff++] = (float)(M01 * srcPts[srcoff++] + M02);
-            dstPts[dstoff++] = (float)(M10 * x + M12);
+            dstPts[dstoff++] = M01 * srcPts[srcoff++] + M02;
+            dstPts[dstoff++] = M10 * x + M12;
           }
           return;
 
@@ -99,8 +99,8 @@ namespace live2d {
           M10 = m10;
           while (--numPts >= 0) {
             float x = srcPts[srcoff++];
-            dstPts[dstoff++] = (float)(M01 * srcPts[srcoff++]);
-            dstPts[dstoff++] = (float)(M10 * x);
+            dstPts[dstoff++] = M01 * srcPts[srcoff++];
+            dstPts[dstoff++] = M10 * x;
           }
           return;
 
@@ -110,8 +110,8 @@ namespace live2d {
           M11 = m11;
           M12 = m12;
           while (--numPts >= 0) {
-            dstPts[dstoff++] = (float)(M00 * srcPts[srcoff++] + M02);
-            dstPts[dstoff++] = (float)(M11 * srcPts[srcoff++] + M12);
+            dstPts[dstoff++] = M00 * srcPts[srcoff++] + M02;
+            dstPts[dstoff++] = M11 * srcPts[srcoff++] + M12;
           }
           return;
 
@@ -119,8 +119,8 @@ namespace live2d {
           M00 = m00;
           M11 = m11;
           while (--numPts >= 0) {
-            dstPts[dstoff++] = (float)(M00 * srcPts[srcoff++]);
-            dstPts[dstoff++] = (float)(M11 * srcPts[srcoff++]);
+            dstPts[dstoff++] = M00 * srcPts[srcoff++];
+            dstPts[dstoff++] = M11 * srcPts[srcoff++];
           }
           return;
 
@@ -128,8 +128,8 @@ namespace live2d {
           M02 = m02;
           M12 = m12;
           while (--numPts >= 0) {
-            dstPts[dstoff++] = (float)(srcPts[srcoff++] + M02);
-            dstPts[dstoff++] = (float)(srcPts[srcoff++] + M12);
+            dstPts[dstoff++] = srcPts[srcoff++] + M02;
+            dstPts[dstoff++] = srcPts[srcoff++] + M12;
           }
           return;
 
@@ -193,23 +193,22 @@ namespace live2d {
     internal void factorize(float[]/*ret*/ ret)
     {
       getMatrix(ret);
-      // Despite their names, the local m02 here holds m01 from getMatrix.
       float m00 = ret[0];
-      float m02 = ret[2];
+      float m01 = ret[2];
       float m10 = ret[1];
       float m11 = ret[3];
       float scaleX = (float)System.Math.Sqrt(m00 * m00 + m10 * m10);
 
-      // This is the determinant; dividing it by scaleX yields scaleY.
-      float scaleY = m00 * m11 - m02 * m10;
+      // Dividing the determinant by scaleX yields scaleY.
+      float det = m00 * m11 - m01 * m10;
 
 
 
       // With a zero first column, ret keeps the raw matrix instead of factors.
       if (scaleX != 0.0) {
         ret[0] = scaleX;
-        ret[1] = scaleY / scaleX;
-        ret[2] = (m10 * m11 + m00 * m02) / scaleY;
+        ret[1] = det / scaleX;
+        ret[2] = (m10 * m11 + m00 * m01) / det;
         ret[3] = (float)System.Math.Atan2(m10, m00);
       }
       return;

@@ -67,7 +67,7 @@ namespace live2d
 		private Material currentMaterial__testImpl;
 
 
-		private static bool HIDE_FLAGS_DONT_SAVE = (Application.platform != RuntimePlatform.IPhonePlayer) && (!(Application.platform == RuntimePlatform.Android));
+		private static bool HIDE_FLAGS_DONT_SAVE = (Application.platform != RuntimePlatform.IPhonePlayer) && (Application.platform != RuntimePlatform.Android);
 		private static HideFlags HIDE_FLAG = HideFlags.DontSave;
 		private static bool DISABLE_CLIP_BUF_PRE = false;
 
@@ -233,7 +233,7 @@ namespace live2d
 			}
 			else
 			{
-				int cultivation = batch.culling ? Live2DShaderUnity2.SHADER_CULL_ON : Live2DShaderUnity2.SHADER_CULL_OFF;
+				int cull = batch.culling ? Live2DShaderUnity2.SHADER_CULL_ON : Live2DShaderUnity2.SHADER_CULL_OFF;
 				bool clip = batch.clipBufPre_clipContextDraw != null && !DISABLE_CLIP_BUF_PRE;
 				// This is the offset inside a family of four. For example, clipped, premultiplied
 				// HSL gives 12 + 3 = 15, which is "Live2D/HSL Normal Masked PremultipliedAlpha".
@@ -249,12 +249,12 @@ namespace live2d
 						case ColorConvertMethod.COLOR_LIST:
 							if (cconv.getTexture() != null)
 							{
-								material = getShaderSet(SHADER_INDEX_COLORLIST + shaderSetId, SHADER_BLEND_SRC_ALPHA, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, cultivation).material;
+								material = getShaderSet(SHADER_INDEX_COLORLIST + shaderSetId, SHADER_BLEND_SRC_ALPHA, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, cull).material;
 								UtUnity.setTexture(isDrawMeshNow, material, this.materialPropertyBlock, _SubTex, cconv.getTexture());
 							}
 							break;
 						case ColorConvertMethod.HSL:
-							material = getShaderSet(SHADER_INDEX_HSL + shaderSetId, SHADER_BLEND_SRC_ALPHA, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, cultivation).material;
+							material = getShaderSet(SHADER_INDEX_HSL + shaderSetId, SHADER_BLEND_SRC_ALPHA, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, cull).material;
 							UtUnity.setMatrix(isDrawMeshNow, material, this.materialPropertyBlock, _ConvertMat, cconv.getConvertMatrix());
 							UtUnity.setFloat(isDrawMeshNow, material, this.materialPropertyBlock, _MainLineHigh, cconv.data.mainLineHigh);
 							UtUnity.setFloat(isDrawMeshNow, material, this.materialPropertyBlock, _MainLineLow, cconv.data.mainLineLow);
@@ -266,13 +266,13 @@ namespace live2d
 					switch (batch.colorType)
 					{
 						case 0:
-							material = getShaderSet(shaderSetId, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, cultivation).material;
+							material = getShaderSet(shaderSetId, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, cull).material;
 							break;
 						case 1:
-							material = getShaderSet(SHADER_INDEX_ADD + shaderSetId, SHADER_BLEND_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ZERO, SHADER_BLEND_ONE, cultivation).material;
+							material = getShaderSet(SHADER_INDEX_ADD + shaderSetId, SHADER_BLEND_SRC_ALPHA, SHADER_BLEND_ONE, SHADER_BLEND_ZERO, SHADER_BLEND_ONE, cull).material;
 							break;
 						case 2:
-							material = getShaderSet(SHADER_INDEX_MULT + shaderSetId, SHADER_BLEND_DST_COLOR, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ZERO, SHADER_BLEND_ONE, cultivation).material;
+							material = getShaderSet(SHADER_INDEX_MULT + shaderSetId, SHADER_BLEND_DST_COLOR, SHADER_BLEND_ONE_MINUS_SRC_ALPHA, SHADER_BLEND_ZERO, SHADER_BLEND_ONE, cull).material;
 							break;
 					}
 				}
@@ -281,8 +281,7 @@ namespace live2d
 					RenderTexture clipTex = batch.clipBufPre_clipContextDraw.getClippingManager().maskRenderTexture;
 					UtUnity.setTexture(isDrawMeshNow, material, this.materialPropertyBlock, _ClipTex, clipTex);
 
-					Matrix4x4 @ref = batch.clipBufPre_clipContextDraw.matrixForDraw;
-					UtUnity.setMatrix(isDrawMeshNow, material, this.materialPropertyBlock, _ClipMatrix, @ref);
+					UtUnity.setMatrix(isDrawMeshNow, material, this.materialPropertyBlock, _ClipMatrix, batch.clipBufPre_clipContextDraw.matrixForDraw);
 
 					Color channelFlag = ClippingManagerUnity.getChannelFlagAsColor(batch.clipBufPre_clipContextDraw.layoutChannelNo);
 					UtUnity.setColor(isDrawMeshNow, material, this.materialPropertyBlock, _ChannelFlag, channelFlag);
