@@ -27,8 +27,8 @@ namespace Main.DataSource
             var array = store.Load();
             for (int i = 0, max = array.Length; i < max; i++) {
                 var m = array[i];
-                var item = _cache.ContainsKey(m.agentId) ? _cache[m.agentId] : (_cache[m.agentId] = new List<AgentLocalTalkMaster>());
-                item.Add(m);
+                var list = _cache.ContainsKey(m.agentId) ? _cache[m.agentId] : (_cache[m.agentId] = new List<AgentLocalTalkMaster>());
+                list.Add(m);
             }
         }
 
@@ -52,15 +52,15 @@ namespace Main.DataSource
             if (!_cache.ContainsKey(agentId)) {
                 return new AgentLocalTalkMaster[0];
             }
-            var array = new List<AgentLocalTalkMaster>();
+            var result = new List<AgentLocalTalkMaster>();
             var list = _cache[agentId];
             for(int i = 0, max = list.Count; i < max; i ++){
                 var m = list[i];
                 if(m.situation == situation){
-                    array.Add(m);
+                    result.Add(m);
                 }
             }
-            return array.ToArray();
+            return result.ToArray();
         }
     }
 }

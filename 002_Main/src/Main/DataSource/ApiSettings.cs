@@ -8,8 +8,7 @@ namespace Main.DataSource
     /// </summary>
     public static class ApiSettings
     {
-        // LOCAL: the server stand-in on this machine; STAGING: a second one (API_SERVER_PORT=8766), for the debug
-        // menu's switch.
+        // LOCAL: the API server on this machine; STAGING: a second server, for the debug menu's switch.
         public enum ApiAccessType
         {
             LOCAL,

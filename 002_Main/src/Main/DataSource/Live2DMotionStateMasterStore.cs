@@ -17,11 +17,11 @@ namespace Main.DataSource
             return loader.Execute<Live2DMotionStateMaster>("Data/Master/Live2DMotionStateMaster", p =>
             {
                 // Example: "3_5_8" gives [3,5,8]; an empty cell makes int.Parse throw.
-                var mtions = p[3].Split('_');
-                var motionIds = new int[mtions.Length];
+                var motions = p[3].Split('_');
+                var motionIds = new int[motions.Length];
                 for (int i = 0, max = motionIds.Length; i < max; ++i)
                 {
-                    motionIds[i] = int.Parse(mtions[i]);
+                    motionIds[i] = int.Parse(motions[i]);
                 }
                 return new Live2DMotionStateMaster
                 {
