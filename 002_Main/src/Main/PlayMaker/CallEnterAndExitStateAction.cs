@@ -14,8 +14,7 @@ public class CallEnterAndExitStateAction : FsmStateAction
 	// receive OnExit.
 	IEnterAndExit[] impls = Fsm.GameObject.GetComponentsInChildren<IEnterAndExit>();
 	for (int index = 0, count = impls.Length; index < count; index++) {
-	    IEnterAndExit impl = impls[index];
-	    impl.OnEnter();
+	    impls[index].OnEnter();
 	}
 	Finish();
     }
@@ -24,8 +23,7 @@ public class CallEnterAndExitStateAction : FsmStateAction
     {
 	IEnterAndExit[] impls = Fsm.GameObject.GetComponentsInChildren<IEnterAndExit>();
 	for (int index = 0, count = impls.Length; index < count; index++) {
-	    IEnterAndExit impl = impls[index];
-	    impl.OnExit();
+	    impls[index].OnExit();
 	}
 	Finish();
     }

@@ -25,9 +25,8 @@ public class CreateObjectIfNotExistStateAction : FsmStateAction
 	// A Unity null check also treats a destroyed object as missing, so the prefab is instantiated
 	// again.
 	if (null == go) {
-	    GameObject go1 = Object.Instantiate(prefab);
-	    storeGameObject.Value = go1;
-	    go = go1;
+	    go = Object.Instantiate(prefab);
+	    storeGameObject.Value = go;
 	    // Parent is applied only to a freshly created object. An existing one keeps its current
 	    // parent.
 	    if (null != parent.Value) {

@@ -23,24 +23,24 @@ namespace Main.PlayMaker
                 int loginApiAssetVersion = assetModel.version;
                 int localSaveAssetVersion = new DownloadStore().Load();
                 // Bytes to MiB. For example, 5,242,880 bytes gives 5.
-                var DataMB = assetModel.size / 1024F / 1024F;
-                var dataMB = DataMB.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                var DataMBStr = "";
+                var sizeMB = assetModel.size / 1024F / 1024F;
+                var sizeMBText = sizeMB.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                var sizeMBLabel = "";
                 // Truncates, not rounds, to at most three decimals: 1.23456 gives "1.234", and 5
                 // gives "5.0", with a decimal point whatever the culture.
-                if(dataMB.Contains(".")){
-                    var splitData = dataMB.Split('.');
-                    DataMBStr = splitData[0] + "." + splitData[1].Substring(0, System.Math.Min(3, splitData[1].Length));
+                if(sizeMBText.Contains(".")){
+                    var splitData = sizeMBText.Split('.');
+                    sizeMBLabel = splitData[0] + "." + splitData[1].Substring(0, System.Math.Min(3, splitData[1].Length));
                 }
                 else
                 {
-                    DataMBStr = dataMB + ".0";
+                    sizeMBLabel = sizeMBText + ".0";
                 }
 
-                Debug.Log("[LOG]STICKER SIZE STRING : " + DataMBStr); 
+                Debug.Log("[LOG]STICKER SIZE STRING : " + sizeMBLabel); 
 
                 Debug.Log($"Login API Asset Version / Local Save Asset Version :{loginApiAssetVersion} / {localSaveAssetVersion}");
-                Debug.Log($"File Size : {DataMB}");
+                Debug.Log($"File Size : {sizeMB}");
                 // Only a version mismatch asks the user. A match goes straight to DOWNLOAD.
                 if (loginApiAssetVersion != localSaveAssetVersion)
                 {
@@ -51,7 +51,7 @@ namespace Main.PlayMaker
                         // The dialog is built on the next frame rather than inside OnEnter.
                         AlertDialog.Builder()
                                 .Title("コンテンツダウンロード")
-                                .Message($"コンテンツのダウンロードを行います。\nダウンロードサイズ{DataMBStr}MB\nWifi環境を推奨いたします。")
+                                .Message($"コンテンツのダウンロードを行います。\nダウンロードサイズ{sizeMBLabel}MB\nWifi環境を推奨いたします。")
                                 .Positive(() =>
                                 {
                                     Fsm.Event("DOWNLOAD");

@@ -9,10 +9,8 @@ public class GetUICanvasContainerStateAction : FsmStateAction
 
     public override void OnEnter()
     {
-        GameObject go0 = canvas.Value;
         // Canvas is required to be set and to carry a UICanvas. Otherwise this throws.
-        GameObject go = go0.GetComponent<UICanvas>().container.gameObject;
-        storeGameObject.Value = go;
+        storeGameObject.Value = canvas.Value.GetComponent<UICanvas>().container.gameObject;
         Finish();
     }
 }

@@ -17,8 +17,7 @@ namespace Main.PlayMaker
             // those found now are the ones cleared on exit.
             var ls = Fsm.GameObject.GetComponentsInChildren<ISetPlayMaker>();
             for(int i = 0, max = ls.Length; i < max; ++ i){
-                var o = ls[i];
-                o.SetPlayMaker(Fsm);
+                ls[i].SetPlayMaker(Fsm);
             }
             _array = ls;
             // Finishes at once, so the state may move on while the links stay until OnExit.

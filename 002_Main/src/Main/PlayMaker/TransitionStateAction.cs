@@ -20,7 +20,7 @@ namespace Main.PlayMaker {
 			// ★NULLチェックをして行う
 			if ((null != parent.Value) && (null != effectPrefab))
 			{
-				effect = (UIEffectFadeInOut)Object.Instantiate(
+				effect = Object.Instantiate(
 					effectPrefab,
 					parent.Value.transform);
 
