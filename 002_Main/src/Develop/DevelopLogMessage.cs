@@ -26,10 +26,10 @@ namespace Develop
 		{
 			// Builds one entry: the message, plus the stack trace only for warnings, errors,
 			// asserts and exceptions.
-			string t = string.Empty;
+			string entry = string.Empty;
 			if ( !string.IsNullOrEmpty( condition ) )
 			{
-				t += condition;
+				entry += condition;
 			}
 
 			if ( !string.IsNullOrEmpty( stackTrace ) ) 
@@ -40,18 +40,18 @@ namespace Develop
 				case LogType.Error:
 				case LogType.Exception:
 				case LogType.Warning:
-					if ( !string.IsNullOrEmpty( t ) ) 
+					if ( !string.IsNullOrEmpty( entry ) ) 
 					{
-						t += Environment.NewLine;
+						entry += Environment.NewLine;
 					}
-					t += stackTrace;
+					entry += stackTrace;
 					break;
 				}
 			}
 
 			// A log with neither message nor a stack trace worth keeping adds nothing and raises
 			// no event.
-			if ( string.IsNullOrEmpty( t ) )
+			if ( string.IsNullOrEmpty( entry ) )
 			{
 				return;
 			}
@@ -60,16 +60,16 @@ namespace Develop
 			{
 			case LogType.Error:
 			case LogType.Exception:
-				t = string.Format( "<color='red'>{0}</color>", t );
+				entry = string.Format( "<color='red'>{0}</color>", entry );
 				break;
 			case LogType.Warning:
-				t = string.Format( "<color='yellow'>{0}</color>", t );
+				entry = string.Format( "<color='yellow'>{0}</color>", entry );
 				break;
 			}
 
 			// The whole log grows without limit; each event hands listeners the full text, not
 			// just the new entry.
-			this._text += t + Environment.NewLine;
+			this._text += entry + Environment.NewLine;
 
 			this.InvokeLogMessageAdded( this._text );
 		}

@@ -12,7 +12,7 @@ namespace Main.Command
 		{
 			// 口上にコマンドが含まれていない場合は実行しない
 			// commandCode が 0 の場合はコマンドが含まれていないケース
-			if (null == talk || 0 == talk.data.commandCode) {
+			if (null == talk || (int)TalkLogModel.CommandCodeType.NONE == talk.data.commandCode) {
 				return null;
 			}
 
@@ -44,7 +44,7 @@ namespace Main.Command
 		/// </summary>
 		public static ITalkCommand CreateFrom (TalkLogModel talkLog)
 		{
-			if (null == talkLog || 0 == talkLog.commandCode) {
+			if (null == talkLog || (int)TalkLogModel.CommandCodeType.NONE == talkLog.commandCode) {
 				return null;
 			}
 

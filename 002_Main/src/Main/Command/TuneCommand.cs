@@ -67,15 +67,15 @@ namespace Main.Command
 
 		private string downloadAudioUrl(string url)
 		{
-			string timeBank = DataSource.ApiSettings.data.baseUrl;
+			string downloadUrl = DataSource.ApiSettings.data.baseUrl;
 			// The last three characters of the API base URL are dropped before the conversion path
 			// is appended. The base URL must be at least three characters long.
-			timeBank = timeBank.Substring (0, timeBank.Length-3);
+			downloadUrl = downloadUrl.Substring (0, downloadUrl.Length-3);
 			// The preview URL is appended as is, without escaping.
-			timeBank = timeBank + "aac2mp3?url=" + url;
-			Debug.Log ("[LOG]DOWNLOAD AUDIO URL : " + timeBank);
+			downloadUrl = downloadUrl + "aac2mp3?url=" + url;
+			Debug.Log ("[LOG]DOWNLOAD AUDIO URL : " + downloadUrl);
 
-			return timeBank;
+			return downloadUrl;
 		}
 
 		private bool sameArtistNameCheck(string newArtistName)

@@ -52,14 +52,14 @@ namespace Main.Live2D
 		protected float _GetCurrentVolume (AudioSource audio)
 		{
 			float[] data = new float[256];
-			float a = 0;
+			float sum = 0;
 			audio.GetOutputData (data, 0);
 			foreach (float s in data) {
-				a += Mathf.Abs (s);
+				sum += Mathf.Abs (s);
 			}
 
 			// This averages the absolute values of 256 samples from channel 0.
-			return a / 256;
+			return sum / 256;
 		}
 	}
 }

@@ -17,8 +17,7 @@ namespace fentedor.Util
             var mat = Matrix4x4.Ortho(0, model.getCanvasWidth(), model.getCanvasWidth(), 0, 0, 0);
             var mX = (modelTouched.x - mat.m03) / mat.m00;
             var mY = (modelTouched.y - mat.m13) / mat.m11;
-            var touchModel = new Vector2(mX, mY);
-            return touchModel;
+            return new Vector2(mX, mY);
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace fentedor.Util
             var pcmBytes = _ConvertBytesEndian (bytes);
             // 44 skips the WAV header added by _ConvertBytesEndian. Samples are counted as
             // bytes/2, so 32000 bytes make 16000 samples, which is one second.
-            return AudioClipMaker.Create ("Hello", pcmBytes, 44, 16, (int)((float)bytes.Length * 0.5f), 1, 16000, false);
+            return AudioClipMaker.Create ("Hello", pcmBytes, 44, AudioClipMaker.BIT_16, (int)(bytes.Length * 0.5f), 1, 16000, false);
         }
         
         protected static byte[] _ConvertBytesEndian (byte[] bytes)
@@ -25,8 +25,7 @@ namespace fentedor.Util
                 result [i] = bytes [i + 1];
                 result [i + 1] = bytes [i];
             }
-            result = _AddWAVHeader (result);
-            return result;
+            return _AddWAVHeader (result);
         }
         
         /// <summary>
@@ -34,67 +33,67 @@ namespace fentedor.Util
         /// </summary>
         protected static byte[] _AddWAVHeader (byte[] bytes)
         {
-            var numByte = new byte[44];
+            var header = new byte[44];
             
             var sampleRate = 16000;
             var channels = 1;
-            var simpleSize = 16;
+            var bitsPerSample = 16;
             
             // 16000 × 2 × 1 = 32000 bytes per second.
-            var bytesPerSec = sampleRate * (simpleSize / 8) * channels;
+            var bytesPerSec = sampleRate * (bitsPerSample / 8) * channels;
             var dataLength = bytes.Length;
             // RIFF size counts everything after the first 8 bytes: 36 header bytes plus the data.
             var fileSize = dataLength + 36;
-            var newBytes = new byte [bytes.Length + numByte.Length];
+            var newBytes = new byte [bytes.Length + header.Length];
             // Always 1 for a byte array, so the copy offsets are counted in bytes.
             var byteSize = System.Runtime.InteropServices.Marshal.SizeOf (bytes.GetType ().GetElementType ());
             
-            numByte [0] = _ConvertByte("R"); // RIFF
-            numByte [1] = _ConvertByte("I");
-            numByte [2] = _ConvertByte("F");
-            numByte [3] = _ConvertByte("F");
-            numByte [4] = (byte)((fileSize) & 0xFF); // ファイルサイズ
-            numByte [5] = (byte)((fileSize >> 8) & 0xFF);
-            numByte [6] = (byte)((fileSize >> 16) & 0xFF);
-            numByte [7] = (byte)((fileSize >> 24) & 0xFF);
-            numByte [8] = _ConvertByte("W"); // WAVE
-            numByte [9] = _ConvertByte("A");
-            numByte [10] = _ConvertByte("V");
-            numByte [11] = _ConvertByte("E");
-            numByte [12] = _ConvertByte("f"); // "fmt "
-            numByte [13] = _ConvertByte("m");
-            numByte [14] = _ConvertByte("t");
-            numByte [15] = _ConvertByte(" "); 
-            numByte [16] = (byte)(simpleSize); // fmtチャンクのバイト数
-            numByte [17] = 0;
-            numByte [18] = 0;
-            numByte [19] = 0;
-            numByte [20] = 1; // フォーマットID
-            numByte [21] = 0;
-            numByte [22] = (byte)(channels); // チャンネル数
-            numByte [23] = 0;
-            numByte [24] = (byte)((sampleRate)       & 0xFF); // サンプリングレート
-            numByte [25] = (byte)((sampleRate >> 8)  & 0xFF);
-            numByte [26] = (byte)((sampleRate >> 16) & 0xFF);
-            numByte [27] = (byte)((sampleRate >> 24) & 0xFF);
-            numByte [28] = (byte)((bytesPerSec)       & 0xFF); // データ速度
-            numByte [29] = (byte)((bytesPerSec >> 8)  & 0xFF);
-            numByte [30] = (byte)((bytesPerSec >> 16) & 0xFF);
-            numByte [31] = (byte)((bytesPerSec >> 24) & 0xFF);
-            numByte [32] = (byte)(simpleSize / 8 * channels); // ブロックサイズ
-            numByte [33] = 0; // 固定
-            numByte [34] = (byte)(simpleSize); // サンプルあたりのビット数
-            numByte [35] = 0; // 固定
-            numByte [36] = _ConvertByte("d"); // data
-            numByte [37] = _ConvertByte("a");
-            numByte [38] = _ConvertByte("t");
-            numByte [39] = _ConvertByte("a");
-            numByte [40] = (byte)((dataLength) & 0xFF); // ペイロードのバイト数
-            numByte [41] = (byte)((dataLength >> 8) & 0xFF);
-            numByte [42] = (byte)((dataLength >> 16) & 0xFF);
-            numByte [43] = (byte)((dataLength >> 24) & 0xFF);
-            System.Buffer.BlockCopy (numByte, 0, newBytes, 0, numByte.Length * byteSize);
-            System.Buffer.BlockCopy (bytes, 0, newBytes, numByte.Length * byteSize, bytes.Length * byteSize);  
+            header [0] = _ConvertByte("R"); // RIFF
+            header [1] = _ConvertByte("I");
+            header [2] = _ConvertByte("F");
+            header [3] = _ConvertByte("F");
+            header [4] = (byte)((fileSize) & 0xFF); // ファイルサイズ
+            header [5] = (byte)((fileSize >> 8) & 0xFF);
+            header [6] = (byte)((fileSize >> 16) & 0xFF);
+            header [7] = (byte)((fileSize >> 24) & 0xFF);
+            header [8] = _ConvertByte("W"); // WAVE
+            header [9] = _ConvertByte("A");
+            header [10] = _ConvertByte("V");
+            header [11] = _ConvertByte("E");
+            header [12] = _ConvertByte("f"); // "fmt "
+            header [13] = _ConvertByte("m");
+            header [14] = _ConvertByte("t");
+            header [15] = _ConvertByte(" "); 
+            header [16] = (byte)(bitsPerSample); // fmtチャンクのバイト数
+            header [17] = 0;
+            header [18] = 0;
+            header [19] = 0;
+            header [20] = 1; // フォーマットID
+            header [21] = 0;
+            header [22] = (byte)(channels); // チャンネル数
+            header [23] = 0;
+            header [24] = (byte)((sampleRate)       & 0xFF); // サンプリングレート
+            header [25] = (byte)((sampleRate >> 8)  & 0xFF);
+            header [26] = (byte)((sampleRate >> 16) & 0xFF);
+            header [27] = (byte)((sampleRate >> 24) & 0xFF);
+            header [28] = (byte)((bytesPerSec)       & 0xFF); // データ速度
+            header [29] = (byte)((bytesPerSec >> 8)  & 0xFF);
+            header [30] = (byte)((bytesPerSec >> 16) & 0xFF);
+            header [31] = (byte)((bytesPerSec >> 24) & 0xFF);
+            header [32] = (byte)(bitsPerSample / 8 * channels); // ブロックサイズ
+            header [33] = 0; // 固定
+            header [34] = (byte)(bitsPerSample); // サンプルあたりのビット数
+            header [35] = 0; // 固定
+            header [36] = _ConvertByte("d"); // data
+            header [37] = _ConvertByte("a");
+            header [38] = _ConvertByte("t");
+            header [39] = _ConvertByte("a");
+            header [40] = (byte)((dataLength) & 0xFF); // ペイロードのバイト数
+            header [41] = (byte)((dataLength >> 8) & 0xFF);
+            header [42] = (byte)((dataLength >> 16) & 0xFF);
+            header [43] = (byte)((dataLength >> 24) & 0xFF);
+            System.Buffer.BlockCopy (header, 0, newBytes, 0, header.Length * byteSize);
+            System.Buffer.BlockCopy (bytes, 0, newBytes, header.Length * byteSize, bytes.Length * byteSize);  
             
             return newBytes;
         }

@@ -201,8 +201,8 @@ namespace Main.Live2D.v2
                 faceQueue.Update(live2DModel);
             }
 
-            double timeMSec = live2d.UtSystem.getUserTimeMSec() / 1000.0;
-            double t = timeMSec * 2.0 * System.Math.PI;
+            double timeSec = live2d.UtSystem.getUserTimeMSec() / 1000.0;
+            double t = timeSec * 2.0 * System.Math.PI;
 
             live2DModel.setParamFloat("ParamBreath", (float)(0.5 + 0.5 * System.Math.Sin(t / 3)));
 
@@ -286,7 +286,7 @@ namespace Main.Live2D.v2
                 load();
             }
 
-            if (live2DModel.getRenderMode() == 0)
+            if (live2DModel.getRenderMode() == live2d.Live2D.L2D_RENDER_DRAW_MESH_NOW)
             {
                 live2DModel.draw();
             }
