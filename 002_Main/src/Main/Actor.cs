@@ -49,8 +49,8 @@ namespace Main
 			var touch = GetComponentInChildren<ICharacterTouch> ();
 			if (null != touch) {
 				// Touch events are re-raised as reactions that carry this actor.
-				touch.InvokeTouch += (string[] data) => {
-					this.InvokeReaction (new ActorReactionModel (this, data));
+				touch.InvokeTouch += (string[] partNames) => {
+					this.InvokeReaction (new ActorReactionModel (this, partNames));
 				};
 			}
 		}

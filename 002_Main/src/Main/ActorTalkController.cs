@@ -147,9 +147,8 @@ namespace Main
                 var reminderModelIds = new int[list.Count];
                 for (int i = 0, size = list.Count; i < size; i++)
                 {
-                    var g = SimpleJSON.JSON.Parse(list[i]);
-                    var id = g["ReminderModel"].AsInt;
-                    reminderModelIds[i] = id;
+                    var json = SimpleJSON.JSON.Parse(list[i]);
+                    reminderModelIds[i] = json["ReminderModel"].AsInt;
                 }
                 _ExecuteTalk(string.Empty, reminderModelIds);
                 // The list is cleared only after the request is issued. If parsing throws, the
@@ -282,8 +281,7 @@ namespace Main
 			base._EndTalk(o);
             // Next() runs before listeners are told, and its result says whether another line is
             // queued.
-            bool b = _agentTalkQueue.Next();
-			InvokeTalkEnd(o, b);
+			InvokeTalkEnd(o, _agentTalkQueue.Next());
             // ログに登録
             if (o != null) {
                 TalkLogRepository.instance.Put(o.data);
@@ -291,13 +289,13 @@ namespace Main
             // 特別なトークの場合にコマンドを実行
             ITalkCommand command = TalkCommandFactory.CreateFrom(o);
             if (command != null) {
-                var p = new Command.Bundle() {
+                var bundle = new Command.Bundle() {
                     actorTalkController = this,
                     actor = _actor,
                     talk = o,
                     talkLog = null
                 };
-                command.Execute(p);
+                command.Execute(bundle);
             } else {
                 // A talk without a command resets the tune box and closes any open quiz cover.
                 TuneModel.instance.InitTuneBox();  //変数を初期化

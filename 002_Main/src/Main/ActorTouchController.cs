@@ -35,7 +35,7 @@ namespace Main
 		/// <summary>
 		/// タッチアニメーションを有効にする
 		/// </summary>
-		public ActorTouchController EnableTouchReaction(ActorLocalTalkController controller, TapGesture tapGesture, FlickGesture flickGesture, ICharacterTouch[] cs)
+		public ActorTouchController EnableTouchReaction(ActorLocalTalkController controller, TapGesture tapGesture, FlickGesture flickGesture, ICharacterTouch[] characterTouches)
 		{
             // Nothing is subscribed when the controller has no actor, but the method still returns
             // this so chained calls keep working.
@@ -47,7 +47,7 @@ namespace Main
                 _tapGesture = tapGesture;
                 flickGesture.Flicked += _OnFlicked;
                 _flickGesture = flickGesture;
-                _characterTouches = cs;
+                _characterTouches = characterTouches;
                 actor.InvokeReaction += _OnReaction;
             }
 			return this;
@@ -152,40 +152,40 @@ namespace Main
 		/// タップ
 		/// </summary>
 		protected void _OnTapped(System.Object sender, EventArgs e) {
-			var v = _tapGesture.ScreenPosition;
+			var screenPosition = _tapGesture.ScreenPosition;
 
 			// A tap that lands on UI goes to the UI and never reaches the character.
-			if (fentedor.Util.InputUtil.HitTestUI(v)) {
+			if (fentedor.Util.InputUtil.HitTestUI(screenPosition)) {
 				return;
 			}
 			Debug.Log("[LOG]Tap Gesture");
 
-			var cs = _characterTouches;
+			var touches = _characterTouches;
 			// The screen position becomes a Vector3 with z = 0 for the touch handlers.
-			var tapPosition = new Vector3(v.x, v.y);
+			var tapPosition = new Vector3(screenPosition.x, screenPosition.y);
 
 			// Every handler gets the same position, in array order.
-			for (int i = 0, size = cs.Length; i < size; i++) {
-				cs[i].OnTouch(tapPosition);
+			for (int i = 0, size = touches.Length; i < size; i++) {
+				touches[i].OnTouch(tapPosition);
 			}
 		}
 		/// <summary>
 		/// フリック
 		/// </summary>
 		protected void _OnFlicked(System.Object sender, EventArgs e) {
-			var v = _flickGesture.ScreenPosition;
+			var screenPosition = _flickGesture.ScreenPosition;
 
 			// A flick over UI is ignored in the same way as a tap.
-			if (fentedor.Util.InputUtil.HitTestUI(v)) {
+			if (fentedor.Util.InputUtil.HitTestUI(screenPosition)) {
 				return;
 			}
 			Debug.Log("[LOG]Flick Gesture");
 
-			var cs = _characterTouches;
-			var tapPosition = new Vector3(v.x, v.y);
+			var touches = _characterTouches;
+			var flickPosition = new Vector3(screenPosition.x, screenPosition.y);
 
-			for (int i = 0, size = cs.Length; i < size; i++) {
-				cs[i].OnFlick(tapPosition);
+			for (int i = 0, size = touches.Length; i < size; i++) {
+				touches[i].OnFlick(flickPosition);
 			}
 		}
 		#endregion

@@ -125,9 +125,9 @@ namespace Main
             var controller = _actorTalkController;
             // Cuts off any detail speech still playing before the decided lines start.
             controller.StopTalk();
-            controller.InvokeTalkEnd += delegate(TalkModel data, bool hasNext)
+            controller.InvokeTalkEnd += delegate(TalkModel talk, bool hasNext)
             {
-                talkLogBox.UpdateData(data.data, true);
+                talkLogBox.UpdateData(talk.data, true);
 
                 if (!hasNext)
                 {                    

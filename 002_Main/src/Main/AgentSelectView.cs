@@ -46,7 +46,7 @@ namespace Main
 			_canvas = canvas;
 
 			var actors = new IActor[_actorContainer.childCount];
-			for (int i = 0, child = _actorContainer.childCount; i < child; i++)
+			for (int i = 0, childCount = _actorContainer.childCount; i < childCount; i++)
 			{
 				var actorTransform = _actorContainer.GetChild(i);
                 var actor = ActorFactory.Create(actorTransform.name, actorTransform);

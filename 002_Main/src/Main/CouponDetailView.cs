@@ -32,20 +32,20 @@ namespace Main
       // Every call adds new InvokeQRReader and InvokeUseCoupon handlers to the same box, so this
       // should run once per detail view; a second call would run each flow twice per tap.
       Analytics.instance.TrackCouponAction ("【画面】クーポン詳細", o);
-      var d = _detailBox;
-      d.UpdateData (o);
-      d.InvokeQRReader += (CouponModel data) => {
+      var detailBox = _detailBox;
+      detailBox.UpdateData (o);
+      detailBox.InvokeQRReader += (CouponModel data) => {
         Analytics.instance.Track ("【タップ】QRコード読み取る");
         // Disables the detail box while the QR flow is open. The QR box close handler or a dialog
         // turns it back on.
-        d.enabled = false;
+        detailBox.enabled = false;
         _InitQRReader (data);
       };
       // Same pattern as the QR flow: the detail box stays disabled until the confirm dialog is
       // dismissed, the use fails or the box is rebuilt.
-      d.InvokeUseCoupon += (CouponModel data) => {
+      detailBox.InvokeUseCoupon += (CouponModel data) => {
         Analytics.instance.TrackCouponAction ("【タップ】クーポン使用", data);
-        d.enabled = false;
+        detailBox.enabled = false;
         _InitUseCoupon (data);
       };
     }
@@ -68,8 +68,7 @@ namespace Main
     protected void _InitQRReader (CouponModel o)
     {
       // A new QR box is instantiated every time the reader is opened.
-      var GameObject = Instantiate(_couponQRBoxPrefab, _canvas.container);
-      var qrBox = GameObject.GetComponent<UICouponQRBox>();
+      var qrBox = Instantiate(_couponQRBoxPrefab, _canvas.container).GetComponent<UICouponQRBox>();
       qrBox.Show();
       qrBox.InvokeClose += () => {
         _detailBox.enabled = true;
@@ -80,11 +79,11 @@ namespace Main
 
         // On failure the error is cast to ResponseError. Any other exception type throws
         // InvalidCastException inside this handler instead of showing a dialog.
-        new SendCouponQRUseCase().Execute(o, qr).Subscribe(oo => {
+        new SendCouponQRUseCase().Execute(o, qr).Subscribe(updatedCoupon => {
           Analytics.instance.Track("【完了】QRコード読み取り完了");
           // Set before the dialogs so the parent refreshes on close however the dialogs end.
           _couponUpdated = true;
-          Debug.Log(oo);
+          Debug.Log(updatedCoupon);
           Destroy(loading.gameObject);
           if (null != qrBox) qrBox.Hide();
           fentedor.Dialog.AlertDialog.Builder()
@@ -145,9 +144,9 @@ namespace Main
           // The loading indicator appears only after staff confirm, because the confirmation
           // cannot be undone.
           var loading = Instantiate(_loadingIndicatorPrefab, _canvas.container);
-          new UseCouponUseCase().Execute(o).Subscribe(oo => {
+          new UseCouponUseCase().Execute(o).Subscribe(updatedCoupon => {
             _couponUpdated = true;
-            Debug.Log(oo);
+            Debug.Log(updatedCoupon);
             Destroy(loading.gameObject);
             // Unlike the QR flow, no success dialog is shown here; only the state refresh signals
             // completion.

@@ -39,9 +39,7 @@ namespace Main
                         Debug.Log("[LOG]Reaction : " + pos);
                         Debug.Log("[LOG]Array Size : " + masters.Length);
 
-                        TalkLogModel tkModel = new TalkLogModel(masters[pos]);
-                        TalkModel talkModel = new TalkModel(tkModel);
-                        observer.OnNext(talkModel);
+                        observer.OnNext(new TalkModel(new TalkLogModel(masters[pos])));
                         break;
                     case Option.ALL:
                         // Emits one item per entry, all before completing.

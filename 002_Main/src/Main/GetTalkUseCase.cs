@@ -57,7 +57,7 @@ namespace Main
                             agentLogs[i - 1] = logs[i];
                             // Song-info lines with command code 6 get their text and voice blanked
                             // so nothing is shown or spoken.
-                            if(agentLogs[i - 1].commandCode == 6
+                            if(agentLogs[i - 1].commandCode == (int)TalkLogModel.CommandCodeType.TUNE_INFO
                                 && agentLogs[i - 1].saying.Contains("__SONG_INFO__"))
                             {
                                 agentLogs[i - 1].saying = string.Empty;
@@ -73,7 +73,7 @@ namespace Main
                         {
                             for (int i = 0, length = logs.Length; i < length; i++)
                             {
-                                if (logs[i].commandCode == 6
+                                if (logs[i].commandCode == (int)TalkLogModel.CommandCodeType.TUNE_INFO
                                 && logs[i].saying.Contains("__SONG_INFO__"))
                                 {
                                     logs[i].saying = string.Empty;

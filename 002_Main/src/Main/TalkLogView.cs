@@ -222,7 +222,7 @@ namespace Main
       var agent = DataSource.AgentMasterRepository.instance.FindById(App.instance.user.mainAgentId);
       var user = App.instance.user;
 
-      var header = Instantiate(_talkLogHeaderPrefab, parent).GetComponent<UITalkLogHeader>()
+      return Instantiate(_talkLogHeaderPrefab, parent).GetComponent<UITalkLogHeader>()
           .Title(agent.name)
           .Coupon(user.couponCount)
           .OnCoupon(() => {
@@ -231,7 +231,6 @@ namespace Main
           .OnPreference(() => {
             _fsm.Event(PlayMakerEventType.PREFERENCE.ToString());
           });
-      return header;
     }
 
     protected UITalkInputBox _InitInputBox (Transform parent)
@@ -267,8 +266,7 @@ namespace Main
 
     protected UITalkLogBox _InitTalkLogBox (Transform parent)
     {
-      var talkLogBox = Instantiate(_talkLogBoxPrefab, parent).GetComponent<UITalkLogBox>();
-      return talkLogBox;
+      return Instantiate(_talkLogBoxPrefab, parent).GetComponent<UITalkLogBox>();
     }
 
     protected void _ExecuteTalk (string text)
@@ -283,8 +281,8 @@ namespace Main
     {
       // Guard because the controller is created at the end of Awake.
       if (null != _actorTalkController) {
-        var ao = App.instance.option.agentOptions;
-        _actorTalkController.SetIntervalTalk(active, ao.talkIntervalSeconds);
+        var options = App.instance.option.agentOptions;
+        _actorTalkController.SetIntervalTalk(active, options.talkIntervalSeconds);
       }
     }
 
@@ -374,7 +372,7 @@ namespace Main
               _kbDownDisposer = Observable.Interval(TimeSpan.FromMilliseconds(50)).Subscribe(__ => {
                 if(!TouchScreenKeyboard.visible) {
                   _kbDownDisposer.Dispose();
-                  _talkLogBoxSlideMove(0f);
+                  _talkLogBoxSlideMove(DEFAULT_SLIDE_BOTTOM);
                 }
               }).AddTo(this);
             }
@@ -421,8 +419,7 @@ namespace Main
     // デバッグ心かけー
     protected Develop.DebugHeartValue _InitDebugHeartValue (Transform parent)
     {
-      var debugHeartValBox = Instantiate(_debugHeartPrefab, parent).GetComponent<Develop.DebugHeartValue>();
-      return debugHeartValBox;
+      return Instantiate(_debugHeartPrefab, parent).GetComponent<Develop.DebugHeartValue>();
     }
     #endregion
   }

@@ -250,7 +250,7 @@ namespace Main
                                    // A texture exactly 512 wide gets 50 pixels per unit, which
                                    // draws it twice as large as the default of 100.
                                    float ppu = texture.width == IMAGE_SIZE_512 ? 50f : 100f;
-                                   background.sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f), ppu);
+                                   background.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), ppu);
                                    _downloadedFlag = true;
                                }, (Exception error) =>
                                {
@@ -400,7 +400,7 @@ namespace Main
         {
             var localTalkController = new ActorLocalTalkController(true);
             localTalkController.actor = actor;
-            localTalkController.InvokeTalkEnd += (TalkModel talk, bool o) =>
+            localTalkController.InvokeTalkEnd += (TalkModel talk, bool hasNext) =>
             {
                 if (talk != null && !string.IsNullOrEmpty(talk.data.saying))
                 {
@@ -612,7 +612,7 @@ namespace Main
         /// </summary>
         protected void _talkLogBoxSlide(TalkLogBoxSlideType type)
         {
-            float slideValue = 0;
+            float slideValue = DEFAULT_SLIDE_BOTTOM;
             switch (type)
             {
                 case TalkLogBoxSlideType.KEYBOARD_UP:
@@ -635,7 +635,7 @@ namespace Main
                                 if (!TouchScreenKeyboard.visible)
                                 {
                                     _kbDownDisposer.Dispose();
-                                    _talkLogBoxSlideMove(0);
+                                    _talkLogBoxSlideMove(DEFAULT_SLIDE_BOTTOM);
                                 }
                             }).AddTo(this);
                         }
@@ -650,7 +650,7 @@ namespace Main
                     break;
                 case TalkLogBoxSlideType.STICKER_DOWN:
                 case TalkLogBoxSlideType.KEYBOARD_DOWN:
-                    slideValue = 0;
+                    slideValue = DEFAULT_SLIDE_BOTTOM;
                     _talkLogBoxSlideMove(slideValue);
                     break;
             }

@@ -71,16 +71,16 @@ namespace Main
 
             // Turns screen pixels into panel units. For example, 68 px at a lossy scale of 2 gives
             // 34 units.
-            var x = 1f / _panel.lossyScale.y;
+            var unitsPerPixel = 1f / _panel.lossyScale.y;
 
             var footerCoverSize = _footerCover.sizeDelta;
-            footerCoverSize.y = rect.y * x;
+            footerCoverSize.y = rect.y * unitsPerPixel;
             _footerCover.sizeDelta = footerCoverSize;
 
             var headerCoverSize = _headerCover.sizeDelta;
             // The header covers the pixels above the safe area: Screen.height minus (rect.y +
             // rect.height).
-            headerCoverSize.y = (Screen.height - rect.height - rect.y) * x;
+            headerCoverSize.y = (Screen.height - rect.height - rect.y) * unitsPerPixel;
             _headerCover.sizeDelta = headerCoverSize;
         }
     }

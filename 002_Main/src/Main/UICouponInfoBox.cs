@@ -16,7 +16,7 @@ namespace Main
 
         void Awake()
         {
-            var header = Instantiate(_headerPrefab, this.transform)
+            Instantiate(_headerPrefab, this.transform)
                 .Title("クーポン利用方法");
 
             _footerButton.onClick.AddListener(() =>

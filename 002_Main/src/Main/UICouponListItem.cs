@@ -23,10 +23,10 @@ namespace Main
 
 		public void UpdateData(CouponModel o)
 		{
-			CouponModel.Master model = o.coupon;
+			CouponModel.Master coupon = o.coupon;
 
-			_titleText.text = model.title;
-			_expirationDateText.text = "~" + model.finishedAtString;
+			_titleText.text = coupon.title;
+			_expirationDateText.text = "~" + coupon.finishedAtString;
 
 			DataSource.HttpRequest.instance.GetTexture(o.coupon.imageUrl).Subscribe(
 				t => {

@@ -153,9 +153,8 @@ namespace Main
 	            // When the model flags a coupon, the full coupon list is fetched again so the talk
 	            // controller can refresh.
 	            if(LevelHeartModel.instance.coupon){
-	                var getCouponUseCase = new GetCouponUseCase();
 	                // すべてのクーポンを取得する
-	                getCouponUseCase.Execute(false)
+	                new GetCouponUseCase().Execute(false)
 	                    .Subscribe(
 	                        _ => {
 	                            // The single-argument init sets the controller to null, so this

@@ -54,9 +54,8 @@ namespace Main
 	            _levelNum = newLevelNum;
 
 	            if(LevelHeartModel.instance.coupon){
-	                var getCouponUseCase = new GetCouponUseCase();
 	                // すべてのクーポンを取得する
-	                getCouponUseCase.Execute(false)
+	                new GetCouponUseCase().Execute(false)
 	                    .Subscribe(
 	                        _ => {
 	                            // Throws if init was called without a talk controller.

@@ -215,8 +215,7 @@ public class UITalkInputBox : MonoBehaviour
 			return;
 		}
 
-		string text = _inputField.text;
-		InvokeSend(text);
+		InvokeSend(_inputField.text);
 		// The flag is reset after sending so a later edit without the done key does not send
 		// again.
 		_doneButtonPressed = false;

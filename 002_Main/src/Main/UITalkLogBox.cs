@@ -28,8 +28,7 @@ public class UITalkLogBox : MonoBehaviour
 
 	public UITalkLogBox Background(bool visible)
 	{
-		var _image = _scrollRect.GetComponent<Image>();
-		_image.enabled = visible;
+		_scrollRect.GetComponent<Image>().enabled = visible;
 		return this;
 	}
 
@@ -99,7 +98,7 @@ public class UITalkLogBox : MonoBehaviour
 			
 			// Command 6 entries run their command with no actor or talk, then add the message and
 			// a song card.
-			if (model.commandCode == 6)
+			if (model.commandCode == (int)TalkLogModel.CommandCodeType.TUNE_INFO)
 			{
 			
 				// Song-info text and voice are cleared, so UpdateData(model) then skips the
@@ -142,8 +141,7 @@ public class UITalkLogBox : MonoBehaviour
 
 	public UITalkLogBox	UpdateTune(bool clearOld = true)
 	{
-		var itemPrefab = _tuneItemPrefab;
-		var item = Instantiate(itemPrefab, _content.transform).GetComponent<UITalkLogListItemTune>();
+		var item = Instantiate(_tuneItemPrefab, _content.transform).GetComponent<UITalkLogListItemTune>();
 		item.UpdateData();
 		item.transform.localScale = Vector3.one;
 

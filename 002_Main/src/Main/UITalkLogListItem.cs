@@ -35,7 +35,7 @@ public class UITalkLogListItem : MonoBehaviour
 				}
 				else
 				{
-					Sprite sp = bundleAssets[index] as Sprite;
+					Sprite sp = bundleAssets[index];
 
 					//. テキストはスプライト表示に置き換えるので、
 					//. numText は「スプライトの大きさ分の改行 + スペース」で作らないと表示崩れます。

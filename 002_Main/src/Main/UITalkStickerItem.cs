@@ -19,11 +19,11 @@ public class UITalkStickerItem : MonoBehaviour, IPointerClickHandler
 	{
 		// The sprite name must have a numeric second "_" field; "stamp_0" sends "@1@", the 1-based
 		// form UITalkLogListItem expects.
-		_stickerImage.sprite = sp as Sprite;
+		_stickerImage.sprite = sp;
 
 		var name = sp.name;
-		var s = name.Split('_');
-		_sendStickerId = "@" + (int.Parse(s[1]) + 1) + "@";
+		var parts = name.Split('_');
+		_sendStickerId = "@" + (int.Parse(parts[1]) + 1) + "@";
 	}
 
 	public void OnPointerClick(PointerEventData ped)

@@ -167,11 +167,11 @@ namespace Main
 
                 if (isTuneFinishedCheck)
                 {
-                    var sign = (BeforeRemainingTime - remainingTime);
+                    var difference = (BeforeRemainingTime - remainingTime);
 
                     // Mathf.Sign returns 1 for zero, so a frame where the time does not change
                     // keeps playing.
-                    if (Mathf.Sign(sign) == -1)
+                    if (Mathf.Sign(difference) == -1)
                     {
                         _TuneStopBGM();
                     }

@@ -49,8 +49,8 @@ namespace Main
         {
 			// The alert shows only when the saved scene name matches this scene and the user has
 			// an alert.
-			var name = new AlertSceneStore().Load();
-			if (name == SceneManager.GetActiveScene().name)
+			var alertSceneName = new AlertSceneStore().Load();
+			if (alertSceneName == SceneManager.GetActiveScene().name)
 			{
 				var alert = App.instance.user.alert;
 				if (alert != null)
@@ -98,7 +98,6 @@ namespace Main
 			});
 
 
-			var couponCount        = App.instance.user.couponCount.numVisibleCoupons;
 			_couponbutton.gameObject.SetActive(true);
 
             _NewsBadgeVisible();
@@ -112,14 +111,13 @@ namespace Main
 		/// </summary>
 		protected void _BlinkTapToStart(Image image)
         {
-			var fade = _tapToStartFade;
 			if (image.color.a > 0)
             {
-				fade.FadeIn(image, 0.03f, 20, () => { _BlinkTapToStart(image); });
+				_tapToStartFade.FadeIn(image, 0.03f, 20, () => { _BlinkTapToStart(image); });
             }
             else
             {
-				fade.FadeOut(image, 0.03f, 20, () => { _BlinkTapToStart(image); });
+				_tapToStartFade.FadeOut(image, 0.03f, 20, () => { _BlinkTapToStart(image); });
             }
         }
 
@@ -138,7 +136,7 @@ namespace Main
         /// </summary>
         private IEnumerator GetHtml()
         {
-            var r = new Regex("[0-9]{4}-[0-9]{1,2}-[0-9]{1,2} [0-9]{1,2}:[0-9]{1,2}:[0-9]{1,2}");
+            var dateTimeRegex = new Regex("[0-9]{4}-[0-9]{1,2}-[0-9]{1,2} [0-9]{1,2}:[0-9]{1,2}:[0-9]{1,2}");
             var matchStr = string.Empty ;
 
             using (UnityWebRequest request = UnityWebRequest.Get(URLSettings.data.news))
@@ -155,13 +153,13 @@ namespace Main
                     Debug.Log(text);
 
                     var html = text.Split('\n');
-                    var searchStr = new List<long>();
+                    var timestamps = new List<long>();
                     for (int i = 0 , max=html.Length; i < max; i++)
                     {
-                        if (r.IsMatch(html[i]))
+                        if (dateTimeRegex.IsMatch(html[i]))
                         {
                             // Only the first match on a line counts.
-                            foreach (var c in r.Match(html[i]).Value)
+                            foreach (var c in dateTimeRegex.Match(html[i]).Value)
                             {
                                 if (char.IsNumber(c))
                                 {
@@ -169,12 +167,12 @@ namespace Main
                                 }
                             }
 
-                            searchStr.Add(long.Parse(matchStr));
+                            timestamps.Add(long.Parse(matchStr));
                             matchStr = string.Empty;
                         }
                     }
 
-                    _saveDate = MaxDateTime(searchStr.ToArray());
+                    _saveDate = MaxDateTime(timestamps.ToArray());
                     Debug.Log(_saveDate);
 
                     // The saved value must be a decimal string, because long.Parse throws a

@@ -37,8 +37,7 @@ namespace Main
         {
             var onMethod = "window.on" + json["method"].Value;
             var escaped = json.ToString().Replace("\\", "\\\\").Replace("'", "\\'");
-            var script = onMethod + "('" + escaped + "')";
-            return script;
+            return onMethod + "('" + escaped + "')";
         }
     }
 

@@ -36,9 +36,9 @@ namespace Main {
 				.VisibleHeader(true)
 				.VisibleFooter(true);
 
-			var webBox = _webBox = Instantiate(_webBoxPrefab, canvas.container);
+			_webBox = Instantiate(_webBoxPrefab, canvas.container);
 			// A close from the web box is passed on to this view's listeners.
-			webBox.InvokeClose += delegate
+			_webBox.InvokeClose += delegate
 			{
 				InvokeClose();
 			};
